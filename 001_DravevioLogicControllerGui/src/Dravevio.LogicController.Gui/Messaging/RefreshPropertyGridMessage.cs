@@ -1,0 +1,9 @@
+namespace Dravevio.LogicController.Gui.Messaging
+{
+    public class RefreshPropertyGridMessage : Message
+    {
+        public RefreshPropertyGridMessage()
+        {
+        }
+    }
+}

@@ -1,0 +1,205 @@
+namespace Dravevio.LogicController.Gui.Elements
+{
+	using System;
+	using System.Collections.Generic;
+	using System.Linq;
+
+	using Dravevio.LogicController.Gui.Attributes;
+	using Dravevio.LogicController.Gui.Commands;
+	using Dravevio.LogicController.Gui.Extensions;
+	using Dravevio.LogicController.Gui.Layers;
+	using Dravevio.LogicController.Gui.Properties;
+	using Dravevio.LogicController.Gui.UndoRedo;
+
+	/// <summary>Represents an element of multiplying logical values.</summary>
+	[ElementDescriptor(new Datatype[] { }, DefaultNameResourceLocation = "ElementText.MultiplicationElementName", ImageResourceLocation = "ElementText.MultiplicationElementImage")]
+	[MetaInformation(Title = "MetaInfo.MultiplicationElementTitle", Author = "MetaInfo.MultiplicationElementAuthor", Description = "MetaInfo.MultiplicationElementDescription", LicenseAgreement = "MetaInfo.MultiplicationElementLicenseAgreement", Keywords = "MetaInfo.MultiplicationElementKeywords", Version = "1.0")]
+	public class MultiplicationElement : RuntimeElement
+	{
+		#region Private Fields
+
+		private MappedPoints _inOutMapping;
+
+		private static readonly Datatype[] _allowedTypes = { Datatype.Byte, Datatype.DimmingContol, Datatype.DuWord, Datatype.DWord, Datatype.Int16, Datatype.Int32, Datatype.Percent, Datatype.Word, Datatype.Unknown };
+
+		#endregion Private Fields
+
+		#region Public Constructors
+
+		public MultiplicationElement(string name, Circuitry.MultiplicationElement runtime = null)
+			: base(runtime ?? new Circuitry.MultiplicationElement(name))
+		{
+			InCount = new VisualParameter<uint>(
+				( ) => (uint) Ins.Count(i => i.IsVisible),
+				newValue =>
+				{
+					var command = InCount.CommandCreator.CreateWithMessageBus<ChangeInCountCommand, IVisualRuntimeElement, uint, IEnumerable<IVisualInPoint>>(this, newValue, Ins);
+
+					var validationResults = command.CanExecute();
+
+					if (validationResults.Success)
+					{
+						command.Execute();
+					}
+					else
+					{
+						throw new InvalidOperationException(Resources.SettingInputCountFailed);
+					}
+				},
+				PropertyEditorText.InputCountText,
+				this,
+				true,
+				PropertyEditorText.InputCountDescription,
+				0,
+				2,
+				(uint) Runtime.Ins.Length);
+		}
+
+		#endregion Public Constructors
+
+		#region Protected Methods
+
+		protected override IVisualInPoint CreateInPoint(IInPoint point, int index)
+		{
+			return new TypeRestrictedVisualInPoint(point, InPointNameProvider(index), InPointShortNameProvider(index), this, _allowedTypes);
+		}
+
+		protected override IVisualOutPoint CreateOutPoint(IOutPoint point, int index)
+		{
+			// 0 index means this is product out which is restricted.
+			if (index == 0)
+			{
+				return new TypeRestrictedVisualOutPoint(point, OutPointNameProvider(index), OutPointShortNameProvider(index), this, _allowedTypes);
+			}
+
+			return new VisualOutPoint(point, OutPointNameProvider(index), OutPointShortNameProvider(index), this);
+		}
+
+		protected override string OutPointNameProvider(int index)
+		{
+			switch (index)
+			{
+				default:
+					return ElementText.MultiplicationElementOverflowPointName;
+
+				case 0:
+					return ElementText.MultiplicationElementProductPointName;
+			}
+		}
+		#endregion Protected Methods
+
+		#region Public Properties
+
+		/// <summary>Returns the IVisualParameter that indicate the number of input points. </summary>
+		public IVisualParameter<uint> InCount { get; set; }
+
+		#endregion Public Properties
+
+		#region Protected Methods
+
+		protected override IVisualElement Create(Func<string> nameProvider)
+		{
+			return new MultiplicationElement(nameProvider());
+		}
+
+
+		protected override string InPointNameProvider(int index)
+		{
+			switch (index)
+			{
+				case 0:
+					return ElementText.MultiplicationElementMultiplicandPointName;
+
+				default:
+					return string.Format(ElementText.MultiplicationElementMultiplierPointName, index);
+			}
+		}
+
+		protected override string InPointShortNameProvider(int index)
+		{
+			switch (index)
+			{
+				case 0:
+					return ElementText.MultiplicationElementMultiplicandPointShortName;
+
+				default:
+					return string.Format(ElementText.MultiplicationElementMultiplierPointShortName, index);
+			}
+		}
+
+		protected override string OutPointShortNameProvider(int index)
+		{
+			switch (index)
+			{
+				default:
+					return ElementText.MultiplicationElementOverflowPointShortName;
+
+				case 0 :
+					return ElementText.MultiplicationElementProductPointShortName;
+			}
+		}
+
+		#endregion Protected Methods
+
+		#region Public Methods
+
+		public static IVisualElement Create(Layout layout, Datatype datatype)
+		{
+			var name = Names.New<MultiplicationElement>(layout.Elements);
+
+			return new MultiplicationElement(name);
+		}
+
+		# endregion Public Methods
+
+		public override IEnumerable<IVisualInPoint> ConfigurableIns { get { return Enumerable.Empty<IVisualInPoint>(); } }
+
+		public override IVisualOutPoint AdaptDataTypeFor(IVisualInPoint point)
+		{
+			return Outs.First();
+		}
+
+		public override IVisualInPoint AdaptDataTypeFor(IVisualOutPoint point)
+		{
+			if (point != Outs.First())
+			{
+				return null;
+			}
+			var inPoint = Ins.FirstOrDefault(i => i.CurrentDataType != Datatype.Unknown);
+
+			return inPoint ?? Ins.First();
+		}
+
+		public override void ValidateDatatype()
+		{
+			var connectionPoints = Ins.Where(i => i.IsLinked).Cast<IVisualConnectionPoint>().ToList();
+
+			// Output is also counted if connected.
+			if (Outs.First().IsLinked)
+			{
+				connectionPoints.Add(Outs.First());
+			}
+
+			DatapointTypeFault = connectionPoints.ValidateDatatype(this);
+		}
+
+
+		public override IEnumerable<IVisualConnectionPoint> GetTypeRestrictingPointsFor(IVisualConnectionPoint forThis)
+		{
+			return MappedPoints.Points(forThis);
+		}
+
+		private MappedPoints MappedPoints
+		{
+			get
+			{
+				return _inOutMapping ?? (_inOutMapping = new MappedPoints(Runtime.Context.DatapointTypeManager, Outs.First(), Ins.ToArray()));
+			}
+		}
+
+		public override void DataTypeUpdated(IVisualConnectionPoint point, DataTypeInfo info)
+		{
+			MappedPoints.UpdateFor(point);
+		}
+	}
+}

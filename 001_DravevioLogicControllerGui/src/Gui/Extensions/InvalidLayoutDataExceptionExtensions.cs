@@ -1,0 +1,28 @@
+using Dravevio.LogicController.Gui.Properties;
+using Dravevio.LogicController.Persistence;
+
+namespace Dravevio.LogicController.Gui.Extensions
+{
+    public static class InvalidLayoutDataExceptionExtensions
+    {
+        public static string LocalizedMessage(this InvalidLayoutDataException @this)
+        {
+            switch (@this.Reason)
+            {
+                case InvalidLayoutDataException.Reasons.EtsVersionOlderThanExpected:
+                case InvalidLayoutDataException.Reasons.EtsVersionNewerThanExpected:
+                case InvalidLayoutDataException.Reasons.EtsVersion:
+                    return string.Format(ErrorText.InvalidLayoutXmlVersion, @this.MismatchInfo.Was, @this.MismatchInfo.Expected);
+
+                case InvalidLayoutDataException.Reasons.TooManyComObjects:
+                    return string.Format(ErrorText.InvalidLayoutWithTooManyComObjects, @this.MismatchInfo.Was, @this.MismatchInfo.Expected);
+
+                case InvalidLayoutDataException.Reasons.TooManyWebIns:
+                    return string.Format(ErrorText.InvalidLayoutWithTooManyWebInOuts, @this.MismatchInfo.Was, @this.MismatchInfo.Expected);
+
+                default:
+                    return Resources.NotApplicable;
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace Dravevio.LogicController.Gui.PropertyEditor
+{
+    using System.Windows;
+    using Dravevio.LogicController.Gui.Controls;
+    using Dravevio.LogicController.Gui.PropertyEditor.Editors;
+    using Xceed.Wpf.Toolkit.PropertyGrid;
+    using Xceed.Wpf.Toolkit.PropertyGrid.Editors;
+
+    public class SimpleCalendarEditor : ITypeEditor
+    {
+        public FrameworkElement ResolveEditor(PropertyItem propertyItem)
+        {
+            var result = new SimpleCalendarControl();
+            return result;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dravevio.LogicController.Circuitry
+{
+    public interface ICyclicSendingElement
+    {
+        void Init(ICyclicSendingHandler handler);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dravevio.LogicController
+{
+    public interface IHashStream
+    {
+        byte[] Hash { get; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Dravevio.LogicController
+{
+    public interface IAffectsCalculation
+    {
+        bool RequiresRecalculation(DateTime now);
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using Dravevio.LogicController.Circuitry;
+
+namespace Dravevio.LogicController
+{
+    public interface IEngineCallback
+    {
+        void CalculatedElements(IEnumerable<Id> elements);
+        void Reset();
+    }
+}

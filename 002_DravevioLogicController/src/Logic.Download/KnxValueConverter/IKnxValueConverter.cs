@@ -1,0 +1,8 @@
+namespace Dravevio.LogicController.ValueConverter
+{
+    public interface IKnxValueConverter
+    {
+        Value FromKnx(byte[] knxValueBytes);
+        byte[] ToKnx(Value value);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dravevio.LogicController.ValueConverter
+{
+    public interface IKnxValueConverterFactory
+    {
+        IKnxValueConverter GetFor(Datatype type);
+    }
+}

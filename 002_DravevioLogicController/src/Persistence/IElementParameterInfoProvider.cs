@@ -1,0 +1,10 @@
+using System;
+
+namespace Dravevio.LogicController.Persistence
+{
+    public interface IElementParameterInfoProvider
+    {
+        int Index { get; }
+        object GetValue(Type type);
+    }
+}

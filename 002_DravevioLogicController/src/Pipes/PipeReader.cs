@@ -1,0 +1,211 @@
+namespace Dravevio.LogicController.Pipes
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Threading;
+    using System.Threading.Tasks;
+
+    using Dravevio.LogicController.Extensions;
+
+    public class PipeReader<T> : IDisposable
+        where T : PipeData, new()
+    {
+        public PipeReader(string pipe, Func<byte[], IEnumerable<T>> creator, Action<T> dataReceived, ILogger logger)
+        {
+            _pipe = pipe;
+            _creator = creator;
+            _dataReceived = dataReceived;
+            _logger = new TypeInfoLogger(GetType(), logger);
+            _waiter = new Waiter(pipe);
+            _receiver = Task.Factory.StartNew(Receive, TaskCreationOptions.LongRunning);
+
+            IsInOperation = true;
+        }
+
+        public bool IsInOperation { get; set; }
+
+        public void WaitUntilRunning()
+        {
+            // Wait until TaskStatus.Running
+            while (_receiver.Status != TaskStatus.Running)
+            {
+                // just be nice to our host OS
+                Thread.Sleep(1); 
+            }
+        }
+
+        private void Receive()
+        {
+            try
+            {
+                // wakeup if token is cancelled.....
+                var token = _token.Token;
+                token.Register(
+                    () => If.Has(!_pipeIsOpened, Thread.CurrentThread.Abort));
+
+
+                var buffer = new byte[2048];
+                OpenPipe();
+
+                while (!_token.IsCancellationRequested)
+                {
+                    ReadFromPipe(buffer);
+                }
+            }
+            catch (ThreadAbortException)
+            {
+                _logger.Warning("Thread was aborted...");
+
+                //http://msdn.microsoft.com/en-us/library/ty8d3wta.aspx
+                Thread.ResetAbort();
+                _pipeIsOpened = false;
+            }
+            catch (Exception e)
+            {
+                _logger.Error(e);
+                _pipeIsOpened = false;
+            }
+        }
+
+        private void ReadFromPipe(byte[] buffer)
+        {
+            try
+            {
+                if (!this._token.IsCancellationRequested && this._waiter.Wait())
+                {
+                    var bytesCount = this._stream.Read(buffer, 0, buffer.Length);
+                    if (bytesCount > 0)
+                    {
+                        var receiveData = buffer.GetBytes(bytesCount);
+
+                        if (IsInOperation)
+                        {
+                            this._logger.Info("{0} bytes received: '{1}'", bytesCount, receiveData.AsString());
+                            this._creator(receiveData).Foreach(this._dataReceived);
+                        }
+                        else
+                        {
+                            this._logger.Warning(
+                                "{0} bytes received, the bytes '{1}' are discarded because the reader is not in operation mode.....", 
+                                bytesCount, 
+                                receiveData.AsString());
+                        }
+                    }
+                }
+            }
+            catch (IOException e)
+            {
+                _pipeIsOpened = false;
+                _logger.Error(e);
+                _logger.Info("Trying to reopen connection");
+                OpenPipe();
+            }
+            catch (Exception e)
+            {
+                _pipeIsOpened = false;
+                _logger.Error(e);
+            }
+        }
+
+        private void OpenPipe()
+        {
+            try
+            {
+                _logger.Info("begin opening pipe for '{0}'...", _pipe);
+                _stream = new FileStream(_pipe, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                _pipeIsOpened = true;
+                _logger.Info("...opened pipe for '{0}'", _pipe);
+            }
+            catch (Exception e)
+            {
+                _logger.Error(e);
+                _pipeIsOpened = false;
+            }
+        }
+
+        public void Dispose()
+        {
+            _logger.Info("Begin dispose pipe reader task '{0}'..........", _pipe);
+
+            try
+            {
+                _token.Cancel();
+                var success = this._receiver.Wait(1000);
+                If.False(success, () =>
+                    {
+                        this._logger.Warning(
+                            "Cannot finish pipe reader task '{0}' in expected time. Wait now for 10 sec", 
+                            this._pipe);
+                        _receiver.Wait(10000);
+                    });
+            }
+            catch (ThreadAbortException)
+            {
+                _logger.Warning("Pipe reader task '{0}' aborted....", _pipe);
+                //http://msdn.microsoft.com/en-us/library/ty8d3wta.aspx
+                Thread.ResetAbort();
+            }
+
+            _waiter.Dispose();
+
+            if (_stream != null)
+            {
+                _stream.Dispose();
+                _stream = null;
+            }
+
+            _logger.Info("..............Finish dispose pipe reader task '{0}'.", _pipe);
+        }
+
+        private bool _pipeIsOpened;
+        private readonly string _pipe;
+        private readonly Func<byte[], IEnumerable<T>> _creator;
+        private readonly Action<T> _dataReceived;
+        private readonly CancellationTokenSource _token = new CancellationTokenSource();
+        private readonly TypeInfoLogger _logger;
+        private FileStream _stream;
+        private readonly Task _receiver;
+        private readonly Waiter _waiter;
+
+        public class Waiter : IDisposable
+        {
+            private readonly int _interval;
+            private FileSystemWatcher _watcher;
+            private readonly AutoResetEvent _event = new AutoResetEvent(false);
+
+            public Waiter(string pipe, int interval = 500)
+            {
+                _interval = interval;
+                _watcher = new FileSystemWatcher
+                               {
+                                   Path = Path.GetDirectoryName(pipe), 
+                                   Filter = Path.GetFileName(pipe), 
+                                   NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.Size,
+                               };
+                _watcher.Changed += WatcherOnChanged;
+                _watcher.EnableRaisingEvents = true;
+            }
+
+            private void WatcherOnChanged(object sender, FileSystemEventArgs fileSystemEventArgs)
+            {
+                _event.Set();
+            }
+
+            public void Dispose()
+            {
+                if (_watcher != null)
+                {
+                    _watcher.Changed -= WatcherOnChanged;
+                    _watcher.Dispose();
+                    _watcher = null;
+                }
+            }
+
+            public bool Wait()
+            {
+                return _event.WaitOne(_interval);
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Dravevio.LogicController.Circuitry
+{
+    public class VoidComputer : IComputable
+    {
+        public void Compute()
+        {
+        }
+
+        public void Reset(bool _)
+        {
+        }
+    }
+}
