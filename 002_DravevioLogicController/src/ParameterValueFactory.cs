@@ -298,7 +298,8 @@ namespace Dravevio.LogicController
             Time = 14,
             Decimal = 15,
             Color = 16,
-            Date = 17
+            Date = 17,
+            Undefined = 0xFF
         }
 
         public static object FromReader(IBinaryReader reader)

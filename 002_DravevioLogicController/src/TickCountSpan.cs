@@ -30,8 +30,10 @@ namespace Dravevio.LogicController
             {
                 result = (int.MaxValue - _lastCall.Value + 1) + now;
             }
-
-            result = now - _lastCall.Value;
+            else
+            {
+                result = now - _lastCall.Value;
+            }
             _lastCall = now;
             return result;
         }

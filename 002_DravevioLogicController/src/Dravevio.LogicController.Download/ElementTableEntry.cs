@@ -4,6 +4,7 @@ namespace Dravevio.LogicController.Download
     using System.Collections.Generic;
     using System.Linq;
     using Dravevio.LogicController.Circuitry;
+    using Dravevio.LogicController.Extensions;
 
     public class ElementTableEntry
     {
@@ -58,7 +59,7 @@ namespace Dravevio.LogicController.Download
             }
 
             if (entry._isWeb)
-                entry._subtypeNumber = (uint?)(((IExternalElement) element).ComObject.DatapointSubtype != null ? ((IExternalElement) element).ComObject.DatapointSubtype.Number : -1);
+                entry._subtypeNumber = (uint?)(((IExternalElement) element).ComObject.DatapointSubtype != null ? ((IExternalElement) element).ComObject.DatapointSubtype.Number : uint.MaxValue);
 
             entry._ins = element.Ins
                                 .Where(point => point.IsVisible || point.Value != null)

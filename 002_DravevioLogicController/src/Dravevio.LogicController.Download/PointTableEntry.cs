@@ -19,7 +19,7 @@ namespace Dravevio.LogicController.Download
         public static PointTableEntry From(IInPoint point, ElementIdMapper idMapper, DptMapper dptMapper, DatapointTypeManager dptManager)
         {
             var dptInfo = dptManager.GetCurrentFor(point);
-            if(dptInfo.Type.AsDataType() == DataType.None && null != point.Value )
+            if(dptInfo.Type.AsDataType() == Datatype.Any && null != point.Value )
                 dptInfo = DataTypeInfo.For(dptManager.GetFor(point.Value.DataType));
 
             var entry = new PointTableEntry();

@@ -12,7 +12,7 @@ namespace Dravevio.LogicController
       }
     }
 
-    public static void True(bool flag, Action doThis)
+    public static void True(this bool flag, Action doThis)
     {
       if (flag)
       {

@@ -7,6 +7,12 @@ namespace Dravevio.LogicController
         private readonly DateTime _now;
         private readonly int _tickCount;
 
+        public SnapshotInfo(IDateTimeProvider clock)
+        {
+            _now = clock.Now;
+            _tickCount = clock.TickCount;
+        }
+
         public DateTime Now
         {
             get { return _now; }

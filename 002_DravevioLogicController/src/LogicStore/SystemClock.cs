@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using Dravevio.LogicController.Extensions;
-using Dravevio.LogicController.Network;
 
 namespace Dravevio.LogicController
 {
@@ -27,7 +26,7 @@ namespace Dravevio.LogicController
                 {
                     return _snapshot.TickCount;
                 }
-                return Environment.TickCount;
+                return System.Environment.TickCount;
             }
         }
 

@@ -7,7 +7,7 @@ namespace Dravevio.LogicController.HttpServer
   {
     public string UrlPrefix
     {
-      get { return String.Format("http://127.0.0.1:{0}{1}", Environment.Get<ushort>(EnvironmentVariables.HttpServerPort, 1603), HttpRequestParser.UrlPrefix); }
+      get { return String.Format("http://127.0.0.1:{0}{1}", LogicController.Environment.Get<ushort>(EnvironmentVariables.HttpServerPort, 1603), HttpRequestParser.UrlPrefix); }
     }
 
     public Dictionary<TimeSpan, TimeSpan> CheckIntervals

@@ -12,10 +12,10 @@ namespace Dravevio.LogicController.Pipes
             new Dictionary<EngineCommand, State>
             {
                 {EngineCommand.Load, State.Loaded},
-                {EngineCommand.Execute, State.Running},
-                {EngineCommand.StepNext, State.Running},
+                {EngineCommand.Run, State.Running},
+                {EngineCommand.RunWithRestore, State.Running},
                 {EngineCommand.Stop, State.Stopped},
-                {EngineCommand.Pause, State.Stopped},
+                {EngineCommand.StopAndSave, State.Stopped},
                 {EngineCommand.Unload, State.Unloaded}
             };
 

@@ -114,7 +114,7 @@ namespace Dravevio.LogicController.RealTimeVisualization
             else
             {
                 _logger.Info("HASH differs");
-                _writer.Write((ushort)ErrorCode.KeyMismatch);
+                _writer.Write((ushort)ErrorCode.DifferentHash);
             }
 
             return false;

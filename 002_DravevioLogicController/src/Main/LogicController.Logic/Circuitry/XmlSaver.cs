@@ -229,7 +229,7 @@ namespace Dravevio.LogicController.Persistence
         private void WriteDataType(XmlWriter writer, IConnectionPoint point, IContext context)
         {
             var dataTypeInfo = context.DatapointTypeManager.GetCurrentFor(point);
-            if(dataTypeInfo.Type.AsDataType() == Datatype.Default && (point.Value != null))
+            if(dataTypeInfo.Type.AsDataType() == Datatype.Any && (point.Value != null))
             {
                 dataTypeInfo = DataTypeInfo.For(context.DatapointTypeManager.GetFor(point.Value.DataType), null);
             }

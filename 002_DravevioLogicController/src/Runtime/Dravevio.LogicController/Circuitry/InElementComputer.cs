@@ -93,6 +93,8 @@ namespace Dravevio.LogicController.Circuitry
             }
         }
 
+        public Id Id { get; set; }
+
         public bool HasChanged
         {
             get { return _persistHandler.HasChanged; }

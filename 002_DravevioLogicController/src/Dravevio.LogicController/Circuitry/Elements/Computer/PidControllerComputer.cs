@@ -25,7 +25,7 @@ namespace Dravevio.LogicController.Circuitry
                 if (!_currentOutDatatype.HasValue)
                     _currentOutDatatype = Element.Out.IsLinked
                         ? Element.Context.DatapointTypeManager.GetCurrentFor(Element.Out).Type.AsDataType()
-                        : Datatype.Float;
+                        : Datatype.FourByteFloat;
                 return _currentOutDatatype.Value;
             }
         }
