@@ -56,7 +56,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap ABSElementImage {
             get {
                 object obj = ResourceManager.GetObject("ABSElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -147,7 +147,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap AddElementImage {
             get {
                 object obj = ResourceManager.GetObject("AddElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -202,7 +202,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap AndElement {
             get {
                 object obj = ResourceManager.GetObject("AndElement", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -347,7 +347,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap ComplexCalendarElementImage {
             get {
                 object obj = ResourceManager.GetObject("ComplexCalendarElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -420,7 +420,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap CompositeBlockElementImage {
             get {
                 object obj = ResourceManager.GetObject("CompositeBlockElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -439,7 +439,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap ConstantElement {
             get {
                 object obj = ResourceManager.GetObject("ConstantElement", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -522,7 +522,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap ConverterElementImage {
             get {
                 object obj = ResourceManager.GetObject("ConverterElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -604,7 +604,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap CounterElementImage {
             get {
                 object obj = ResourceManager.GetObject("CounterElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -776,7 +776,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap DelayElementImage {
             get {
                 object obj = ResourceManager.GetObject("DelayElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -885,7 +885,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap DivisionElementImage {
             get {
                 object obj = ResourceManager.GetObject("DivisionElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -958,7 +958,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap EqualElementImage {
             get {
                 object obj = ResourceManager.GetObject("EqualElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -1040,7 +1040,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap FilterElementImage {
             get {
                 object obj = ResourceManager.GetObject("FilterElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -1167,7 +1167,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap GateElementImage {
             get {
                 object obj = ResourceManager.GetObject("GateElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -1222,7 +1222,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap GreaterEqualElementImage {
             get {
                 object obj = ResourceManager.GetObject("GreaterEqualElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -1277,7 +1277,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap GreaterThanElementImage {
             get {
                 object obj = ResourceManager.GetObject("GreaterThanElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -1350,7 +1350,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap GuiInElementImage {
             get {
                 object obj = ResourceManager.GetObject("GuiInElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -1459,7 +1459,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap GuiOutElementImage {
             get {
                 object obj = ResourceManager.GetObject("GuiOutElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -1577,7 +1577,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap InElement {
             get {
                 object obj = ResourceManager.GetObject("InElement", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -1731,7 +1731,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap LabelElement {
             get {
                 object obj = ResourceManager.GetObject("LabelElement", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -1759,7 +1759,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap LineElement {
             get {
                 object obj = ResourceManager.GetObject("LineElement", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -1778,7 +1778,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap LowerEqualElementImage {
             get {
                 object obj = ResourceManager.GetObject("LowerEqualElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -1833,7 +1833,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap LowerThanElementImage {
             get {
                 object obj = ResourceManager.GetObject("LowerThanElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -1906,7 +1906,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap MinMaxFinderElementImage {
             get {
                 object obj = ResourceManager.GetObject("MinMaxFinderElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -2024,7 +2024,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap ModuloElementImage {
             get {
                 object obj = ResourceManager.GetObject("ModuloElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -2079,7 +2079,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap MultiplexerElementImage {
             get {
                 object obj = ResourceManager.GetObject("MultiplexerElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -2152,7 +2152,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap MultiplicationElementImage {
             get {
                 object obj = ResourceManager.GetObject("MultiplicationElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -2243,7 +2243,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap NotElementImage {
             get {
                 object obj = ResourceManager.GetObject("NotElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -2298,7 +2298,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap NotEqualElementImage {
             get {
                 object obj = ResourceManager.GetObject("NotEqualElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -2380,7 +2380,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap OneHotElementImage {
             get {
                 object obj = ResourceManager.GetObject("OneHotElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -2435,7 +2435,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap OrElement {
             get {
                 object obj = ResourceManager.GetObject("OrElement", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -2490,7 +2490,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap OutElement {
             get {
                 object obj = ResourceManager.GetObject("OutElement", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -2716,7 +2716,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap PidControllerElementImage {
             get {
                 object obj = ResourceManager.GetObject("PidControllerElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -2924,7 +2924,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap RectangleElement {
             get {
                 object obj = ResourceManager.GetObject("RectangleElement", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -2943,7 +2943,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap RsFlipFlopElementImage {
             get {
                 object obj = ResourceManager.GetObject("RsFlipFlopElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -3070,7 +3070,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap SimpleCalendarElementImage {
             get {
                 object obj = ResourceManager.GetObject("SimpleCalendarElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -3233,7 +3233,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap StaircaseLightElementImage {
             get {
                 object obj = ResourceManager.GetObject("StaircaseLightElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -3351,7 +3351,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap SubtractionElementImage {
             get {
                 object obj = ResourceManager.GetObject("SubtractionElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -3487,7 +3487,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap WebInputElementImage {
             get {
                 object obj = ResourceManager.GetObject("WebInputElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -3596,7 +3596,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap WebOutputElementImage {
             get {
                 object obj = ResourceManager.GetObject("WebOutputElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
@@ -3687,7 +3687,7 @@ namespace Dravevio.LogicController.Gui.Properties {
         public static System.Drawing.Bitmap XOrElementImage {
             get {
                 object obj = ResourceManager.GetObject("XOrElementImage", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])obj));
             }
         }
         
