@@ -38,6 +38,7 @@ namespace Dravevio.LogicController.Gui.PluginStarter
         protected override void Dispose(bool disposing)
         {
             _plugin?.Dispose();
+            base.Dispose(disposing);
         }
     }
 }

@@ -36,6 +36,8 @@ namespace Dravevio.LogicController.Gui.PluginStarter
             {
                 _plugin.Dispose();
             }
+
+            base.Dispose(disposing);
         }
     }
 }

@@ -42,13 +42,12 @@ namespace Dravevio.LogicController.Gui.PluginStarter
             }
         }
 
-        private static bool PluginDebugging => Environment.Get("ABAS_PLUGIN_DEBUGGING", false);
+        private static bool PluginDebugging => LogicController.Environment.Get("ABAS_PLUGIN_DEBUGGING", false);
 
         public T GetInstance<T>(string type, params object[] constructorParams)
         {
             var localType = s_guiAssembly.GetType(type);
-            var localConstructor = localType.GetConstructors().First(ci => ci.GetParameters().Select(pt => pt.ParameterType).SequenceEqual(new[] { typeof(Device), typeof(object) }));
-            var instance = (T)localConstructor.Invoke(constructorParams);
+            var instance = (T)Activator.CreateInstance(localType, constructorParams);
             return instance;
         }
 
@@ -74,7 +73,7 @@ namespace Dravevio.LogicController.Gui.PluginStarter
 
             foreach (var resource in assemblyDefinition.MainModule.Resources.ToList())
             {
-                var lookupName = Regex.Match(resource.Name, @"^(?<Name>.*).resources").Groups["Name"].Value;
+                var lookupName = Regex.Match(resource.Name, @"^(?<Name>.*)\.resources").Groups["Name"].Value;
 
                 var reader = new ResourceReader(((EmbeddedResource)resource).GetResourceStream());
 
