@@ -19,9 +19,9 @@ namespace Dravevio.LogicController.Download
         private List<PointTableEntry> _ins;
         private List<PointTableEntry> _outs;
         private List<ParameterTableEntry> _parameters;
-        private bool _readGroupAddress;
+        private bool? _readGroupAddress;
 
-        public bool ReadGroupAddress { get { return _readGroupAddress; } }
+        public bool? ReadGroupAddress { get { return _readGroupAddress; } }
         public ushort TypeIndex { get { return _typeIndex; } }
         public ushort IdIndex { get { return _idIndex; } }
         public ushort CoNumber { get { return _coNumber; } }
@@ -165,7 +165,8 @@ namespace Dravevio.LogicController.Download
             if (_isExternal)
             {
                 writer.Write(_coNumber);
-                writer.Write(_readGroupAddress);
+                if (_readGroupAddress.HasValue)
+                    writer.Write(_readGroupAddress);
             }
 
             if (_isWeb)

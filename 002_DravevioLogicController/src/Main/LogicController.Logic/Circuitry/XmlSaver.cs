@@ -211,7 +211,7 @@ namespace Dravevio.LogicController.Persistence
             }
 
             writer.WriteStartElement("Outs");
-            outs.Where(point => point.IsVisible).Foreach(point => WriteOutPoint(writer, point, outs.IndexOf(point), context));
+            outs.Foreach(point => WriteOutPoint(writer, point, outs.IndexOf(point), context));
             writer.WriteEndElement();
         }
 
@@ -245,7 +245,7 @@ namespace Dravevio.LogicController.Persistence
             }
 
             writer.WriteStartElement("Ins");
-            ins.Where(point => point.IsVisible || point.Value != null).Foreach(point =>
+            ins.Foreach(point =>
                 {
                     writer.WriteStartElement("In");
                     writer.WriteAttributeString("Id", point.Id.AsXmlString());

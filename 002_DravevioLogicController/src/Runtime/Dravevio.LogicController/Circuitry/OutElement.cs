@@ -24,15 +24,15 @@ namespace Dravevio.LogicController.Circuitry
             Outs = new IOutPoint[0];
             Name = name;
             _dataType = dataType;
-            WriteBehavior = new Parameter<OutputWriteBehavior>(OutputWriteBehavior.WriteOnChange);
+            WriteBehavior = new Parameter<OutputWriteBehavior>(OutputWriteBehavior.WriteOnChange, OutputWriteBehavior.WriteOnChange);
             ChangeDefinedIn = new Parameter<ChangeDefined>(ChangeDefined.Absolute);
             Value defaultValue;
             Value.TryParse("1", dataType, out defaultValue);
             var defValue = defaultValue != null ? defaultValue.TheValue : Value.CreateDefault(dataType);
             ChangeValueAbsolute = (IParameter)typeof (Parameter<>).MakeType(dataType).GetConstructors().First().Invoke(new[] { defValue, defValue });
-            ChangeValueRelative = new Parameter<ChangeValueRelative>(Circuitry.ChangeValueRelative.Relative_1);
+            ChangeValueRelative = new Parameter<ChangeValueRelative>(Circuitry.ChangeValueRelative.Relative_1, Circuitry.ChangeValueRelative.Relative_1);
             CyclicSending = new Parameter<bool>(false);
-            CyclicTime = new Parameter<TimeSpan>(new TimeSpan(0, 0, 0, 9));
+            CyclicTime = new Parameter<TimeSpan>(new TimeSpan(0, 0, 0, 9), new TimeSpan(0, 0, 0, 9));
         }
 
         public IParameter<OutputWriteBehavior> WriteBehavior { get; private set; }
