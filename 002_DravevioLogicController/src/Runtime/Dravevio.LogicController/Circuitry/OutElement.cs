@@ -4,7 +4,7 @@ using Dravevio.LogicController.Extensions;
 
 namespace Dravevio.LogicController.Circuitry
 {
-    public class OutElement : IExternalOutElement
+    public class OutElement : IExternalOutElement, ICyclicSendingElement
     {
         private IContext _context;
         private IComObject _comObject;
