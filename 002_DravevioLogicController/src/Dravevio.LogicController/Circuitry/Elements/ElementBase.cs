@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace Dravevio.LogicController.Circuitry
 {
     /// <summary>
@@ -48,6 +50,14 @@ namespace Dravevio.LogicController.Circuitry
         public override string ToString()
         {
             return string.Format("{0}: {1}", GetType().Name, Name);
+        }
+
+        /// <summary>
+        /// Ins of which the first <paramref name="visibleCount"/> are visible; the editor's in count shows more of them
+        /// </summary>
+        protected IInPoint[] CreateIns(int count, int visibleCount, Datatype dataType = Datatype.Any)
+        {
+            return Enumerable.Range(0, count).Select(index => (IInPoint)new InPoint(Id, dataType) { IsVisible = index < visibleCount }).ToArray();
         }
     }
 }
