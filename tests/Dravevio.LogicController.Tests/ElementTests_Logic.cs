@@ -84,11 +84,11 @@ namespace Dravevio.LogicController.Tests
             using (var circuit = new Circuit())
             {
                 var elements = new LogicElement[] { new AndElement("and"), new OrElement("or"), new XOrElement("xor"), new OneHotElement("onehot") };
-                elements.ToList().ForEach(e => e.Ins[2].IsVisible = e is OrElement == false);
+                elements.ToList().ForEach(e => e.Ins[2].IsVisible = true);
                 var notElement = circuit.Add(new NotElement("not"));
                 var inA = circuit.Feed(Datatype.OneBit, elements.Select(e => e.Ins[0]).Concat(new[] { notElement.Ins[0] }).ToArray());
                 var inB = circuit.Feed(Datatype.OneBit, elements.Select(e => e.Ins[1]).ToArray());
-                var inC = circuit.Feed(Datatype.OneBit, elements.Where(e => e.Ins[2].IsVisible).Select(e => e.Ins[2]).ToArray());
+                var inC = circuit.Feed(Datatype.OneBit, elements.Select(e => e.Ins[2]).ToArray());
                 var watches = elements.Select(e => circuit.Watch(circuit.Add(e).Out)).Concat(new[] { circuit.Watch(notElement.Out) }).ToList();
 
                 circuit.Step((inA, a), (inB, b), (inC, c));
@@ -151,6 +151,85 @@ namespace Dravevio.LogicController.Tests
 
                 Assert.Equal((short)1, Result(watches[6]));
                 Assert.False(constantWatch.In.Value.IsNew);
+            }
+        }
+
+        [Fact]
+        public void A_result_beyond_the_datatype_is_limited_with_overflow_and_a_division_by_zero_keeps_the_quotient_with_error()
+        {
+            using (var circuit = new Circuit())
+            {
+                var add = circuit.Add(new AddElement("add"));
+                var sub = circuit.Add(new SubtractionElement("sub"));
+                var div = circuit.Add(new DivisionElement("div"));
+                var mod = circuit.Add(new ModuloElement("mod"));
+                var a = circuit.Feed(Datatype.OneByteUnsigned, add.Ins[0], sub.Ins[1], div.Ins[0], mod.Ins[0]);
+                var b = circuit.Feed(Datatype.OneByteUnsigned, add.Ins[1], sub.Ins[0], div.Ins[1], mod.Ins[1]);
+                var watches = new[] { add.Outs[0], sub.Outs[0], div.Outs[0] }.Select(point => circuit.Watch(point, Datatype.OneByteUnsigned))
+                    .Concat(new[] { add.Outs[1], sub.Outs[1], div.Outs[2], mod.Outs[1] }.Select(point => circuit.Watch(point))).ToList();
+
+                circuit.Step((a, 200), (b, 100));
+
+                Assert.Equal(new object[] { (byte)255, (byte)0, (byte)2, true, true, false, false }, watches.Select(Result));
+
+                circuit.Step((b, 0));
+
+                Assert.Equal(new object[] { (byte)2, true, true }, new[] { watches[2], watches[5], watches[6] }.Select(Result));
+                Assert.False(watches[2].In.Value.IsNew);
+            }
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void A_closed_gate_and_a_filter_block_their_in_and_an_opening_gate_passes_it_on_when_control_triggers(bool controlTriggers)
+        {
+            using (var circuit = new Circuit())
+            {
+                var gate = circuit.Add(new GateElement("gate"));
+                var filter = circuit.Add(new FilterElement("filter"));
+                gate.ControlTriggersCalculation.Value = controlTriggers;
+                filter.BlockedValue.Value = FilterValue.One;
+                var value = circuit.Feed(Datatype.OneBit, gate.Ins[0], filter.Ins[0]);
+                var control = circuit.Feed(Datatype.OneBit, gate.Ins[1]);
+                var gateWatch = circuit.Watch(gate.Outs[0]);
+                var filterWatch = circuit.Watch(filter.Outs[0]);
+
+                circuit.Step((value, false), (control, true));
+                circuit.Step((value, true), (control, false));
+
+                Assert.Equal(new object[] { false, false }, new[] { gateWatch, filterWatch }.Select(Result));
+                Assert.False(gateWatch.In.Value.IsNew || filterWatch.In.Value.IsNew);
+
+                circuit.Step((control, true));
+
+                Assert.Equal(true, Result(gateWatch));
+                Assert.Equal(controlTriggers, gateWatch.In.Value.IsNew);
+            }
+        }
+
+        [Fact]
+        public void The_path_selects_a_visible_input_and_a_path_beyond_them_sets_error()
+        {
+            using (var circuit = new Circuit())
+            {
+                var multiplexer = circuit.Add(new MultiplexerElement("mux"));
+                var simple = circuit.Add(new SimpleMultiplexerElement("simple"));
+                var path = circuit.Feed(Datatype.OneByteUnsigned, multiplexer.Ins[0], simple.Ins[0]);
+                var input0 = circuit.Feed(Datatype.OneByteUnsigned, multiplexer.Ins[1], simple.Ins[1]);
+                var input1 = circuit.Feed(Datatype.OneByteUnsigned, multiplexer.Ins[2], simple.Ins[2]);
+                var watches = new[] { circuit.Watch(multiplexer.Outs[0], Datatype.OneByteUnsigned), circuit.Watch(multiplexer.Outs[1]), circuit.Watch(simple.Outs[0], Datatype.OneByteUnsigned) };
+
+                circuit.Step((path, 0), (input0, 10), (input1, 20));
+                circuit.Step((path, 1));
+
+                Assert.Equal(new object[] { (byte)20, false, (byte)20 }, watches.Select(Result));
+                Assert.Equal(new[] { true, true, false }, watches.Select(w => w.In.Value.IsNew));
+
+                circuit.Step((path, 2));
+
+                Assert.Equal(new object[] { (byte)20, true }, watches.Take(2).Select(Result));
+                Assert.False(watches[0].In.Value.IsNew);
             }
         }
     }
