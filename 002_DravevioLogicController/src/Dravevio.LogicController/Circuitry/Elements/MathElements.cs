@@ -4,7 +4,7 @@ using System.Linq;
 namespace Dravevio.LogicController.Circuitry
 {
     /// <summary>
-    /// Augend and addends (the visible ins, 2 to 16) → Sum, Overflow
+    /// Augend and addends (the visible ins, 2 to 16) -> Sum, Overflow
     /// </summary>
     public class AddElement : ElementBase
     {
@@ -22,7 +22,7 @@ namespace Dravevio.LogicController.Circuitry
     }
 
     /// <summary>
-    /// Minuend, Subtrahend → Difference, Overflow
+    /// Minuend, Subtrahend -> Difference, Overflow
     /// </summary>
     public class SubtractionElement : ElementBase
     {
@@ -40,7 +40,7 @@ namespace Dravevio.LogicController.Circuitry
     }
 
     /// <summary>
-    /// Multiplicand and multipliers (the visible ins, 2 to 16) → Product, Overflow
+    /// Multiplicand and multipliers (the visible ins, 2 to 16) -> Product, Overflow
     /// </summary>
     public class MultiplicationElement : ElementBase
     {
@@ -58,7 +58,7 @@ namespace Dravevio.LogicController.Circuitry
     }
 
     /// <summary>
-    /// Dividend, Divisor → Quotient, Overflow, Error (division by zero)
+    /// Dividend, Divisor -> Quotient, Overflow, Error (division by zero)
     /// </summary>
     public class DivisionElement : ElementBase
     {
@@ -76,7 +76,7 @@ namespace Dravevio.LogicController.Circuitry
     }
 
     /// <summary>
-    /// Dividend, Divisor → Remainder, Error (division by zero)
+    /// Dividend, Divisor -> Remainder, Error (division by zero)
     /// </summary>
     public class ModuloElement : ElementBase
     {
@@ -109,7 +109,7 @@ namespace Dravevio.LogicController.Circuitry
     }
 
     /// <summary>
-    /// Function (true: minimum, false: maximum) and the inputs (the visible ins, 2 to 16) → Out
+    /// Function (true: minimum, false: maximum) and the inputs (the visible ins, 2 to 16) -> Out
     /// </summary>
     public class MinMaxFinderElement : ElementBase
     {

@@ -4,7 +4,7 @@ using Dravevio.LogicController.Extensions;
 namespace Dravevio.LogicController.Circuitry
 {
     /// <summary>
-    /// In, Control → Out: passes the In while the Control is true
+    /// In, Control -> Out: passes the In while the Control is true
     /// </summary>
     public class GateElement : ElementBase
     {
@@ -29,7 +29,7 @@ namespace Dravevio.LogicController.Circuitry
     }
 
     /// <summary>
-    /// In → Out: passes the In unless its value is the blocked value
+    /// In -> Out: passes the In unless its value is the blocked value
     /// </summary>
     public class FilterElement : ElementBase
     {
@@ -56,7 +56,7 @@ namespace Dravevio.LogicController.Circuitry
     }
 
     /// <summary>
-    /// Path, Input 0 … Input n (the visible ins, 2 to 16) → Output, Error (the path selects no input)
+    /// Path, Input 0 ... Input n (the visible ins, 2 to 16) -> Output, Error (the path selects no input)
     /// </summary>
     public class MultiplexerElement : ElementBase
     {
@@ -84,7 +84,7 @@ namespace Dravevio.LogicController.Circuitry
     }
 
     /// <summary>
-    /// Path, Input 0 … Input n → Output; a new path passes the selected input on only with SendTrigger
+    /// Path, Input 0 ... Input n -> Output; a new path passes the selected input on only with SendTrigger
     /// </summary>
     public class SimpleMultiplexerElement : ElementBase
     {
