@@ -22,7 +22,7 @@ namespace Dravevio.LogicController.Gui.Controls
 
         private IVisualConnectionPoint FindConnectionPoint(System.Windows.Controls.Canvas canvas, IVisualLink link)
         {
-            var mousePosition = canvas.PointFromScreen(Mouse.Position);
+            var mousePosition = canvas.PointFromScreen(Behaviors.Mouse.Position);
 
             var sourceDist = link.InPoint.Position - mousePosition;
             if (sourceDist.Length <= 10)

@@ -40,6 +40,11 @@ namespace Dravevio.LogicController.Gui.Controls
             }
         }
 
+        static DiagramPanel()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(DiagramPanel), new FrameworkPropertyMetadata(typeof(DiagramPanel)));
+        }
+
         public DiagramPanel()
         {
             _dragger = new Dragger(this);

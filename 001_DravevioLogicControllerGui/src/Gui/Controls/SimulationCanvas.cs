@@ -14,7 +14,7 @@ namespace Dravevio.LogicController.Gui.Controls
         public SimulationCanvas()
         {
             this._events = new ControlEventGuard(this)
-                .WithLoaded(this.OnLoadeded, write: true)
+                .WithLoaded(this.OnLoadeded, initialActive: true)
                 .Run();
         }
 
@@ -28,7 +28,7 @@ namespace Dravevio.LogicController.Gui.Controls
 
         protected override void OnToolTipOpening(ToolTipEventArgs e)
         {
-            if (this.GetPointFromPosition(Mouse.Position) == null)
+            if (this.GetPointFromPosition(Behaviors.Mouse.Position) == null)
             {
                 e.Handled = true;
                 return;

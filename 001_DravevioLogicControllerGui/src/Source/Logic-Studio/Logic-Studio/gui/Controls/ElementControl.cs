@@ -41,9 +41,9 @@ namespace Dravevio.LogicController.Gui.Controls
         public ElementControl()
         {
             _events = new ControlEventGuard(this)
-                .WithContextChanged(ContextChanged, fireImmediately: true)
-                .WithLoaded(OnLoaded, fireImmediately: true)
-                .WithUnloaded(OnUnloaded, fireImmediately: true)
+                .WithContextChanged(ContextChanged, initialActive: true)
+                .WithLoaded(OnLoaded, initialActive: true)
+                .WithUnloaded(OnUnloaded, initialActive: true)
                 .Run();
         }
 
@@ -61,7 +61,7 @@ namespace Dravevio.LogicController.Gui.Controls
 
         private void LeftDoubleClick(object obj)
         {
-            var mousePositionOnScreen = this.PointFromScreen(Mouse.Position);
+            var mousePositionOnScreen = this.PointFromScreen(Behaviors.Mouse.Position);
             var clickedItem = this.GetModelFromClientPoint(mousePositionOnScreen);
             if (clickedItem is IVisualConnectionPoint && (clickedItem as IVisualConnectionPoint).DataType == Datatype.DT_BOOLEAN)
             {

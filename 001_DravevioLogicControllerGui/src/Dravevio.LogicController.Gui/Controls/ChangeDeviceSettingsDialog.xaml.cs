@@ -1,0 +1,19 @@
+using System.Windows;
+using Dravevio.LogicController.Gui.ViewModel;
+
+namespace Dravevio.LogicController.Gui.Controls
+{
+    public partial class ChangeDeviceSettingsDialog
+    {
+        public ChangeDeviceSettingsDialog()
+        {
+            InitializeComponent();
+        }
+
+        private void OkButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            ((ChangeDeviceSettingsViewModel)DataContext).Apply();
+            DialogResult = true;
+        }
+    }
+}
