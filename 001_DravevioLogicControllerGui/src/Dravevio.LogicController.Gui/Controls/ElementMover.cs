@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using System.Windows.Shapes;
 using Dravevio.LogicController.Circuitry;
 using Dravevio.LogicController.Gui.Commands;
 using Dravevio.LogicController.Gui.Elements;
@@ -42,7 +41,7 @@ namespace Dravevio.LogicController.Gui.Controls
             _outlines = new Canvas { IsHitTestVisible = false };
             foreach (var element in _elements)
             {
-                var outline = new Rectangle { Width = element.Width, Height = element.Height, Stroke = Brushes.Gray, StrokeDashArray = new DoubleCollection { 2, 2 } };
+                var outline = new System.Windows.Shapes.Rectangle { Width = element.Width, Height = element.Height, Stroke = Brushes.Gray, StrokeDashArray = new DoubleCollection { 2, 2 } };
                 Canvas.SetLeft(outline, element.Position.X - _origin.X);
                 Canvas.SetTop(outline, element.Position.Y - _origin.Y);
                 _outlines.Children.Add(outline);
