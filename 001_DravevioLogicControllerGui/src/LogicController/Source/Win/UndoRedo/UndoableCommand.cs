@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using Dravevio.LogicController.Messaging;
+using Dravevio.LogicController;
 using Dravevio.LogicController.Gui.Commands;
 using Dravevio.LogicController.Gui.Feedback;
 using Dravevio.LogicController.Gui.UndoRedo;
-using ILogger = Dravevio.LogicController.Messaging.ILogger;
+using ILogger = Dravevio.LogicController.ILogger;
 
 namespace Dravevio.LogicController.Gui
 {

@@ -1,0 +1,9 @@
+using Dravevio.LogicController.Gui.UndoRedo;
+
+namespace Dravevio.LogicController.Gui
+{
+    public interface ICommandValidator
+    {
+        ValidationResult Validate();
+    }
+}
