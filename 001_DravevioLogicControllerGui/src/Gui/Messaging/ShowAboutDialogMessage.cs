@@ -1,0 +1,6 @@
+namespace Dravevio.LogicController.Gui.Messaging
+{
+    public class ShowAboutDialogMessage : Message
+    {
+    }
+}
