@@ -2,15 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows;
-using Dravevio.LogicController.Messaging;
+using Dravevio.LogicController;
 using Dravevio.LogicController.Gui.CFB;
 using Dravevio.LogicController.Gui.Elements;
 using Dravevio.LogicController.Gui.Extensions;
+using Dravevio.LogicController.Gui.Feedback;
 using Dravevio.LogicController.Gui.Messaging;
 using Dravevio.LogicController.Gui.Persistence;
 using Dravevio.LogicController.Gui.UndoRedo;
 using Dravevio.LogicController.Gui.ViewModel;
-using ILogger = Dravevio.LogicController.Messaging.ILogger;
+using ILogger = Dravevio.LogicController.ILogger;
 
 namespace Dravevio.LogicController.Gui
 {
@@ -39,9 +40,9 @@ namespace Dravevio.LogicController.Gui
 
             _injector.Register<IStorage>(new CompositeFunctionBlockFileStorage(PathBuilder.InLocalAppData().In("CFB").Make()));
             _injector.RegisterSingle<CompositeFunctionBlocks>();
+            AddAddtionalRegistrations();
             _injector.Register<IEnumerable<IElementTemplate>>(_injector.Resolve<CompositeFunctionBlocks>());
             _injector.Register<IUndoManager>(new UndoManager(_injector.Resolve<ILogger>(), 15));
-            AddAddtionalRegistrations();
             _injector.Register<IClipBoard>(new ClipBoard());
 
             _injector.Register<ComObjectManager>();

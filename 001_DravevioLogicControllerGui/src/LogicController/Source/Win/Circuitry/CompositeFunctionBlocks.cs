@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Dravevio.LogicController.Extensions;
 using Dravevio.LogicController.Gui.Properties;
-using ILogger = Dravevio.LogicController.Messaging.ILogger;
+using ILogger = Dravevio.LogicController.ILogger;
 
 namespace Dravevio.LogicController.Gui.CFB
 {
