@@ -14,7 +14,6 @@ using Dravevio.LogicController.Circuitry;
 using Dravevio.LogicController.CommonTypes;
 using Dravevio.LogicController.Download;
 using Dravevio.LogicController.Engine;
-using Dravevio.LogicController.Engine.Circuitry;
 using Dravevio.LogicController.Extensions;
 using Dravevio.LogicController.Gui.CFB;
 using Dravevio.LogicController.Gui.Commands;
@@ -664,7 +663,7 @@ namespace Dravevio.LogicController.Gui.ViewModel
 			}
 			else
 			{
-				MessageBus.Send(new UserFeedbackMessage(result.Message, MessageBoxButton.OK, MessageBoxImage.Error));
+				MessageBus.Send(new UserFeedbackMessage(result.ToString(), MessageBoxButton.OK, MessageBoxImage.Error));
 			}
 		}
 

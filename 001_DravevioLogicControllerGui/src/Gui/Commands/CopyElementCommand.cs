@@ -6,8 +6,6 @@ using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Controls;
 using Dravevio.LogicController.Extensions;
-using Dravevio.LogicController.Gui.Commands.Common;
-using Dravevio.LogicController.Gui.Common;
 using Dravevio.LogicController.Gui.Elements;
 using Dravevio.LogicController.Gui.Extensions;
 using Dravevio.LogicController.Gui.Properties;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Dravevio.LogicController.Gui.Commands.Common;
 using Dravevio.LogicController.Gui.Extensions;
 using Dravevio.LogicController.Gui.Elements;
 using Dravevio.LogicController.Gui.ValidationRules;

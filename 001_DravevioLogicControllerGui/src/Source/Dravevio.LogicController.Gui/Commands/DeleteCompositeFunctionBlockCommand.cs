@@ -12,11 +12,11 @@ namespace Dravevio.LogicController.Gui.Commands
 {
     public class DeleteCompositeFunctionBlockCommand : UndoableCommand
     {
-        private readonly CompositeFunctionBlockTemplate _template;
+        private readonly IElementTemplate _template;
         private readonly IMessageBus _messageBus;
         private readonly CompositeFunctionBlocks _compositeFunctionBlocks;
 
-        public DeleteCompositeFunctionBlockCommand(CompositeFunctionBlockTemplate template, IMessageBus messageBus, CompositeFunctionBlocks compositeFunctionBlocks)
+        public DeleteCompositeFunctionBlockCommand(IElementTemplate template, IMessageBus messageBus, CompositeFunctionBlocks compositeFunctionBlocks)
         {
             _template = template;
             _messageBus = messageBus;
