@@ -6,6 +6,7 @@ using Dravevio.LogicController.Extensions;
 using Dravevio.LogicController.Gui.Elements;
 using Dravevio.LogicController.Gui.Extensions;
 using Dravevio.LogicController.Gui.Properties;
+using Dravevio.LogicController.Gui.ValidationRules;
 using EnumerableExtensions = Dravevio.LogicController.Gui.Extensions.EnumerableExtensions;
 
 namespace Dravevio.LogicController.Gui.Commands

@@ -13,6 +13,7 @@ using Dravevio.LogicController.Gui.Elements;
 using Dravevio.LogicController.Gui.Extensions;
 using Dravevio.LogicController.Gui.Messaging;
 using Dravevio.LogicController.Gui.UndoRedo;
+using Dravevio.LogicController.Gui.ValidationRules;
 
 namespace Dravevio.LogicController.Gui.ViewModel
 {

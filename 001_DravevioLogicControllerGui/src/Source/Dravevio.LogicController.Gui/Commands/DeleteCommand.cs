@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using Dravevio.LogicController.Circuitry;
 using Dravevio.LogicController.Gui.Elements;
 using Dravevio.LogicController.Gui.Properties;
 using Dravevio.LogicController.Gui.UndoRedo;
