@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dravevio.LogicController.Datapoints;
 using Dravevio.LogicController.Extensions;
 using Dravevio.LogicController.Gui.Elements;
 using Dravevio.LogicController.Gui.Extensions;

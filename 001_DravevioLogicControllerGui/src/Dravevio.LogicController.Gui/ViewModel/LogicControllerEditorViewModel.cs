@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Dravevio.LogicController.Circuitry;
-using Dravevio.LogicController.CommonTypes;
 using Dravevio.LogicController.Download;
 using Dravevio.LogicController.Engine;
 using Dravevio.LogicController.Extensions;

@@ -180,7 +180,7 @@ namespace Dravevio.LogicController.Gui.ViewModel
 						{
                             var clipboardElements = this.ClipBoard.Get<ClipboardElements>();
 						    var command = clipboardElements.Elements.All(element => element.IsCut)
-						        ? _creator.Create<MoveElementCommand, ClipboardElements, Worksheet, Point, Layout,
+						        ? (IUndoableCommand)_creator.Create<MoveElementCommand, ClipboardElements, Worksheet, Point, Layout,
 						            IDatatypeQueryProvider, ICommandCreator>(clipboardElements, Worksheet,
 						            (Point) position, Layout, _datatypeProvider, _creator)
 						        : _creator.Create<CopyElementCommand, ClipboardElements, Layout, Worksheet, Point,

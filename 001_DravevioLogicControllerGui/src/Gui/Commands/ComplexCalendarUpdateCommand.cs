@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Dravevio.LogicController.Circuitry;
 using Dravevio.LogicController.Gui.Elements;
-using Dravevio.LogicController.Gui.Elements.Parameters;
 using Dravevio.LogicController.Gui.Extensions;
 using Dravevio.LogicController.Gui.PropertyEditor;
 using Dravevio.LogicController.Gui.Properties;

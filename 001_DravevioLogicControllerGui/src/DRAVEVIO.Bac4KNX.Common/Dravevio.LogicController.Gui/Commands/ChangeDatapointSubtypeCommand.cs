@@ -65,7 +65,7 @@ namespace Dravevio.LogicController.Gui.Commands
 
     private void ValidateChains()
     {
-      new FollowLinkChainSubtypeValidator(_queryProvider).ValidateChain(_element);
+      new FollowLinkChainSubtypeValidator(_queryProvider).ValidateChain((IVisualRuntimeElement)_element);
     }
 
     protected override void DoUndo()
