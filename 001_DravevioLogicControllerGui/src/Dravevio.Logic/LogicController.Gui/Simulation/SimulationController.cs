@@ -3,7 +3,6 @@ namespace Dravevio.LogicController.Gui.Simulation
     using System;
     using Dravevio.LogicController.Circuitry;
     using Dravevio.LogicController.Engine;
-    using EventAggregator;
 
     public abstract class SimulationController : ISimulationController
     {

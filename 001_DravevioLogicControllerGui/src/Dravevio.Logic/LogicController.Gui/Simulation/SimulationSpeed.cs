@@ -1,0 +1,10 @@
+namespace Dravevio.LogicController.Gui.Simulation
+{
+    public enum SimulationSpeed
+    {
+        Realtime,
+        Fast,
+        Slow,
+        SingleStep
+    }
+}
