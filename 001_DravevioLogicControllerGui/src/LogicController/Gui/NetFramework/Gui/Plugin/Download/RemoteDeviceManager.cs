@@ -40,6 +40,16 @@ namespace Dravevio.LogicController.Gui.Plugin.Download
         {
             private readonly RemoteDeviceManager _this;
 
+            public Connected ( RemoteDeviceManager @this )
+            {
+                _this = @this;
+                _this._management = _this._managementFactory ();
+                if ( _this._management == null )
+                {
+                    throw new RemoteDeviceManagementException ( RemoteDeviceManagementException.Reason.NoConnectionAvailable );
+                }
+            }
+
             public void Dispose ()
             {
                 _this._management.Disconnect ();
