@@ -11,6 +11,7 @@ using Dravevio.LogicController.Gui.UndoRedo;
 using Dravevio.LogicController.Gui.ViewModel;
 
 using Knx.Ets.Sdk.Project;
+using LoadScope = Dravevio.LogicController.Persistence.LoadScope;
 
 namespace Dravevio.LogicController.Gui.Plugin
 {

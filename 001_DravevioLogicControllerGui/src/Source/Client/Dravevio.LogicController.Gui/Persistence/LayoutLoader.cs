@@ -14,6 +14,7 @@ namespace Dravevio.LogicController.Gui.Persistence
 	using Dravevio.LogicController.Gui.Elements;
 	using Dravevio.LogicController.Persistence;
 	using Dravevio.LogicController.Persistence.Xml;
+	using Layout = Dravevio.LogicController.Gui.Layout;
 
 	public class LayoutLoader : ILoader
 	{
