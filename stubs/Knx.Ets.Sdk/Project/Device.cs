@@ -15,6 +15,7 @@ namespace Knx.Ets.Sdk.Project
             ApplicationProgram = applicationProgram;
             BinaryDatas = new BinaryDataCollection();
             ParameterInstanceRefs = new List<ParameterInstanceRef>();
+            ComObjectInstanceRefs = new List<ComObjectInstanceRef>();
             PropertyValues = new Dictionary<int, byte[]>();
         }
 
@@ -27,6 +28,11 @@ namespace Knx.Ets.Sdk.Project
         public BinaryDataCollection BinaryDatas { get; private set; }
 
         public IList<ParameterInstanceRef> ParameterInstanceRefs { get; private set; }
+
+        /// <summary>
+        /// The com objects of the device's application program, one for each number and size.
+        /// </summary>
+        public IList<ComObjectInstanceRef> ComObjectInstanceRefs { get; private set; }
 
         /// <summary>
         /// False tells ETS that the parameters must be loaded into the device again.

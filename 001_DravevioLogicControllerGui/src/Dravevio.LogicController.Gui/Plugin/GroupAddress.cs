@@ -1,6 +1,3 @@
-using Dravevio.LogicController.Devices;
-using Dravevio.LogicController.Circuitry.Gui;
-
 namespace Dravevio.LogicController.Gui.Plugin
 {
     public class GroupAddress : IGroupAddress

@@ -54,10 +54,13 @@ namespace Dravevio.LogicController.Gui.Plugin
 
         protected override void Dispose(bool disposing)
         {
-            SaveSettings();
-            _bootstrapper.Injector.Resolve<CompositeFunctionBlocks>().Save();
-            _undoManager.PropertyChanged -= UndoManagerOnPropertyChanged;
-            SettingsLoader.Save(new FileInfo(PathBuilder.MakeEditorSettingsPath()).SmartOpenWrite(), _bootstrapper.Injector.Resolve<EditorSettings>(), false);
+            if (_bootstrapper != null)
+            {
+                SaveSettings();
+                _bootstrapper.Injector.Resolve<CompositeFunctionBlocks>().Save();
+                _undoManager.PropertyChanged -= UndoManagerOnPropertyChanged;
+                SettingsLoader.Save(new FileInfo(PathBuilder.MakeEditorSettingsPath()).SmartOpenWrite(), _bootstrapper.Injector.Resolve<EditorSettings>(), false);
+            }
             base.Dispose(disposing);
         }
 

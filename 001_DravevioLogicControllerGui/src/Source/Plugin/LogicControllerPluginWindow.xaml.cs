@@ -1,6 +1,9 @@
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Interactivity;
+using Dravevio.LogicController.Gui.Behaviors;
 using Dravevio.LogicController.Gui.Messaging;
+using Dravevio.LogicController.Gui.UndoRedo;
 
 // ReSharper disable once CheckNamespace
 
@@ -10,10 +13,11 @@ namespace Dravevio.LogicController.Gui.Plugin
     {
         private readonly IMessageBus _messageBus;
 
-        public LogicControllerPluginWindow(IMessageBus messageBus)
+        public LogicControllerPluginWindow(IMessageBus messageBus, IUndoManager undoManager)
         {
             _messageBus = messageBus;
             InitializeComponent();
+            Interaction.GetBehaviors(this).Add(new CloseConfirmationBehavior { MessageBus = messageBus, UndoManager = undoManager });
             Closing += (sender, args) =>
                        {
                            _messageBus.Send(new CheckLayoutMessage(false));
