@@ -6,10 +6,8 @@ using System.Reflection;
 
 using Dravevio.LogicController.Circuitry;
 using Dravevio.LogicController.Download;
-using Dravevio.LogicController.Download.Extensions;
 using Dravevio.LogicController.Gui.Extensions;
 using Dravevio.LogicController.Gui.Properties;
-using Dravevio.LogicController.KnxProcessing;
 using Dravevio.LogicController.Persistence;
 using Dravevio.LogicController.Persistence.Xml;
 using Dravevio.LogicController.ValueConverter;
@@ -246,7 +244,7 @@ namespace Dravevio.LogicController.Gui.Plugin.Download
             if (image.ElementCount > Statics.SupportedElements)
             {
                 throw new DownloadException(typeof (DownloadText),
-                                            "ErrorDownloadToManyElements",
+                                            "ErrorDownloadTooManyElements",
                                             image.ElementCount,
                                             Statics.SupportedElements);
             }
