@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
 using Dravevio.LogicController.Circuitry;
+using Dravevio.LogicController.Download;
 using Dravevio.LogicController.Extensions;
 using Dravevio.LogicController.Gui.Elements;
 using Dravevio.LogicController.Gui.Plugin.Download;
@@ -48,8 +49,9 @@ namespace Dravevio.LogicController.Gui.RealTimeVisualization
                 var layout = _layout.Invoke();
                 _updateRepository = new RealTimeUpdateRepository(layout.Repository);
                 _updater = new ElementUpdater(layout.Repository, null, layout.Repository.GetAll<IVisualRuntimeElement>(p => p is IVisualMarker));
+                // the device knows the layout by the hash of the download image made from it
                 _connector = new RealTimeClientConnector(ipAddress,
-                                                         layout.RuntimeLayout.Hash,
+                                                         new DownloadImageCreator(layout.Context, stream => new LittleEndianBinaryWriter(stream, true)).CreateImage().Hash,
                                                          DataReceived, _logger, _port, _errorCallback);
                 _logger.Info("...done");
                 _hint.Invoke(DownloadText.RealTimeRunning);
