@@ -6,7 +6,7 @@ namespace Dravevio.LogicController.Extensions
 {
   public static class XElementExtensions
   {
-    public static T ValueWithDefault<T>(this XElement @this, String attributeName, T defaultValue)
+    public static T ValueWithDefault<T>(this XElement @this, String attributeName, T defaultValue = default(T))
     {
       var attribute = @this.Attribute(attributeName);
       return attribute == null ? defaultValue : attribute.Value.XmlValue<T>();
