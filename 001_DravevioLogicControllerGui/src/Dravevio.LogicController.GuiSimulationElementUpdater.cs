@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Dravevio.LogicController.Circuitry;
+using Dravevio.LogicController.Extensions;
 using Dravevio.LogicController.Gui.Elements;
 
 namespace Dravevio.LogicController.Gui.Simulation

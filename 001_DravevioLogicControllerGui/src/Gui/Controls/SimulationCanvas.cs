@@ -14,7 +14,7 @@ namespace Dravevio.LogicController.Gui.Controls
         public SimulationCanvas()
         {
             this._events = new ControlEventGuard(this)
-                .WithLoaded(this.OnLoadeded, write: true)
+                .WithLoaded(this.OnLoadeded, initialActive: true)
                 .Run();
         }
 

@@ -5,6 +5,7 @@ namespace Dravevio.LogicController.Gui.Simulation
     using System.Linq;
     using Elements;
     using Extensions;
+    using Dravevio.LogicController.Extensions;
 
     public class SimulationElementInformation : NotificationObject, ISimulationElementInformation
     {
