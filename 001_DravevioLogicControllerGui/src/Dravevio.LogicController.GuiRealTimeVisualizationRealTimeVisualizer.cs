@@ -73,7 +73,7 @@ namespace Dravevio.LogicController.Gui.RealTimeVisualization
                 case ErrorCode.Ok:
                     break;
 
-                case ErrorCode.NotTheSameDownloadedApplication:
+                case ErrorCode.DifferentHash:
                     throw new RealTimeVisualizerException(DownloadText.RealTimeErrorDifferenrHash);
 
                 default:

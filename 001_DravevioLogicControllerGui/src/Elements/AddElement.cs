@@ -19,7 +19,7 @@ namespace Dravevio.LogicController.Gui.Elements
 
 		private MappedPoints _inOutMapping;
 
-		private static readonly Datatype[] _allowedTypes = { Datatype.Byte, Datatype.DimmingContol, Datatype.DuWord, Datatype.DWord, Datatype.Int16, Datatype.Int32, Datatype.Percent, Datatype.Word, Datatype.Unknown };
+		private static readonly Datatype[] _allowedTypes = { Datatype.OneByteUnsigned, Datatype.TwoByteFloat, Datatype.FourByteUnsigned, Datatype.FourByteFloat, Datatype.TwoByteSigned, Datatype.FourByteSigned, Datatype.OneByteSigned, Datatype.TwoByteUnsigned, Datatype.Any };
 
 		#endregion Private Fields
 
@@ -169,7 +169,7 @@ namespace Dravevio.LogicController.Gui.Elements
 		{
 			if (point == Out)
 			{
-				var inPoint = Ins.FirstOrDefault(i => i.CurrentDataType != Datatype.Unknown);
+				var inPoint = Ins.FirstOrDefault(i => i.CurrentDataType != Datatype.Any);
 				return inPoint ?? Ins.First();
 			}
 			return null;

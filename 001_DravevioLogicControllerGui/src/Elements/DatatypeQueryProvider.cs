@@ -63,7 +63,7 @@ namespace Dravevio.LogicController.Gui.Elements
       }
 
       var info = Manager.GetCurrentFor(point.Runtime);
-      if (info.Type.AsDataType() != Datatype.Undefined)
+      if (info.Type.AsDataType() != Datatype.Any)
       {
         return info;
       }
@@ -94,7 +94,7 @@ namespace Dravevio.LogicController.Gui.Elements
         foreach (var link in point.LinkIds)
         {
           var info = GetFor(Repository.Lookup<IVisualLink>(link).InPoint, visited);
-          if (info.Type.AsDataType() != Datatype.Undefined)
+          if (info.Type.AsDataType() != Datatype.Any)
           {
             return info;
           }
@@ -109,7 +109,7 @@ namespace Dravevio.LogicController.Gui.Elements
       if (point.IsLinked)
       {
         var info = GetFor(Repository.Lookup<IVisualLink>(point.LinkId).OutPoint, visited);
-        if (info.Type.AsDataType() != Datatype.Undefined)
+        if (info.Type.AsDataType() != Datatype.Any)
         {
           return info;
         }

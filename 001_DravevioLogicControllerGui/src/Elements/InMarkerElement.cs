@@ -11,7 +11,7 @@ namespace Dravevio.LogicController.Gui.Elements
   using Dravevio.LogicController.Gui.Extensions;
   using Dravevio.LogicController.Gui.Properties;
 
-  [ElementDescriptor(new[] { Datatype.Undefined }, ImageResourceLocation = "ElementText.InElement", DefaultNameResourceLocation = "ElementText.InMarkerElementName")]
+  [ElementDescriptor(new[] { Datatype.Any }, ImageResourceLocation = "ElementText.InElement", DefaultNameResourceLocation = "ElementText.InMarkerElementName")]
   public class InMarkerElement : RuntimeElement, IVisualMarker
   {
     private OutMarkerElement _outMarkerElement;
@@ -34,14 +34,14 @@ namespace Dravevio.LogicController.Gui.Elements
         var counterpartDatapointType = Runtime.Context.DatapointTypeManager.GetCurrentFor(OutMarkerElement.ConnectionPoint.Runtime);
 
         this.DatapointTypeFault = !thisDatapointType.IsAssignableTo(counterpartDatapointType) ?
-          new DatapointTypeFault(DatapointTypeFaultReasons.TypeMismatch, thisDatapointType.Quote(), counterpartDatapointType.Quote()) :
-          DatapointTypeFault.Ok;
+          new DatapointTypeFault(DatapointTypeFaultReasons.SubTypesOfDifferentMainTypes, thisDatapointType.Quote(), counterpartDatapointType.Quote()) :
+          Gui.DatapointTypeFault.Ok;
 
         OutMarkerElement.DatapointTypeFault = DatapointTypeFault;
       }
       else
       {
-        DatapointTypeFault = DatapointTypeFault.Ok;
+        DatapointTypeFault = Gui.DatapointTypeFault.Ok;
       }
     }
 
@@ -59,14 +59,14 @@ namespace Dravevio.LogicController.Gui.Elements
 
     public override void DataTypeUpdated(IVisualConnectionPoint point, DataTypeInfo info)
     {
-      if (info.Type.AsDataType() != Datatype.Undefined)
+      if (info.Type.AsDataType() != Datatype.Any)
       {
         var outPoint = this.AdaptFor(point);
 
         if (outPoint != null)
         {
           DataTypeInfo current = Runtime.Context.DatapointTypeManager.GetCurrentFor(outPoint.Runtime);
-          if (outPoint.CurrentDataType == Datatype.Undefined || (current.Type == info.Type && current.Subtype == null && info.Subtype != null))
+          if (outPoint.CurrentDataType == Datatype.Any || (current.Type == info.Type && current.Subtype == null && info.Subtype != null))
           {
             outPoint.UpdateCurrentDataType(info);
           }

@@ -64,11 +64,11 @@ namespace Dravevio.LogicController.Gui.Elements
 					else
 					{
 						var inTypes = _ins.Select(p => _manager.GetCurrentFor(p.Runtime)).ToList();
-						var info = inTypes.FirstOrDefault(ti => ti.IsSubtyped) ?? inTypes.FirstOrDefault(ti => ti.Type.AsDataType() != Datatype.Unknown);
+						var info = inTypes.FirstOrDefault(ti => ti.IsSubtyped) ?? inTypes.FirstOrDefault(ti => ti.Type.AsDataType() != Datatype.Any);
 
 						if (info != null)
 						{
-							_ins.Where(p => p.CurrentDataType == Datatype.Unknown).Foreach(p => p.UpdateCurrentDataType(info.Type));
+							_ins.Where(p => p.CurrentDataType == Datatype.Any).Foreach(p => p.UpdateCurrentDataType(info.Type));
 						}
 					}
 				});

@@ -115,13 +115,13 @@ namespace Dravevio.LogicController.Gui.Elements
 		private void FromLeftSide()
 		{
 			var inTypes = _ins.Select(point => _manager.GetCurrentFor(point.Runtime)).ToList();
-			var info = inTypes.FirstOrDefault(ti => ti.IsSubtyped) ?? inTypes.FirstOrDefault(ti => ti.Type.AsDataType() != Datatype.Unknown);
+			var info = inTypes.FirstOrDefault(ti => ti.IsSubtyped) ?? inTypes.FirstOrDefault(ti => ti.Type.AsDataType() != Datatype.Any);
 
 			if (info != null)
 			{
 				If.NotNull(_out, ( ) => _out.UpdateCurrentDataType(info));
 
-				_ins.Where(point => point.CurrentDataType == Datatype.Unknown).Foreach(point => point.UpdateCurrentDataType(info.Type));
+				_ins.Where(point => point.CurrentDataType == Datatype.Any).Foreach(point => point.UpdateCurrentDataType(info.Type));
 			}
 		}
 
@@ -132,7 +132,7 @@ namespace Dravevio.LogicController.Gui.Elements
 				var outInfo = _manager.GetCurrentFor(_out.Runtime);
 
 				// Update all in-points with unknown datatypes to outInfo.
-				_ins.Where(point => point.CurrentDataType == Datatype.Unknown).Foreach(point => point.UpdateCurrentDataType(outInfo.Type));
+				_ins.Where(point => point.CurrentDataType == Datatype.Any).Foreach(point => point.UpdateCurrentDataType(outInfo.Type));
 			}
 		}
 

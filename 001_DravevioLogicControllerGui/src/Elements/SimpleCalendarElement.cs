@@ -20,7 +20,7 @@ namespace Dravevio.LogicController.Gui.Elements
         Version = @"1.0")]
     public class SimpleCalendarElement : CalendarElement
     {
-        private static readonly Datatype[] _allowedTypes = new[] { Datatype.RTC };
+        private static readonly Datatype[] _allowedTypes = new[] { Datatype.DateTime };
 
         public SimpleCalendarElement(string name, Circuitry.SimpleCalendarElement runtime = null) : base(runtime?? new Circuitry.SimpleCalendarElement(name,null))
         {

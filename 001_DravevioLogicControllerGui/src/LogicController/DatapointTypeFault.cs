@@ -5,7 +5,7 @@ namespace Dravevio.LogicController.Gui
 {
     public class DatapointTypeFault : IDatapointTypeFault
     {
-        private static readonly DatapointTypeFault _ok = new DatapointTypeFault(DatapointTypeFaultReasons.None, null, null);
+        private static readonly DatapointTypeFault _ok = new DatapointTypeFault(DatapointTypeFaultReasons.Ok, null, null);
         private static readonly ResourceManager _resources = new ResourceManager(typeof(ErrorText));
 
         private readonly DatapointTypeFaultReasons _reason;
@@ -42,7 +42,7 @@ namespace Dravevio.LogicController.Gui
 
         public bool NoFault
         {
-            get { return _reason == DatapointTypeFaultReasons.None; }
+            get { return _reason == DatapointTypeFaultReasons.Ok; }
         }
 
         public override string ToString()

@@ -16,14 +16,14 @@ namespace Dravevio.LogicController.Gui.Elements
     {
         private static readonly Datatype[] _allowedTypes =
         {
-            Datatype.Int8,
-            Datatype.UInt8,
-            Datatype.Int16,
-            Datatype.UInt16,
-            Datatype.Int32,
-            Datatype.UInt32,
-            Datatype.Float32,
-            Datatype.Float16,
+            Datatype.OneByteSigned,
+            Datatype.OneByteUnsigned,
+            Datatype.TwoByteSigned,
+            Datatype.TwoByteUnsigned,
+            Datatype.FourByteSigned,
+            Datatype.FourByteUnsigned,
+            Datatype.FourByteFloat,
+            Datatype.TwoByteFloat,
             default(Datatype)
         };
 

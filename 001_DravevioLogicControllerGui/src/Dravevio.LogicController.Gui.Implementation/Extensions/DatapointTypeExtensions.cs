@@ -49,7 +49,7 @@ namespace Dravevio.LogicController.Gui.Extensions
 
     public static string QuotedName(this Datatype @this, IDatatypeQueryProvider provider)
     {
-      if (@this == Datatype.unknown) return ElementText.DatapointUnknown.Quote();
+      if (@this == Datatype.Any) return ElementText.DatapointUnknown.Quote();
       return DataTypeInfo.For(provider.Manager.GetFor(@this)).Quote();
     }
 

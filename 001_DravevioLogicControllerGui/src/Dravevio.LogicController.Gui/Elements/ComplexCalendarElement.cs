@@ -38,7 +38,7 @@ namespace Dravevio.LogicController.Gui.Elements
 
         protected override Datatype[] AllowedTypes
         {
-            get { return new[] { Datatype.RTC }; }
+            get { return new[] { Datatype.DateTime }; }
         }
 
         public static IVisualElement Create(Layout layout, Datatype _)
@@ -74,7 +74,7 @@ namespace Dravevio.LogicController.Gui.Elements
                 case 5:
                 case 6:
                 case 7:
-                    var allowed = new[] {Datatype.SignedByte, Datatype.Byte, Datatype.Integer, Datatype.UnsignedInteger, Datatype.Short, Datatype.Undefined};
+                    var allowed = new[] {Datatype.OneByteSigned, Datatype.OneByteUnsigned, Datatype.FourByteSigned, Datatype.FourByteUnsigned, Datatype.TwoByteSigned, Datatype.Any};
                     return new TypeRestrictedVisualInPoint(point, InPointNameProvider(index), InPointShortNameProvider(index), this, allowed){CanEditVisibility = true};
                 case 8:
                 case 9:

@@ -9,7 +9,7 @@ using Ets.Sdk.Devices.ApplicationProgram.ComObjects;
 
 namespace Dravevio.LogicController.Gui.Elements
 {
-    [ElementDescriptor(Datatype.Unknown, DefaultNameResourceLocation = "ElementText.ConstantElementName",
+    [ElementDescriptor(Datatype.Any, DefaultNameResourceLocation = "ElementText.ConstantElementName",
         ImageResourceLocation = "ElementText.ConstantElement")]
     public partial class ConstantElement<T> : RuntimeElement, IVisualExternalElement, IPersistableVisualParameters where T : IComparable<T>
     {

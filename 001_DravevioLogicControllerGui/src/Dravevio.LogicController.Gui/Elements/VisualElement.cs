@@ -95,7 +95,7 @@ namespace Dravevio.LogicController.Gui.Elements
 
         public virtual ImageSource Image
         {
-            get { return ImageCache.GetImage(GetType(), Datatype.Bool); }
+            get { return ImageCache.GetImage(GetType(), Datatype.OneBit); }
         }
 
         public Worksheet Worksheet

@@ -22,9 +22,9 @@ namespace Dravevio.LogicController.Gui.Elements
          Version = @"1.0")]
     public class WebInputElement : RuntimeElement, IVisualExternalElement, IDatatypeProvider, IPersistableVisualParameters
     {
-        private readonly List<Datatype> _datatypesWithoutMinMax = new List<Datatype>() { Datatype.Boolean, Datatype.Text, Datatype.RGB, Datatype.RTC, Datatype.RGBW  };
+        private readonly List<Datatype> _datatypesWithoutMinMax = new List<Datatype>() { Datatype.OneBit, Datatype.TwoBit, Datatype.Color, Datatype.DateTime, Datatype.Color  };
 
-        public WebInputElement(string name, Circuitry.WebInputElement runtime = null, Datatype datatype = Datatype.Boolean)
+        public WebInputElement(string name, Circuitry.WebInputElement runtime = null, Datatype datatype = Datatype.OneBit)
             : base(runtime ?? new Circuitry.WebInputElement(name, null, datatype))
         {
             var minimum = typeof(ValueValidator<>).MakeType(datatype).GetConstructors().First().Invoke(new Func<object>[] {() => MaxValue.Value});

@@ -11,7 +11,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
-using Layout = Dravevio.LogicController.Gui.Elements.Layout;
+using Layout = Dravevio.LogicController.Gui.Layout;
 
 namespace Dravevio.LogicController.Gui.Persistence
 {

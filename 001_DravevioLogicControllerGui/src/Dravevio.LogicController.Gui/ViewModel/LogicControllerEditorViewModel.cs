@@ -633,7 +633,7 @@ namespace Dravevio.LogicController.Gui.ViewModel
 		private void OnDeleteCompositeBlockMessage(DeleteCompositeBlockMessage message)
 		{
 			var deleteCompositeFunctionBlockCommand = new DeleteCompositeFunctionBlockCommand(message.Descriptor, MessageBus, _compositeFunctionBlocks);
-			ValidationResult canExecute = deleteCompositeFunctionBlockCommand.CanExecute();
+			UndoRedo.ValidationResult canExecute = deleteCompositeFunctionBlockCommand.CanExecute();
 
 			if (canExecute.Success)
 			{
@@ -645,7 +645,7 @@ namespace Dravevio.LogicController.Gui.ViewModel
 		{
 			var metaInfo = new MetaInformation();
 			var command = _commandCreator.Create<CreateCompositeFunctionBlockCommand, MetaInformation, IEnumerable<IObject>, Layout, CompositeFunctionBlocks>(metaInfo, _currentWorksheet.SelectedItems,  _layout, _compositeFunctionBlocks);
-			ValidationResult result = command.CanExecute();
+			UndoRedo.ValidationResult result = command.CanExecute();
 
 			var vm = new CompositeFunctionBlockViewModel(metaInfo, _compositeFunctionBlocks, true, false);
 

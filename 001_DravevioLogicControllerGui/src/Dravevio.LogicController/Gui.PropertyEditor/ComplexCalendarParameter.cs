@@ -71,9 +71,9 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
         private void ReadValues()
         {
             RecurrenceType = Element.RecurrencyType.Value.OrDefault(CalendarRecurrenceType.Daily);
-            DurationType = Element.DurationType.Value.OrDefault(CalendarDurationType.Endless);
+            DurationType = Element.DurationType.Value.OrDefault(CalendarDurationType.NoEnd);
             DailySelectedDay = (uint) Element.Day.Value.OrDefault(1U);
-            DailyRecurence = Element.RecurrenceDailyType.Value.OrDefault(CalendarRecurenceDailyType.EveryNthDay);
+            DailyRecurence = Element.RecurrenceDailyType.Value.OrDefault(CalendarRecurenceDailyType.EveryXDays);
             WeeklyDay = (CalendarDayOfWeek) Element.Day.Value.OrDefault(0U);
             WeeklyEveryWeeks = (uint)Element.Week.Value.OrDefault(1U);
             MonthlyDay = (uint)Element.Day.Value.OrDefault(1U);

@@ -10,7 +10,7 @@ namespace Dravevio.LogicController.Gui.Elements
 
   public class ImageCache
   {
-    public static ImageSource GetImage(Type forThis, Datatype dataType = Datatype.Undefined)
+    public static ImageSource GetImage(Type forThis, Datatype dataType = Datatype.Any)
     {
       return GetImageByDataType(forThis, dataType);
     }

@@ -67,7 +67,7 @@ namespace Dravevio.LogicController.Gui.Commands
             switch (parameters.RecurrenceType)
             {
                 case CalendarRecurrenceType.Daily:
-                    visibilityEmw.For(_element.Day, parameters.DailyDaysAsSocket && parameters.DailyRecurence == CalendarRecurenceDailyType.DaysForArrangement)
+                    visibilityEmw.For(_element.Day, parameters.DailyDaysAsSocket && parameters.DailyRecurence == CalendarRecurenceDailyType.EveryXDays)
                                  .MakeInvisible( _element.Week
                                                , _element.Month
                                                , _element.Year);
@@ -126,7 +126,7 @@ namespace Dravevio.LogicController.Gui.Commands
             }
 
             _element.Begin.SetValueForInvisibleUntyped(parameters.Begin, _datapointTypeManager);
-            if (parameters.DurationType == CalendarDurationType.For)
+            if (parameters.DurationType == CalendarDurationType.WithEnd)
             {
                 _element.Until.SetValueForInvisibleUntyped(parameters.Until, _datapointTypeManager);
             }

@@ -53,7 +53,7 @@ namespace Dravevio.LogicController.Gui.Elements
             set
             {
                 Element.Runtime.Context.DatapointTypeManager.UpdateCurrentType(Runtime, value ?
-                    Element.Runtime.Context.DatapointTypeManager.GetFor(Datatype.NotSet) :
+                    Element.Runtime.Context.DatapointTypeManager.GetFor(Datatype.Any) :
                     Element.Runtime.Context.DatapointTypeManager.GetFor(_defaultValue.DataType), null);
                 base.IsVisible = value;
             }

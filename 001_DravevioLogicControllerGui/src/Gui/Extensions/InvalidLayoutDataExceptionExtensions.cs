@@ -9,15 +9,14 @@ namespace Dravevio.LogicController.Gui.Extensions
         {
             switch (@this.Reason)
             {
-                case InvalidLayoutDataException.Reasons.EtsVersionOlderThanExpected:
-                case InvalidLayoutDataException.Reasons.EtsVersionNewerThanExpected:
-                case InvalidLayoutDataException.Reasons.EtsVersion:
+                case InvalidLayoutDataException.Reasons.NoVersionFound:
+                case InvalidLayoutDataException.Reasons.DifferentVersionsFound:
                     return string.Format(ErrorText.InvalidLayoutXmlVersion, @this.MismatchInfo.Was, @this.MismatchInfo.Expected);
 
-                case InvalidLayoutDataException.Reasons.TooManyComObjects:
+                case InvalidLayoutDataException.Reasons.WouldResultInTooManyComObjects:
                     return string.Format(ErrorText.InvalidLayoutWithTooManyComObjects, @this.MismatchInfo.Was, @this.MismatchInfo.Expected);
 
-                case InvalidLayoutDataException.Reasons.TooManyWebIns:
+                case InvalidLayoutDataException.Reasons.WouldResultInTooManyWebInOuts:
                     return string.Format(ErrorText.InvalidLayoutWithTooManyWebInOuts, @this.MismatchInfo.Was, @this.MismatchInfo.Expected);
 
                 default:

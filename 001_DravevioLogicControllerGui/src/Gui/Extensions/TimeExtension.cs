@@ -7,7 +7,7 @@ namespace Dravevio.LogicController.Gui.Extensions
     {
         public static string AsLocalized(this Time @this)
         {
-            return @this.Day == DayOfWeek.NoDay ? string.Format("{0:D2}:{1:D2}:{2:D2}", @this.Hour, @this.Minute, @this.Second) 
+            return @this.Day == DayOfWeek.None ? string.Format("{0:D2}:{1:D2}:{2:D2}", @this.Hour, @this.Minute, @this.Second) 
                                                 : string.Format("{0}, {1:D2}:{2:D2}:{3:D2}", @this.Day.Name(), @this.Hour, @this.Minute, @this.Second);
         }
 

@@ -122,7 +122,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
             var isIt = forThis as IVisualInPoint;
             if (isIt != null && !(isIt.Element is SelectionRuntimeObject))
             {
-                if (isIt.CurrentDataType == DataType.DPT_Colour_RGB)
+                if (isIt.CurrentDataType == Datatype.Color)
                 {
                     return new InPointProxy.ColorValueProxy(isIt, _propertyGridContext);
                 }
@@ -130,7 +130,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
                 return new InPointProxy.ValueProxy(isIt, _propertyGridContext);
             }
 
-            if (isIt.CurrentDataType == DataType.DPT_Colour_RGB)
+            if (isIt.CurrentDataType == Datatype.Color)
             {
                 return new MultiSelectionInPointColorProxy(isIt, _propertyGridContext, (SelectionRuntimeObject)isIt.Element);
             }

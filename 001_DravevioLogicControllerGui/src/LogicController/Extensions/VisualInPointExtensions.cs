@@ -32,7 +32,7 @@ namespace Dravevio.LogicController.Gui.Extensions
             var otherType = runtime.Context.DatapointTypeManager.GetCurrentFor(runtime.Context
                                                                                             .Repository.Lookup<ILink>(@this.LinkId).OutPoint);
             if (!thisType.IsAssignableTo(otherType))
-                return new DatapointTypeFault(DatapointTypeFaultReasons.DatapointTypeNotAssignable,
+                return new DatapointTypeFault(DatapointTypeFaultReasons.SubTypesOfDifferentMainTypes,
                     new[] { thisType, otherType }.Quote(),
                     null);
             return DatapointTypeFault.Ok;
@@ -46,7 +46,7 @@ namespace Dravevio.LogicController.Gui.Extensions
             var otherTypes = @this.LinkIds.Select(id => runtime.Context.DatapointTypeManager.GetCurrentFor(runtime.Context
                                                                                             .Repository.Lookup<ILink>(id).InPoint));
             if (!otherTypes.All(thisType.IsAssignableTo))
-                return new DatapointTypeFault(DatapointTypeFaultReasons.DatapointTypeNotAssignable,
+                return new DatapointTypeFault(DatapointTypeFaultReasons.SubTypesOfDifferentMainTypes,
                     new List<DataTypeInfo>(otherTypes) { thisType }.Distinct().Quote());
             return DatapointTypeFault.Ok;
         }

@@ -12,7 +12,7 @@ using CircuitryOutElement = Dravevio.LogicController.Circuitry.OutElement;
 
 namespace Dravevio.LogicController.Gui.Elements
 {
-    [ElementDescriptor(new[] { Datatype.Object }, DefaultNameResourceLocation = "ElementText.OutElementName", ImageResourceLocation = "ElementText.OutElement", ColorizeImageByDatatype = true)]
+    [ElementDescriptor(new[] { Datatype.Any }, DefaultNameResourceLocation = "ElementText.OutElementName", ImageResourceLocation = "ElementText.OutElement", ColorizeImageByDatatype = true)]
     public partial class OutElement : RuntimeElement, IVisualExternalElement, IDatatypeProvider
     {
         private void CyclicSendingChanged(bool fireEvent = true)
@@ -28,12 +28,12 @@ namespace Dravevio.LogicController.Gui.Elements
         {
             switch (state)
             {
-                case OutputWriteBehavior.Continuous:
+                case OutputWriteBehavior.WriteOnChange:
                     ChangeDefinedIn.IsVisible = true;
                     ChangeValueAbsolute.IsVisible = ChangeDefinedIn.Value == ChangeDefined.Absolute;
                     ChangeValueRelative.IsVisible = ChangeDefinedIn.Value == ChangeDefined.Relative;
                     break;
-                case OutputWriteBehavior.NoNewTelegram:
+                case OutputWriteBehavior.WriteAlways:
                     ChangeDefinedIn.IsVisible = false;
                     ChangeValueAbsolute.IsVisible = false;
                     ChangeValueRelative.IsVisible = false;

@@ -9,7 +9,7 @@ using Dravevio.LogicController.Gui.Properties;
 
 namespace Dravevio.LogicController.Gui.Elements
 {
-    [ElementDescriptor(new[] { Datatype.Object }, DefaultNameResourceLocation = "ElementText.OutMarkerElementName", ImageResourceLocation = "ElementText.OutElement")]
+    [ElementDescriptor(new[] { Datatype.Any }, DefaultNameResourceLocation = "ElementText.OutMarkerElementName", ImageResourceLocation = "ElementText.OutElement")]
     public class OutMarkerElement : RuntimeElement, IVisualMarker
     {
         public OutMarkerElement(string name, Circuitry.OutMarkerElement runtime = null) : base(runtime ?? new Circuitry.OutMarkerElement(name, null))
@@ -30,7 +30,7 @@ namespace Dravevio.LogicController.Gui.Elements
             {
                 return (IVisualOutPoint)subtyped.Key;
             }
-            var datatyped = inMarkersInfos.FirstOrDefault(pair => pair.Value.Type.AsDataType() != Datatype.Object);
+            var datatyped = inMarkersInfos.FirstOrDefault(pair => pair.Value.Type.AsDataType() != Datatype.Any);
             return (IVisualOutPoint)datatyped.Key;
         }
 
@@ -47,7 +47,7 @@ namespace Dravevio.LogicController.Gui.Elements
 
         public override void DataTypeUpdated(IVisualConnectionPoint point, DataTypeInfo info)
         {
-            if (info.Type.AsDataType() != Datatype.Object)
+            if (info.Type.AsDataType() != Datatype.Any)
             {
                 if (point is IVisualInPoint && InMarkerElements.Any())
                 {
@@ -115,7 +115,7 @@ namespace Dravevio.LogicController.Gui.Elements
             {
                 var outInfo = Runtime.Context.DatapointTypeManager.GetCurrentFor(outPoint.Runtime);
                 var inInfo = Runtime.Context.DatapointTypeManager.GetCurrentFor(In.Runtime);
-                DatapointTypeFault = outInfo.IsAssignableTo(inInfo) ? Gui.DatapointTypeFault.Ok : new DatapointTypeFault(DatapointTypeFaultReasons.NotAssignable, outInfo.Quote(), inInfo.Quote());
+                DatapointTypeFault = outInfo.IsAssignableTo(inInfo) ? Gui.DatapointTypeFault.Ok : new DatapointTypeFault(DatapointTypeFaultReasons.SubTypesOfDifferentMainTypes, outInfo.Quote(), inInfo.Quote());
                 InMarkerElements.Foreach(m => m.ValidateDatatype());
             }
             else

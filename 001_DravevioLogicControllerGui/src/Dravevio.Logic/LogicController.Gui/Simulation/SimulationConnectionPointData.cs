@@ -92,7 +92,7 @@ namespace Dravevio.LogicController.Gui.Simulation
 
         public string StringValue
         {
-            get{ return ValueConverter.ToString(Value); }
+            get{ return Converter.ValueConverter.ToString(Value); }
         }
 
         public virtual object Value 

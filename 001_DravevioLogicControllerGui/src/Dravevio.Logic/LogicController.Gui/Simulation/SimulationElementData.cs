@@ -74,10 +74,10 @@ namespace Dravevio.LogicController.Gui.Simulation
 
         public string StringValue
         {
-            get { return ValueConverter.ToString(Value); }
+            get { return Converter.ValueConverter.ToString(Value); }
             set
             {
-                Value = ValueConverter.FromString(value, _type);
+                Value = Converter.ValueConverter.FromString(value, _type);
                 OnPropertyChanged(() => StringValue);
             }
         }

@@ -45,7 +45,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor.Editors
                                                                                                                 CreateCheckBox
                                                                                                             }, 
                                                                                                             {
-                                                                                                                typeof(Color), 
+                                                                                                                typeof(System.Windows.Media.Color), 
                                                                                                                 CreateColorEditor
                                                                                                             }, 
                                                                                                             {
@@ -71,7 +71,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor.Editors
         /// <returns>An editor for the given parameter.</returns>
         private static FrameworkElement CreateColorEditor(PropertyItem item)
         {
-            var editor = PropertyGridUtilities.CreateDefaultEditor(typeof(Color), null);
+            var editor = PropertyGridUtilities.CreateDefaultEditor(typeof(System.Windows.Media.Color), null);
             return editor.ResolveEditor(item);
         }
 
@@ -154,7 +154,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor.Editors
 
         private static FrameworkElement GetControlForProxy(IValueProxy proxy, PropertyItem propertyItem)
         {
-            if (proxy.CurrentDataType == Datatype.HandleProxyBit)
+            if (proxy.CurrentDataType == Datatype.Any)
             {
                 // don't create any other controls
                 var textBox = new TextBox();

@@ -20,7 +20,7 @@ namespace Dravevio.LogicController.Gui.ViewModel
         }
 
         public ToolboxCompositeItem(IElementTemplate descriptor, IMessageBus message)
-            : base(typeof(CompositeElement), Datatype.NoDatatype, message, null)
+            : base(typeof(CompositeElement), Datatype.Any, message, null)
         {
             _messageBus = message;
             _descriptor = descriptor;

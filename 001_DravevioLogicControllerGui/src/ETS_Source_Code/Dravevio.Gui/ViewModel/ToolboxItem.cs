@@ -77,7 +77,7 @@ namespace Dravevio.LogicController.Gui.ViewModel
         {
             get
             {
-                if (DataType != Datatype.NoDatatype)
+                if (DataType != Datatype.Any)
                 {
                     var propertyInfo = typeof(ElementText).GetProperties(BindingFlags.Static | BindingFlags.Public).FirstOrDefault(pi => pi.Name.ToLowerInvariant() == DataType.ToString().ToLowerInvariant());
                     if (propertyInfo != null)

@@ -17,7 +17,7 @@ namespace Dravevio.LogicController.Gui.Elements
 
         public int ValueCheck(T val)
         {
-            if(_point.CurrentDataType != Datatype.Undefined)
+            if(_point.CurrentDataType != Datatype.Any)
             {
                 if(_compareToMax)
                     return val.CompareTo((T)(object)Value.Max(_point.CurrentDataType));

@@ -99,37 +99,37 @@ namespace Dravevio.LogicController.Gui.Commands
          get
          {
             yield return new TypedPredicateValidator(
-               () => _items.Any(o => o is GuiOutElement), 
+               () => _items.Any(o => o is Gui.Elements.GuiOutElement), 
                () => new MessageValidationResult(ErrorText.AtLeastOneGuiOutRequiredInCompositeBlocks));
             yield return new TypedPredicateValidator(
-               () => !_items.Any(o => o is InElement || o is OutElement), 
+               () => !_items.Any(o => o is Gui.Elements.InElement || o is Gui.Elements.OutElement), 
                () => new MessageValidationResult(ErrorText.KnxElementsNotAllowedInCompositeBlocks));
             yield return new TypedPredicateValidator(
-               () => !_items.Any(o => o is InMarkerElement || o is OutMarkerElement),
+               () => !_items.Any(o => o is Gui.Elements.InMarkerElement || o is Gui.Elements.OutMarkerElement),
                () => new MessageValidationResult(ErrorText.MarkerElementsNotAllowedInCompositeBlocks));
             yield return new TypedPredicateValidator(
-               () => !_items.Any(o => o is WebInputElement || o is WebOutputElement),
+               () => !_items.Any(o => o is Gui.Elements.WebInputElement || o is Gui.Elements.WebOutputElement),
                () => new MessageValidationResult(ErrorText.WebElementsNotAllowedInCompositeBlocks));
             yield return new TypedPredicateValidator(
-               () => !_items.OfType<IVisualRuntimeElement>().All(o => o is GuiInElement || o is GuiOutElement || o.Runtime is IComposite),
+               () => !_items.OfType<IVisualRuntimeElement>().All(o => o is Gui.Elements.GuiInElement || o is Gui.Elements.GuiOutElement || o.Runtime is IComposite),
                () => new MessageValidationResult(ErrorText.AtLeastOneNormalElementRequired));
             yield return new TypedPredicateValidator(
-               () => !_items.OfType<GuiInElement>().AnyDuplicates(i => i.ShortDescription.Value),
+               () => !_items.OfType<Gui.Elements.GuiInElement>().AnyDuplicates(i => i.ShortDescription.Value),
                () => new MessageValidationResult(ErrorText.DuplicateGuiInShortDescriptions));
             yield return new TypedPredicateValidator(
-               () => !_items.OfType<GuiInElement>().AnyDuplicates(i => i.LongDescription.Value),
+               () => !_items.OfType<Gui.Elements.GuiInElement>().AnyDuplicates(i => i.LongDescription.Value),
                () => new MessageValidationResult(ErrorText.DuplicateGuiInLongDescriptions));
             yield return new TypedPredicateValidator(
-               () => !_items.OfType<GuiInElement>().AnyDuplicates(i => i.Index.Value),
+               () => !_items.OfType<Gui.Elements.GuiInElement>().AnyDuplicates(i => i.Index.Value),
                () => new MessageValidationResult(ErrorText.DuplicateGuiInIndices));
             yield return new TypedPredicateValidator(
-               () => !_items.OfType<GuiOutElement>().AnyDuplicates(i => i.ShortDescription.Value),
+               () => !_items.OfType<Gui.Elements.GuiOutElement>().AnyDuplicates(i => i.ShortDescription.Value),
                () => new MessageValidationResult(ErrorText.DuplicateGuiOutShortDescriptions));
             yield return new TypedPredicateValidator(
-               () => !_items.OfType<GuiOutElement>().AnyDuplicates(i => i.LongDescription.Value),
+               () => !_items.OfType<Gui.Elements.GuiOutElement>().AnyDuplicates(i => i.LongDescription.Value),
                () => new MessageValidationResult(ErrorText.DuplicateGuiOutLongDescriptions));
             yield return new TypedPredicateValidator(
-               () => !_items.OfType<GuiOutElement>().AnyDuplicates(i => i.Index.Value),
+               () => !_items.OfType<Gui.Elements.GuiOutElement>().AnyDuplicates(i => i.Index.Value),
                () => new MessageValidationResult(ErrorText.DuplicateGuiOutIndices));
             yield return new CompositeFunctionBlockLinkageValidator(_items);
          }

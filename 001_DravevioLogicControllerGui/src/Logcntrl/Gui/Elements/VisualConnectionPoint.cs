@@ -164,7 +164,7 @@ namespace Dravevio.LogicController.Gui.Elements
 
         protected virtual Value GetDefault()
         {
-            return CurrentDataType == Datatype.NotSet ? null : Value.GetDefault(CurrentDataType);
+            return CurrentDataType == Datatype.Any ? null : Value.GetDefault(CurrentDataType);
         }
 
         public bool IsInverted

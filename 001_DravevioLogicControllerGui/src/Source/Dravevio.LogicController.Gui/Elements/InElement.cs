@@ -11,14 +11,13 @@ using Dravevio.LogicController.Gui.Exceptions;
 using Dravevio.LogicController.Gui.Extensions;
 using Dravevio.LogicController.Gui.Model.Commands;
 using Dravevio.LogicController.Gui.Properties;
-using Datatype = Knx.Ets.Sdk.DataTypes.Datatype;
-using ICommand = Dravevio.LogicController.Gui.Commands.ICommand;
+using Dravevio.LogicController.Gui.UndoRedo;
 using InElementObject = Dravevio.LogicController.Circuitry.InElement;
 
 namespace Dravevio.LogicController.Gui.Elements
 {
     [ElementDescriptor(
-        new[] { Datatype.Boolean },
+        new[] { Datatype.OneBit },
         DefaultNameResourceLocation = "ElementText.InElementName",
         ImageResourceLocation = "ElementText.InElement",
         ColorizeImageByDatatype = true)]
@@ -212,7 +211,7 @@ namespace Dravevio.LogicController.Gui.Elements
 
         private void ChangeReadGroupAddress(bool read)
         {
-            ICommand command = ReadGroupAddress.CommandCreator.Create<ChangeVisualParameterCommand<bool>,
+            IUndoableCommand command = ReadGroupAddress.CommandCreator.Create<ChangeVisualParameterCommand<bool>,
                                          IVisualElement, bool, bool, Action
                                              <bool, bool>>(
                                                  this,

@@ -183,7 +183,7 @@ namespace Dravevio.LogicController.Gui.Plugin.Download
                 InsertProcedure(downloadProcedure, index, new WriteRelMem((byte) LsmIndexes.Nikki, 0, (uint) image.ImageSize, true));
 
                 // Add image
-                AddSegmentAt(downloadProcedure, new ResourceLocation
+                AddSegmentAt(downloadProcedure, new Knx.Ets.Sdk.Network.ResourceLocation
                 {
                     AddressSpace = ResourceAddressSpace.SegmentMemory,
                     InterfaceObjectRef = (byte) LsmIndexes.Nikki,
@@ -298,7 +298,7 @@ namespace Dravevio.LogicController.Gui.Plugin.Download
             procedure.LoadControls.Insert(insertionIndex,
                                           new LoadImageProp(objectIndex, propertyId));
 
-            procedure.ImageSegments.Add(new ImageSegment(new ResourceLocation
+            procedure.ImageSegments.Add(new ImageSegment(new Knx.Ets.Sdk.Network.ResourceLocation
             {
                 AddressSpace = EngineDeviceObject.AddressSpace,
                 InterfaceObjectRef = objectIndex,
@@ -307,7 +307,7 @@ namespace Dravevio.LogicController.Gui.Plugin.Download
             }, (uint) propType.GetByteCount(false)));
         }
 
-        private void AddSegmentAt(DownloadProcedure procedure, ResourceLocation location, byte[] data)
+        private void AddSegmentAt(DownloadProcedure procedure, Knx.Ets.Sdk.Network.ResourceLocation location, byte[] data)
         {
             procedure.ImageSegments.Add(new ImageSegment(location, data));
         }

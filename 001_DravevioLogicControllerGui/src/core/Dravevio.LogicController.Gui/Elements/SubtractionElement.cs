@@ -31,15 +31,15 @@ namespace Dravevio.LogicController.Gui.Elements
 
         private static readonly Datatype[] _allowedTypes = new[]
                                                                {
-                                                                   Datatype.DPT_Value_2_UCount,
-                                                                   Datatype.DPT_Value_2_Count,
-                                                                   Datatype.DPT_Value_1_Ucount,
-                                                                   Datatype.DPT_Value_1_Count,
-                                                                   Datatype.DPT_Percent_U8,
-                                                                   Datatype.DPT_Percent_V8,
-                                                                   Datatype.DPT_Value_4_Ucount,
-                                                                   Datatype.DPT_Value_4_Count,
-                                                                   Datatype.DPT_Undefined,
+                                                                   Datatype.TwoByteUnsigned,
+                                                                   Datatype.TwoByteSigned,
+                                                                   Datatype.OneByteUnsigned,
+                                                                   Datatype.OneByteSigned,
+                                                                   Datatype.TwoByteFloat,
+                                                                   Datatype.FourByteFloat,
+                                                                   Datatype.FourByteUnsigned,
+                                                                   Datatype.FourByteSigned,
+                                                                   Datatype.Any,
                                                                };
 
         /// <summary>
@@ -145,7 +145,7 @@ namespace Dravevio.LogicController.Gui.Elements
         {
             if (point == Outs.First())
             {
-                var ins = Ins.FirstOrDefault(inPoint => inPoint.CurrentDataType != Datatype.DPT_Undefined) ?? Ins.First();
+                var ins = Ins.FirstOrDefault(inPoint => inPoint.CurrentDataType != Datatype.Any) ?? Ins.First();
                 return ins;
             }
             return null;

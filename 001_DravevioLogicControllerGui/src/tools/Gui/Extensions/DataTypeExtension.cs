@@ -9,7 +9,7 @@ namespace Dravevio.LogicController.Gui.Extensions
     {
         public static bool IsSameDataType(this Datatype rhs, Datatype lhs)
         {
-            return rhs == Datatype.Unspecified || lhs == Datatype.Unspecified || rhs == lhs;
+            return rhs == Datatype.Any || lhs == Datatype.Any || rhs == lhs;
         }
 
         public static IDatapointTypeFault ValidateDatatype(this IEnumerable<IVisualConnectionPoint> @this, IVisualRuntimeElement element)
@@ -21,7 +21,7 @@ namespace Dravevio.LogicController.Gui.Extensions
 
             if (!datatypes.Distinct().OnceOrZero())
             {
-                return new DatapointTypeFault(DatapointTypeFaultReasons.DifferentTypes, datatypes.Distinct().QuotedNames()
+                return new DatapointTypeFault(DatapointTypeFaultReasons.DifferentMainTypesDetecedInChain, datatypes.Distinct().QuotedNames()
                     , getType(@this.FirstOrDefault(point => point is IVisualInPoint && point.IsLinked)).Type.Quote());
             }
 
@@ -33,7 +33,7 @@ namespace Dravevio.LogicController.Gui.Extensions
                 subtypes.Add(enforcedType.Subtype);
             }
 
-            return subtypes.Distinct().OnceOrZero() ? DatapointTypeFault.Ok : new DatapointTypeFault(DatapointTypeFaultReasons.DifferentSubtypes, subtypes.Distinct().QuotedNames(), null);
+            return subtypes.Distinct().OnceOrZero() ? DatapointTypeFault.Ok : new DatapointTypeFault(DatapointTypeFaultReasons.DifferentSubTypesDetecedInChain, subtypes.Distinct().QuotedNames(), null);
         }
     }
 }

@@ -67,7 +67,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor.Editors
       private CompositeCollection GetComboBoxItems()
       {
         var result = new CompositeCollection();
-        result.Add(new OutMarkerElement("") { Id = Circuitry.Id.Undefined() });
+        result.Add(new Gui.Elements.OutMarkerElement("") { Id = Circuitry.Id.Undefined() });
         var collectionContainer = new CollectionContainer { Collection = _descriptor.GetMatchedMarkers().MatchedMarkers };
         result.Add(collectionContainer);
         return result;

@@ -175,7 +175,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
             Element = element;
                                     
             var defaultParameterType = element.Runtime.Context.DatapointTypeManager.GetCurrentFor(element.Start.Runtime).Type.AsDataType();
-            _defaultValue = defaultParameterType != Datatype.Unknown ? Value.CreateDefault(defaultParameterType) : null;
+            _defaultValue = defaultParameterType != Datatype.Any ? Value.CreateDefault(defaultParameterType) : null;
 
             CommandCreator = commandCreator;
 

@@ -74,11 +74,11 @@ namespace Dravevio.LogicController.Gui.Persistence
 
 				// bind input-output markers
 
-				layout.Repository.GetAll<InMarkerElement>(null).Foreach(element =>
+				layout.Repository.GetAll<Gui.Elements.InMarkerElement>(null).Foreach(element =>
 				{
 					element.BindOutMarker(layout.Repository);
 				});
-				layout.Repository.GetAll<OutMarkerElement>(null).Foreach(element =>
+				layout.Repository.GetAll<Gui.Elements.OutMarkerElement>(null).Foreach(element =>
 				{
 					element.BindInMarkers(layout.Repository);
 				});
@@ -180,9 +180,9 @@ namespace Dravevio.LogicController.Gui.Persistence
 				var elementXml = XElement.Load(elementsXml.ReadSubtree());
 				var visualElement = CreateElement(elementType, elementXml, runtimeLayout);
 
-				if (visualElement is CompositeElement)
+				if (visualElement is Gui.Elements.CompositeElement)
 				{
-					((CompositeElement) visualElement).Bind(layout.Repository);
+					((Gui.Elements.CompositeElement) visualElement).Bind(layout.Repository);
 				}
 
 				if (visualElement is IPersistableVisualParameters)

@@ -19,7 +19,7 @@ namespace Dravevio.LogicController.Gui.Elements
         protected override IVisualInPoint CreateInPoint(IInPoint point, int index)
         {
             if (index == 2)
-                return new Gui.TypeRestrictedVisualInPoint(point, InPointNameProvider(index), InPointShortNameProvider(index), this, _allowedTypes);
+                return new Gui.Elements.TypeRestrictedVisualInPoint(point, InPointNameProvider(index), InPointShortNameProvider(index), this, _allowedTypes);
             else
                 return base.CreateInPoint(point, index);
         }
@@ -27,7 +27,7 @@ namespace Dravevio.LogicController.Gui.Elements
         protected override IVisualOutPoint CreateOutPoint(IOutPoint point, int index)
         {
             if (index == 1)
-                return new Gui.TypeRestrictedVisualOutPoint(point, OutPointNameProvider(index), OutPointShortNameProvider(index), this, _allowedTypes) { Description = ElementText.CounterElementInPointThresholdDescription };
+                return new Gui.Elements.TypeRestrictedVisualOutPoint(point, OutPointNameProvider(index), OutPointShortNameProvider(index), this, _allowedTypes) { Description = ElementText.CounterElementInPointThresholdDescription };
             else
                 return base.CreateOutPoint(point, index);
         }
@@ -114,7 +114,7 @@ namespace Dravevio.LogicController.Gui.Elements
             {
                 if (_inOutMapping == null)
                 {
-                    _inOutMapping = new Gui.MappedPoints(Runtime.Context.DatapointTypeManager, CounterValue, new[] { Threshold });
+                    _inOutMapping = new Gui.Elements.MappedPoints(Runtime.Context.DatapointTypeManager, CounterValue, new[] { Threshold });
                 }
 
                 return _inOutMapping;
@@ -127,8 +127,8 @@ namespace Dravevio.LogicController.Gui.Elements
             var counterType = Runtime.Context.DatapointTypeManager.GetCurrentFor (CounterValue.Runtime);
 
             DatapointTypeFault = thresholdType.IsAssignableTo (counterType)
-            ? DatapointTypeFault.Ok
-            : new DatapointTypeFault (DatapointTypeFaultReasons.ArgumentNotAssignableToEachOther, thresholdType.Quote(), counterType.Quote());
+            ? Gui.DatapointTypeFault.Ok
+            : new DatapointTypeFault (DatapointTypeFaultReasons.SubTypesOfDifferentMainTypes, thresholdType.Quote(), counterType.Quote());
         }
 
         public override IVisualOutPoint AdaptDataTypeFor(IVisualInPoint point)
@@ -153,8 +153,8 @@ namespace Dravevio.LogicController.Gui.Elements
 
         static readonly Datatype[] _allowedTypes = new[]
         {
-            Datatype.SignedInteger, Datatype.UnsignedInteger, Datatype.FloatingPointNumber,
-            Datatype.Switch2ByteUnsignedValue, Datatype.Value1ByteUnsignedValue, Datatype.ReferenceValueScaling,
+            Datatype.FourByteSigned, Datatype.FourByteUnsigned, Datatype.FourByteFloat,
+            Datatype.TwoByteUnsigned, Datatype.OneByteUnsigned, Datatype.TwoByteFloat,
             default(Datatype)
         };
     }

@@ -51,7 +51,7 @@ namespace Dravevio.LogicController.Gui.Elements
         protected override IVisualInPoint CreateInPoint(IInPoint point, int index)
         {
             if (index == 0)
-                return new Gui.VisualInPointWithDifferentDisplayValue(point, InPointNameProvider(index), InPointShortNameProvider(index), this, ConvertToDisplay, ConvertFromDisplay);
+                return new Gui.Elements.VisualInPointWithDifferentDisplayValue(point, InPointNameProvider(index), InPointShortNameProvider(index), this, ConvertToDisplay, ConvertFromDisplay);
             else
                 return base.CreateInPoint(point, index);
         }
@@ -107,7 +107,7 @@ namespace Dravevio.LogicController.Gui.Elements
             {
                 if (_inOutMapping == null)
                 {
-                    _inOutMapping = new Gui.MappedPoints(Runtime.Context.DatapointTypeManager, Outs.First(), Inputs.ToArray());
+                    _inOutMapping = new Gui.Elements.MappedPoints(Runtime.Context.DatapointTypeManager, Outs.First(), Inputs.ToArray());
                 }
 
                 return _inOutMapping;

@@ -8,7 +8,7 @@ namespace Dravevio.LogicController.Gui.Elements
     using Dravevio.LogicController.Gui.Properties;
     using Id = Dravevio.LogicController.Circuitry.Id;
 
-    [ElementDescriptor(Datatype.Unknown, DefaultNameResourceLocation = "ElementText.ABSElementName", ImageResourceLocation = "ElementText.ABSElementImage")]
+    [ElementDescriptor(Datatype.Any, DefaultNameResourceLocation = "ElementText.ABSElementName", ImageResourceLocation = "ElementText.ABSElementImage")]
     [MetaInformation(
         Title = "MetaInfo.ABSElementTitle",
         Author = "MetaInfo.ABSElementAuthor",
@@ -19,7 +19,7 @@ namespace Dravevio.LogicController.Gui.Elements
     public class AbsElement : RuntimeElement
     {
         private MappedPoints _inOutMapping;
-        private static readonly Datatype[] _allowedTypes = new[] { Datatype.SignedByte, Datatype.Short, Datatype.Int, Datatype.Double, Datatype.Float, Datatype.Unknown };
+        private static readonly Datatype[] _allowedTypes = new[] { Datatype.OneByteSigned, Datatype.TwoByteSigned, Datatype.FourByteSigned, Datatype.FourByteFloat, Datatype.TwoByteFloat, Datatype.Any };
 
         public AbsElement(string name, Circuitry.AbsElement runtime = null)
             : base(runtime ?? new Circuitry.AbsElement(name, default(Id)))
@@ -93,8 +93,8 @@ namespace Dravevio.LogicController.Gui.Elements
             var nextDataType = Runtime.Context.DatapointTypeManager.GetCurrentFor(((IVisualConnectionPoint)Out).Runtime);
 
             DatapointTypeFault = myDataType.IsAssignableTo(nextDataType)
-                ? DatapointTypeFault.Ok
-                : new DatapointTypeFault(DatapointTypeFaultReasons.Datapoint, myDataType.Quote(), nextDataType.Quote());
+                ? Gui.DatapointTypeFault.Ok
+                : new DatapointTypeFault(DatapointTypeFaultReasons.SubTypesOfDifferentMainTypes, myDataType.Quote(), nextDataType.Quote());
         }
 
         public override IVisualOutPoint AdaptDataTypeFor(IVisualInPoint point)

@@ -17,7 +17,7 @@ namespace Dravevio.LogicController.Gui.Elements
         LicenseAgreement = "MetaInfo.DelayElementLicenseAgreement",
         Keywords = "MetaInfo.DelayElementKeywords",
         Version = "1.0")]
-    [ElementDescriptor(Datatype.Unknown, DefaultNameResourceLocation = "ElementText.DelayElementName", ImageResourceLocation = "ElementText.DelayElementImage")]
+    [ElementDescriptor(Datatype.Any, DefaultNameResourceLocation = "ElementText.DelayElementName", ImageResourceLocation = "ElementText.DelayElementImage")]
     public class DelayElement : RuntimeElement, IHasSimulationOverlayText
     {
         private MappedPoints _inOutMapping;
@@ -161,8 +161,8 @@ namespace Dravevio.LogicController.Gui.Elements
             var nextDataType = Runtime.Context.DatapointTypeManager.GetCurrentFor(((IVisualConnectionPoint)Out).Runtime);
 
             DatapointTypeFault = myDataType.IsAssignableTo(nextDataType)
-                ? DatapointTypeFault.Ok
-                : new DatapointTypeFault(DatapointTypeFaultReasons.Datapoint, myDataType.Quote(), nextDataType.Quote());
+                ? Gui.DatapointTypeFault.Ok
+                : new DatapointTypeFault(DatapointTypeFaultReasons.SubTypesOfDifferentMainTypes, myDataType.Quote(), nextDataType.Quote());
         }
 
         public override IVisualOutPoint AdaptDataTypeFor(IVisualInPoint point)

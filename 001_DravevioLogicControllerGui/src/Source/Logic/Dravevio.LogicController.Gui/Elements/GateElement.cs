@@ -15,7 +15,7 @@ namespace Dravevio.LogicController.Gui.Elements
         LicenseAgreement = "MetaInfo.GateElementLicenseAgreement",
         Keywords = "MetaInfo.GateElementKeywords",
         Version = "1.0")]
-    [ElementDescriptor(Datatype.Unknown, DefaultNameResourceLocation = "ElementText.GateElementName", ImageResourceLocation = "ElementText.GateElementImage")]
+    [ElementDescriptor(Datatype.Any, DefaultNameResourceLocation = "ElementText.GateElementName", ImageResourceLocation = "ElementText.GateElementImage")]
     public class GateElement : RuntimeElement
     {
         private MappedPoints _inOutMapping;
@@ -101,8 +101,8 @@ namespace Dravevio.LogicController.Gui.Elements
             var nextDataType = Runtime.Context.DatapointTypeManager.GetCurrentFor(((IVisualConnectionPoint)Out).Runtime);
 
             DatapointTypeFault = myDataType.IsAssignableTo(nextDataType)
-                ? DatapointTypeFault.Ok
-                : new DatapointTypeFault(DatapointTypeFaultReasons.Datapoint, myDataType.Quote(), nextDataType.Quote());
+                ? Gui.DatapointTypeFault.Ok
+                : new DatapointTypeFault(DatapointTypeFaultReasons.SubTypesOfDifferentMainTypes, myDataType.Quote(), nextDataType.Quote());
         }
 
         public override IVisualOutPoint AdaptDataTypeFor(IVisualInPoint point)

@@ -16,21 +16,21 @@ namespace Dravevio.LogicController.Gui.Elements
         LicenseAgreement = "MetaInfo.ModuloElementLicenseAgreement",
         Keywords = "MetaInfo.ModuloElementKeywords",
         Version = "1.0")]
-    [ElementDescriptor(Datatype.Unknown, DefaultNameResourceLocation = "ElementText.ModuloElementName", ImageResourceLocation = "ElementText.ModuloElementImage")]
+    [ElementDescriptor(Datatype.Any, DefaultNameResourceLocation = "ElementText.ModuloElementName", ImageResourceLocation = "ElementText.ModuloElementImage")]
     public class ModuloElement : RuntimeElement
     {
         private MappedPoints _inOutMapping;
         private static readonly Datatype[] _allowedTypes = new[]
         {
-            Datatype.Int,
-            Datatype.UnsignedInt,
-            Datatype.SignedByte,
-            Datatype.UByte,
-            Datatype.Short,
-            Datatype.UShort,
-            Datatype.Double,
-            Datatype.Float,
-            Datatype.Unknown
+            Datatype.FourByteSigned,
+            Datatype.FourByteUnsigned,
+            Datatype.OneByteSigned,
+            Datatype.OneByteUnsigned,
+            Datatype.TwoByteSigned,
+            Datatype.TwoByteUnsigned,
+            Datatype.FourByteFloat,
+            Datatype.TwoByteFloat,
+            Datatype.Any
         };
 
         public ModuloElement(string name, Circuitry.ModuloElement runtime = null)
@@ -125,7 +125,7 @@ namespace Dravevio.LogicController.Gui.Elements
                 return null; 
             }
 
-            return Ins.FirstOrDefault(inPoint => inPoint.CurrentDataType != Datatype.Unknown) ?? Ins.First();
+            return Ins.FirstOrDefault(inPoint => inPoint.CurrentDataType != Datatype.Any) ?? Ins.First();
         }
 
         public override void ValidateDatatype()

@@ -11,7 +11,7 @@ namespace Dravevio.LogicController.Gui.Elements
     using Dravevio.LogicController.Gui.UndoRedo;
     using Id = Dravevio.LogicController.Circuitry.Id;
 
-    [ElementDescriptor(Datatype.Unknown, DefaultNameResourceLocation = "ElementText.MultiplexerElementName", ImageResourceLocation = "ElementText.MultiplexerElementImage")]
+    [ElementDescriptor(Datatype.Any, DefaultNameResourceLocation = "ElementText.MultiplexerElementName", ImageResourceLocation = "ElementText.MultiplexerElementImage")]
     [MetaInformation(
         Title = "MetaInfo.MultiplexerElementTitle",
         Author = "MetaInfo.MultiplexerElementAuthor",
@@ -24,10 +24,10 @@ namespace Dravevio.LogicController.Gui.Elements
         private MappedPoints _inOutMapping;
         private static readonly Datatype[] _allowedTypes = new[]
         {
-            Datatype.UnsignedInt,
-            Datatype.UByte,
-            Datatype.UShort,
-            Datatype.Unknown
+            Datatype.FourByteUnsigned,
+            Datatype.OneByteUnsigned,
+            Datatype.TwoByteUnsigned,
+            Datatype.Any
         };
 
         public MultiplexerElement(string name, Circuitry.MultiplexerElement runtime = null)
@@ -165,7 +165,7 @@ namespace Dravevio.LogicController.Gui.Elements
             DatapointTypeFault = Inputs
                 .Cast<IVisualConnectionPoint>()
                 .Concat(Outs)
-                .Where(p => p.DataType == Datatype.Unknown && p.IsLinked)
+                .Where(p => p.DataType == Datatype.Any && p.IsLinked)
                 .ValidateDatatype(this);
         }
     }

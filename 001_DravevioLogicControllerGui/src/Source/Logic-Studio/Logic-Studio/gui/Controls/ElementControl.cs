@@ -63,7 +63,7 @@ namespace Dravevio.LogicController.Gui.Controls
         {
             var mousePositionOnScreen = this.PointFromScreen(Mouse.Position);
             var clickedItem = this.GetModelFromClientPoint(mousePositionOnScreen);
-            if (clickedItem is IVisualConnectionPoint && (clickedItem as IVisualConnectionPoint).DataType == Datatype.DT_BOOLEAN)
+            if (clickedItem is IVisualConnectionPoint && (clickedItem as IVisualConnectionPoint).DataType == Datatype.OneBit)
             {
                 (Container as ElementDrawingCanvas).MessageBus.Send(new InvertConnectionPointMessage(clickedItem as IVisualConnectionPoint));
                 return;
@@ -322,7 +322,7 @@ namespace Dravevio.LogicController.Gui.Controls
                     centerBody.Height -= subTextSize.Height;
                 }
 
-                ImageSource icon = Element.DatapointTypeFault.Reason == DatapointTypeFaultReasons.NoFault
+                ImageSource icon = Element.DatapointTypeFault.Reason == DatapointTypeFaultReasons.Ok
                     ? Element.Image
                     : StylesDictionary.Get<ImageSource>(Container, "DatapointTypeFaultImage");
                 if (IsInElementWithReadGroupAddress(Element))
@@ -376,7 +376,7 @@ namespace Dravevio.LogicController.Gui.Controls
 
         private ImageSource GetElementIcon(IVisualRuntimeElement element)
         {
-            if (element.DatapointTypeFault.Reason != DatapointTypeFaultReasons.NoFault)
+            if (element.DatapointTypeFault.Reason != DatapointTypeFaultReasons.Ok)
             {
                 return StylesDictionary.Get<ImageSource>(this.Container, "DatapointTypeFaultImage");
             }

@@ -84,7 +84,7 @@ namespace Dravevio.LogicController.Gui.Plugin.Download
             }
         }
 
-        private TimeSpan ToTimeSpan ( byte[] bytes ) => TimeSpan.FromMilliseconds ( _valueFactory.GetFor ( Datatype.Pt_VariantUnsigned3Byte ).FromKnx ( bytes ).As<uint> ( ) );
+        private TimeSpan ToTimeSpan ( byte[] bytes ) => TimeSpan.FromMilliseconds ( _valueFactory.GetFor ( Datatype.FourByteUnsigned ).FromKnx ( bytes ).As<uint> ( ) );
 
         public TimeSpan GetCycleTime ()
         {
@@ -93,7 +93,7 @@ namespace Dravevio.LogicController.Gui.Plugin.Download
 
         public uint GetEngineVersion ()
         {
-            return GetProperty ( EngineDeviceObject.RealObjectIndex, EngineDeviceObject.PropertyEngineVersion, bytes => _valueFactory.GetFor ( Datatype.Pt_VariantUnsigned3Byte ).FromKnx ( bytes ).As<uint> ( ) );
+            return GetProperty ( EngineDeviceObject.RealObjectIndex, EngineDeviceObject.PropertyEngineVersion, bytes => _valueFactory.GetFor ( Datatype.FourByteUnsigned ).FromKnx ( bytes ).As<uint> ( ) );
         }
 
         public IPAddress GetIpAddress ()
@@ -103,7 +103,7 @@ namespace Dravevio.LogicController.Gui.Plugin.Download
 
         public bool GetRunState ()
         {
-            return GetProperty ( EngineDeviceObject.RealObjectIndex, EngineDeviceObject.PropertyCalculationState, bytes => _valueFactory.GetFor ( Datatype.Pt_Switch ).FromKnx ( bytes ).As<bool> ( ) == false );
+            return GetProperty ( EngineDeviceObject.RealObjectIndex, EngineDeviceObject.PropertyCalculationState, bytes => _valueFactory.GetFor ( Datatype.OneBit ).FromKnx ( bytes ).As<bool> ( ) == false );
         }
 
         public void SetRunState ( bool running )
