@@ -6,7 +6,6 @@ namespace Dravevio.LogicController.Gui.Elements
 
 	using Dravevio.LogicController.Gui.Attributes;
 	using Dravevio.LogicController.Gui.Extensions;
-	using Dravevio.LogicController.Gui.Layers;
 	using Dravevio.LogicController.Gui.Properties;
 	using Dravevio.LogicController.Gui.UndoRedo;
 

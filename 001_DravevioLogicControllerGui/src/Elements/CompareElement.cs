@@ -7,7 +7,6 @@ namespace Dravevio.LogicController.Gui.Elements
 
 	using Dravevio.LogicController.Extensions;
 	using Dravevio.LogicController.Gui.Extensions;
-	using Dravevio.LogicController.Gui.Layers;
 	using Dravevio.LogicController.Gui.Properties;
 
 	/// <summary>Representing a compare element.</summary>

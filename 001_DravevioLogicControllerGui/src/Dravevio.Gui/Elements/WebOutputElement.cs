@@ -5,7 +5,6 @@ using Dravevio.LogicController.Circuitry;
 using Dravevio.LogicController.Gui.Commands;
 using Dravevio.LogicController.Gui.Extensions;
 using Dravevio.LogicController.Gui.UndoRedo;
-using Dravevio.LogicController.Gui.Validation;
 
 namespace Dravevio.LogicController.Gui.Elements
 {

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using Dravevio.LogicController.Gui.Annotations;
+using Dravevio.LogicController.Properties;
 using Dravevio.LogicController.Gui.Elements;
 
 namespace Dravevio.LogicController.Gui.Controls

@@ -1,6 +1,5 @@
 using System;
 using Dravevio.LogicController.Circuitry;
-using Dravevio.LogicController.Datapoints;
 
 namespace Dravevio.LogicController.Gui.Elements
 {

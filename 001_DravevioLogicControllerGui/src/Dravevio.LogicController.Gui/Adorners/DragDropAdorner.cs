@@ -5,7 +5,7 @@ namespace Dravevio.LogicController.Gui.Adorners
     using System.Windows.Documents;
     using System.Windows.Media;
 
-    using Dravevio.LogicController.Gui.Annotations;
+    using Dravevio.LogicController.Properties;
 
     public class DragDropAdorner : Adorner
     {

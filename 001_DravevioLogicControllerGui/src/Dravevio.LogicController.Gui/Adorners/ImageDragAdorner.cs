@@ -6,7 +6,7 @@ namespace Dravevio.LogicController.Gui.Adorners
     using System.Windows.Documents;
     using System.Windows.Media;
 
-    using Dravevio.LogicController.Gui.Annotations;
+    using Dravevio.LogicController.Properties;
     using Dravevio.LogicController.Gui.Behaviors;
 
     public class ImageDragAdorner : Adorner

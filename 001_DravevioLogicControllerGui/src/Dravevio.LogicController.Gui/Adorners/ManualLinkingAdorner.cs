@@ -7,7 +7,7 @@ namespace Dravevio.LogicController.Gui.Adorners
     using System.Linq;
 
     using Dravevio.LogicController.Extensions;
-    using Dravevio.LogicController.Gui.Annotations;
+    using Dravevio.LogicController.Properties;
     using Dravevio.LogicController.Gui.Commands;
     using Dravevio.LogicController.Gui.Controls;
     using Dravevio.LogicController.Gui.UndoRedo;

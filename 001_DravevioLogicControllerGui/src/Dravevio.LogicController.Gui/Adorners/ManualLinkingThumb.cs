@@ -5,7 +5,7 @@ namespace Dravevio.LogicController.Gui.Adorners
     using System.Windows.Input;
     using System.Windows.Media;
 
-    using Dravevio.LogicController.Gui.Annotations;
+    using Dravevio.LogicController.Properties;
     using Dravevio.LogicController.Gui.Controls;
 
     using Thumb = System.Windows.Controls.Primitives.Thumb;

@@ -4,7 +4,6 @@ using System.Linq;
 using Dravevio.LogicController.Circuitry;
 using Dravevio.LogicController.Gui.Attributes;
 using Dravevio.LogicController.Gui.Properties;
-using Dravevio.LogicController.Gui.Utilities;
 using Ets.Sdk.Devices.ApplicationProgram.ComObjects;
 
 namespace Dravevio.LogicController.Gui.Elements

@@ -2,7 +2,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
 {
     using Dravevio.LogicController.Circuitry;
     using Dravevio.LogicController.Extensions;
-    using Dravevio.LogicController.Gui.Annotations;
+    using Dravevio.LogicController.Properties;
     using Dravevio.LogicController.Gui.Commands;
     using Dravevio.LogicController.Gui.Elements;
     using Dravevio.LogicController.Gui.Properties;

@@ -3,7 +3,7 @@ namespace Dravevio.LogicController.Gui.Controls
     using System.Windows;
     using System.Windows.Controls;
     using Dravevio.LogicController.Circuitry;
-    using Dravevio.LogicController.Gui.Annotations;
+    using Dravevio.LogicController.Properties;
     using Dravevio.LogicController.Gui.Simulation;
 
     public class SimulationDataTemplateSelector : DataTemplateSelector

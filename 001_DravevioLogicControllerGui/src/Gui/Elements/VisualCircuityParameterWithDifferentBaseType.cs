@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Dravevio.LogicController.Elements;
 using Dravevio.LogicController.Gui.Commands;
 using Dravevio.LogicController.Gui.UndoRedo;
 using Dravevio.LogicController.ValueConverter;

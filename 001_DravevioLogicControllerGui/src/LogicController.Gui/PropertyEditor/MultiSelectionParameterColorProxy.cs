@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using Dravevio.LogicController.Gui.Annotations;
+using Dravevio.LogicController.Properties;
 using Dravevio.LogicController.Gui.Commands;
 using Dravevio.LogicController.Gui.Converter;
 using Dravevio.LogicController.Gui.Elements;

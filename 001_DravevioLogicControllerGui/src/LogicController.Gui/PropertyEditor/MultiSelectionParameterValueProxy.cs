@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using Dravevio.LogicController.Extensions;
-using Dravevio.LogicController.Gui.Annotations;
+using Dravevio.LogicController.Properties;
 using Dravevio.LogicController.Gui.Commands;
 using Dravevio.LogicController.Gui.Elements;
 using Dravevio.LogicController.Gui.Properties;

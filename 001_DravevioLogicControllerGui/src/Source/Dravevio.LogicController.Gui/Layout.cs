@@ -4,6 +4,7 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using Dravevio.LogicController.Circuitry;
 using Dravevio.LogicController.Gui.Commands;
+using Dravevio.LogicController.Gui.Elements;
 using Dravevio.LogicController.Extensions;
 
 namespace Dravevio.LogicController.Gui

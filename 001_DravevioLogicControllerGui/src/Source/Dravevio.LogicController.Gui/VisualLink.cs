@@ -9,6 +9,7 @@ using System.Windows.Media;
 using Dravevio.LogicController.Circuitry;
 using Dravevio.LogicController.Extensions;
 using Dravevio.LogicController.Gui.Commands;
+using Dravevio.LogicController.Gui.Elements;
 using Dravevio.LogicController.Gui.Attributes;
 using Dravevio.LogicController.Gui.Extensions;
 using Dravevio.LogicController.Gui.Properties;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Dravevio.LogicController.Circuitry;
-using Dravevio.LogicController.Gui.Elements.ConnectionPoints;
 using Dravevio.LogicController.Gui.Extensions;
 using Dravevio.LogicController.Gui.Properties;
 using Dravevio.LogicController.RuntimeData;

@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Windows;
 using Dravevio.LogicController.Circuitry;
 using Dravevio.LogicController.Extensions;
-using Dravevio.LogicController.Gui.Elements.ConnectionPoints;
 using Dravevio.LogicController.Gui.Extensions;
 using Dravevio.LogicController.Gui.Simulation;
 using Dravevio.LogicController.RuntimeData;

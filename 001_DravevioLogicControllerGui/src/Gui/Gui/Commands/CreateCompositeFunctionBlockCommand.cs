@@ -71,7 +71,7 @@ namespace Dravevio.LogicController.Gui.Commands
       }
 
       private readonly MetaInformation _metaInfo;
-      private readonly Elements.Layout _sourceLayout;
+      private readonly Gui.Layout _sourceLayout;
       private readonly List<IObject> _items;
       private readonly Dravevio.LogicController.Gui.CFB.CompositeFunctionBlocks _compositeFunctionBlocks;
 
@@ -80,7 +80,7 @@ namespace Dravevio.LogicController.Gui.Commands
       public CreateCompositeFunctionBlockCommand(
          MetaInformation metaInfo,
          IEnumerable<IObject> items,
-         Elements.Layout sourceLayout,
+         Gui.Layout sourceLayout,
          Gui.CFB.CompositeFunctionBlocks compositeFunctionBlocks)
       {
          _metaInfo = metaInfo;
@@ -147,7 +147,7 @@ namespace Dravevio.LogicController.Gui.Commands
       {
          UndoManager = null;
 
-         var dummy = new Elements.Layout(
+         var dummy = new Gui.Layout(
             "CFB",
             new Circuitry.Context(_sourceLayout.Context.ComObjectProvider, 
             _sourceLayout.Context.WebComObjectProvider,

@@ -3,7 +3,6 @@ using Dravevio.LogicController.Gui.Attributes;
 using Dravevio.LogicController.Gui.Extensions;
 using Dravevio.LogicController.Gui.Properties;
 using System.ComponentModel;
-using Dravevio.LogicController.Types.ObjectServer;
 using Id = Dravevio.LogicController.Circuitry.Id;
 using Dravevio.LogicController.Circuitry;
 

@@ -5,7 +5,6 @@ using Dravevio.LogicController.Gui.Attributes;
 using Dravevio.LogicController.Gui.Extensions;
 using Dravevio.LogicController.Gui.Properties;
 using Dravevio.LogicController.Gui.Simulation;
-using Dravevio.LogicController.Types.ObjectServer;
 using Id = Dravevio.LogicController.Circuitry.Id;
 using Dravevio.LogicController.Circuitry;
 

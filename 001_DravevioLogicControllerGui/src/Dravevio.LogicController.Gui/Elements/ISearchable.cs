@@ -1,0 +1,11 @@
+namespace Dravevio.LogicController.Gui.Elements
+{
+    /// <summary>
+    /// An object that the search finds by its name (and its remark).
+    /// </summary>
+    public interface ISearchable : IObject
+    {
+        bool IsSearchResult { get; }
+        void EvaluateSearchMatch(string query, bool includeRemark);
+    }
+}

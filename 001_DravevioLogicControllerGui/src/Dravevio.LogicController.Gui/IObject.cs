@@ -1,0 +1,14 @@
+using Dravevio.LogicController.Circuitry;
+
+namespace Dravevio.LogicController.Gui
+{
+    /// <summary>
+    /// An object of the layout that can be selected, cut and found by its name.
+    /// </summary>
+    public interface IObject : IId
+    {
+        string Name { get; set; }
+        bool IsSelected { get; set; }
+        bool IsCut { get; set; }
+    }
+}

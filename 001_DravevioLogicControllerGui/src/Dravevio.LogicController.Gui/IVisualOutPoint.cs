@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using Dravevio.LogicController.Circuitry;
+using Dravevio.LogicController.Gui.Elements;
+
+namespace Dravevio.LogicController.Gui
+{
+    /// <summary>
+    /// The out of a visual element.
+    /// </summary>
+    public interface IVisualOutPoint : IVisualConnectionPoint, INotifyPropertyChanged
+    {
+        IOutPoint RuntimeOut { get; }
+        List<Id> LinkIds { get; }
+        object Value { get; set; }
+        bool CanEditVisibility { get; set; }
+    }
+}
