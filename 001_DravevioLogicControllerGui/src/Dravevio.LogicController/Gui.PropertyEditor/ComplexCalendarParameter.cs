@@ -39,7 +39,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
         private bool _durationUntilAsSocket;
         private CalendarRecurrenceType _recurrenceType;
 
-        private ComplexCalendarElement Element { get; set; }
+        private Gui.Elements.ComplexCalendarElement Element { get; set; }
         private ICommandCreator CommandCreator { get; set; }
 
         public ComplexCalendarParameter(ComplexCalendarParameter toCopy)
@@ -54,7 +54,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
             }
         }
 
-        public ComplexCalendarParameter(ComplexCalendarElement element, ICommandCreator commandCreator, DatapointTypeManager datapointTypeManager)
+        public ComplexCalendarParameter(Gui.Elements.ComplexCalendarElement element, ICommandCreator commandCreator, DatapointTypeManager datapointTypeManager)
             : base(element, commandCreator, datapointTypeManager)
         {
             Element = element;
@@ -175,7 +175,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
         {
             if (Element != null)
             {
-                return CommandCreator.Create<ComplexCalendarUpdateCommand, ComplexCalendarElement, ComplexCalendarParameter, ICommandCreator, DatapointTypeManager, Action>(
+                return CommandCreator.Create<ComplexCalendarUpdateCommand, Gui.Elements.ComplexCalendarElement, ComplexCalendarParameter, ICommandCreator, DatapointTypeManager, Action>(
                     Element, this, CommandCreator, DatapointTypeManager, () =>
                         {
                             OnPropertyChanged(() => DisplayText);

@@ -12,14 +12,14 @@ namespace Dravevio.LogicController.Gui.Commands
 {
     public class ComplexCalendarUpdateCommand : UndoableCommand
     {
-        private readonly ComplexCalendarElement                    _element;
+        private readonly Gui.Elements.ComplexCalendarElement                    _element;
         private readonly ICommandCreator                           _commandCreator;
         private readonly DatapointTypeManager                      _datapointTypeManager;
         private readonly System.Action                             _postExecution;
         private readonly ComplexCalendarParameter                  _oldParameters;
         private readonly ComplexCalendarParameter                  _parameter;
 
-        public ComplexCalendarUpdateCommand(ComplexCalendarElement element,
+        public ComplexCalendarUpdateCommand(Gui.Elements.ComplexCalendarElement element,
                                             ComplexCalendarParameter parameter,
                                             ICommandCreator commandCreator,
                                             DatapointTypeManager datapointTypeManager,
