@@ -1,4 +1,3 @@
-using System.ComponentModel;
 using Dravevio.LogicController.Circuitry;
 using Dravevio.LogicController.Gui.Elements;
 
@@ -7,7 +6,7 @@ namespace Dravevio.LogicController.Gui
     /// <summary>
     /// The in of a visual element.
     /// </summary>
-    public interface IVisualInPoint : IVisualConnectionPoint, INotifyPropertyChanged
+    public interface IVisualInPoint : IVisualConnectionPoint
     {
         IInPoint RuntimeIn { get; }
         Id LinkId { get; set; }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.ComponentModel;
 using Dravevio.LogicController.Circuitry;
 using Dravevio.LogicController.Gui.Elements;
 
@@ -8,7 +7,7 @@ namespace Dravevio.LogicController.Gui
     /// <summary>
     /// The out of a visual element.
     /// </summary>
-    public interface IVisualOutPoint : IVisualConnectionPoint, INotifyPropertyChanged
+    public interface IVisualOutPoint : IVisualConnectionPoint
     {
         IOutPoint RuntimeOut { get; }
         List<Id> LinkIds { get; }

@@ -3,6 +3,7 @@ namespace Dravevio.LogicController.Gui.Elements
   using System;
 
   using Dravevio.LogicController.Circuitry;
+  using Dravevio.LogicController.Extensions;
 
   public class DatatypeQueryProvider : IDatatypeQueryProvider
   {

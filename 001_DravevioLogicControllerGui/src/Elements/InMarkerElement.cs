@@ -107,7 +107,7 @@ namespace Dravevio.LogicController.Gui.Elements
       return ElementText.InMarkerElementOutPointShortName;
     }
 
-    public static IVisualElement Create(Layout layout, Datatype a)
+    public static IVisualElement Create(Gui.Layout layout, Datatype a)
     {
       return new InMarkerElement(Names.New<InMarkerElement>(layout.Elements));
     }

@@ -43,7 +43,7 @@ namespace Dravevio.LogicController.Gui.Elements
       return ElementText.OrElementOutPointShortNameName;
     }
 
-    public static IVisualElement Create(Layout layout, Datatype a)
+    public static IVisualElement Create(Gui.Layout layout, Datatype a)
     {
       return new OrElement(Names.New<OrElement>(layout.Elements));
     }

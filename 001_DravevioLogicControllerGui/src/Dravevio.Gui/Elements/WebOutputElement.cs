@@ -17,7 +17,7 @@ namespace Dravevio.LogicController.Gui.Elements
     {
         private uint _index;
 
-        public WebOutputElement(string name, Circuitry.WebOutputElement runtime = null, Datatype datatype = Datatype.OneBit) : base(runtime ?? new Circuitry.WebOutputElement(name, datatype: datatype))
+        public WebOutputElement(string name, Circuitry.WebOutputElement runtime = null, Datatype datatype = Datatype.OneBit) : base(runtime ?? new Circuitry.WebOutputElement(name, dataType: datatype))
         {
             Index = new VisualCircuityParameter<uint>(
                 TypedRuntime<Circuitry.WebOutputElement>().Index,

@@ -20,7 +20,7 @@ namespace Dravevio.LogicController.Gui.Elements
     [ElementDescriptor(new Datatype[] { }, DefaultNameResourceLocation = @"ElementText.ConverterElementName", ImageResourceLocation = @"ElementText.ConverterElementImage")]
     public partial class ConverterElement : RuntimeElement
     {
-        private readonly Datatype[] _allowedTypes;
+        private readonly Datatype[] _allowedTypes = { Datatype.OneByteUnsigned, Datatype.OneByteSigned, Datatype.TwoByteUnsigned, Datatype.TwoByteSigned, Datatype.TwoByteFloat, Datatype.FourByteUnsigned, Datatype.FourByteSigned, Datatype.FourByteFloat, Datatype.Any };
 
         protected override string OutPointNameProvider(int index)
         {

@@ -3,7 +3,7 @@ namespace Dravevio.LogicController.Gui.Elements
     /// <summary>
     /// An object that the search finds by its name (and its remark).
     /// </summary>
-    public interface ISearchable : IObject
+    public interface ISearchable : IVisualElement
     {
         bool IsSearchResult { get; }
         void EvaluateSearchMatch(string query, bool includeRemark);

@@ -28,7 +28,7 @@ namespace Dravevio.LogicController.Gui.Elements
         SimulationConnectionPointData SimulationInformation { get; }
         bool CanBeLinkedWithDatatype(Datatype thisType);
         void UpdateCurrentDataType(DataTypeInfo info);
-        void UpdateCurrentDataType(IDatapointType type, IDatapointSubtype subtype);
+        void UpdateCurrentDataType(IDatapointType type, IDatapointSubtype subtype = null);
         void CloneFrom(IVisualConnectionPoint source);
         void LinkStateChanged();
         void Raise<T>(Expression<Func<T>> propertyExpression);

@@ -14,7 +14,6 @@ namespace Dravevio.LogicController.Gui.Elements
         double MinWidth { get; }
         double MinHeight { get; }
         int ZIndex { get; }
-        bool IsEditMode { get; set; }
         string Remark { get; set; }
         MetaInformation MetaInfo { get; }
         IVisualElement Clone(Func<string> nameProvider);

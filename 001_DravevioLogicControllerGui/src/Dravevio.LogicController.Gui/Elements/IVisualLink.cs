@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Windows;
 
 namespace Dravevio.LogicController.Gui.Elements
@@ -8,13 +7,12 @@ namespace Dravevio.LogicController.Gui.Elements
     /// <summary>
     /// A link drawn between an out and an in, standing for the link of the runtime.
     /// </summary>
-    public interface IVisualLink : IObject, INotifyPropertyChanged
+    public interface IVisualLink : IObject
     {
         IVisualInPoint InPoint { get; }
         IVisualOutPoint OutPoint { get; }
         ILink Runtime { get; }
         string Remark { get; set; }
-        bool IsEditMode { get; set; }
         Point Position { get; set; }
         ObservableCollection<Point> Route { get; set; }
         IEnumerable<Point> SnapPoints { get; }

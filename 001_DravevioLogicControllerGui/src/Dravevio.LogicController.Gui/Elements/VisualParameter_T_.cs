@@ -16,7 +16,7 @@ namespace Dravevio.LogicController.Gui.Elements
             string name,
             IVisualRuntimeElement element,
             bool isVisible = true,
-            string desciption = null,
+            string description = null,
             T defaultValue = default(T),
             T minValue = default(T),
             T maxValue = default(T))
@@ -24,7 +24,7 @@ namespace Dravevio.LogicController.Gui.Elements
             _getter = getter;
             _setter = setter;
             Name = name;
-            Description = desciption;
+            Description = description;
             IsVisible = isVisible;
             DefaultValue = defaultValue;
             MinValue = minValue;

@@ -287,13 +287,15 @@ namespace Dravevio.LogicController.Gui.Elements
             }
         }
 
-        public IEnumerable<IVisualInPoint> Ins
+        public ObservableCollection<IVisualInPoint> Ins
         {
             get
             {
                 return _ins;
             }
         }
+
+        IEnumerable<IVisualInPoint> IVisualRuntimeElement.Ins { get { return Ins; } }
 
         public virtual IEnumerable<IVisualInPoint> ConfigurableIns
         {
@@ -303,13 +305,15 @@ namespace Dravevio.LogicController.Gui.Elements
             }
         }
 
-        public IEnumerable<IVisualOutPoint> Outs
+        public ObservableCollection<IVisualOutPoint> Outs
         {
             get
             {
                 return _outs;
             }
         }
+
+        IEnumerable<IVisualOutPoint> IVisualRuntimeElement.Outs { get { return Outs; } }
 
         public void EvaluateSearchMatch(string query, bool includeRemark)
         {

@@ -77,7 +77,7 @@ namespace Dravevio.LogicController.Gui.Elements
         public Datatype DataType { get { return _point.DataType; } }
         public virtual Datatype CurrentDataType { get { return Element.Runtime.Context.DatapointTypeManager.GetCurrentFor(_point).Type.AsDataType(); } set { } }
 
-        public void UpdateCurrentDataType(IDatapointType type, IDatapointSubtype subtype)
+        public void UpdateCurrentDataType(IDatapointType type, IDatapointSubtype subtype = null)
         {
             UpdateCurrentDataType(DataTypeInfo.For(type, subtype));
         }

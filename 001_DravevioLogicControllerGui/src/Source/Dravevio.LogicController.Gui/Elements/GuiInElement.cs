@@ -27,7 +27,7 @@ namespace Dravevio.LogicController.Gui.Elements
                     ElementText.GuiInElementShortDescriptionParameterName,
                     this,
                     description: ElementText.GuiInElementShortDescriptionParameterDescription,
-                    initialValue: ElementText.GuiInElementDefaulShortDescription);
+                    defaultValue: ElementText.GuiInElementDefaulShortDescription);
             LongDescription =
                 new VisualParameter<string>(
                     () => _longDescription,
@@ -35,13 +35,13 @@ namespace Dravevio.LogicController.Gui.Elements
                     ElementText.GuiInElementLongDescriptionParameterName,
                     this,
                     description: ElementText.GuiInElementLongDescriptionParameterDescription,
-                    initialValue: ElementText.GuiInElementDefaulLongDescription);
+                    defaultValue: ElementText.GuiInElementDefaulLongDescription);
             Index = new VisualCircuityParameter<byte>(TypedRuntime<Circuitry.GuiInElement>().Index,
                 ElementText.GuiInElementIndexParameterName,
                 description: ElementText.GuiInElementIndexParameterDescription,
-                minValue: byte.MinValue,
-                maxValue: byte.MaxValue,
-                visualElement: this);
+                min: byte.MinValue,
+                max: byte.MaxValue,
+                element: this);
         }
 
         

@@ -26,7 +26,7 @@ namespace Dravevio.LogicController.Gui.Elements
                     ElementText.GuiOutElementShortDescriptionParameterName,
                     this,
                     description: ElementText.GuiOutElementShortDescriptionParameterDescription,
-                    initialValue: ElementText.GuiOutElementDefaulShortDescription);
+                    defaultValue: ElementText.GuiOutElementDefaulShortDescription);
             LongDescription =
                 new VisualParameter<string>(
                     () => _longDescription,
@@ -34,13 +34,13 @@ namespace Dravevio.LogicController.Gui.Elements
                     ElementText.GuiOutElementLongDescriptionParameterName,
                     this,
                     description: ElementText.GuiOutElementLongDescriptionParameterDescription,
-                    initialValue: ElementText.GuiOutElementDefaulLongDescription);
+                    defaultValue: ElementText.GuiOutElementDefaulLongDescription);
             Index = new VisualCircuityParameter<byte>(TypedRuntime<Circuitry.GuiOutElement>().Index,
                 ElementText.GuiInElementIndexParameterName,
                 description: ElementText.GuiInElementIndexParameterDescription,
-                minValue: byte.MinValue,
-                maxValue: byte.MaxValue,
-                visualElement: this);
+                min: byte.MinValue,
+                max: byte.MaxValue,
+                element: this);
         }
 
         public IVisualParameter ShortDescription { get; private set; }

@@ -1,5 +1,6 @@
 namespace Dravevio.LogicController.Gui.Extensions
 {
+  using System;
   using System.Collections;
   using System.Collections.Generic;
   using System.Linq;
@@ -39,6 +40,11 @@ namespace Dravevio.LogicController.Gui.Extensions
       }
 
       return new XAttribute( attributeName, @this );
+    }
+
+    public static void NotNull( this object @this, Action doThis )
+    {
+      If.NotNull( @this, doThis );
     }
   }
 }

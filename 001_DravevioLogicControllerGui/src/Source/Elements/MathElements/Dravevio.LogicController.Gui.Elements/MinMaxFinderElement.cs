@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Dravevio.LogicController.Circuitry;
 using Dravevio.LogicController.Gui.Attributes;
 using Dravevio.LogicController.Gui.Extensions;
 using Dravevio.LogicController.Gui.Properties;

@@ -61,7 +61,7 @@ namespace Dravevio.LogicController.Gui.Elements
             return ElementText.ABSElementOutPointShortName;
         }
 
-        public static IVisualElement Create(Layout layout, Datatype a)
+        public static IVisualElement Create(Gui.Layout layout, Datatype a)
         {
             return new AbsElement(Names.New<AbsElement>(layout.Elements));
         }

@@ -128,7 +128,7 @@ namespace Dravevio.LogicController.Gui.Elements
             return ElementText.DelayElementOutPointShortName;
         }
 
-        public static IVisualElement Create(Layout layout, Datatype a)
+        public static IVisualElement Create(Gui.Layout layout, Datatype a)
         {
             return new DelayElement(Names.New<DelayElement>(layout.Elements));
         }

@@ -26,7 +26,7 @@ namespace Dravevio.LogicController.Gui.Elements
             ControlTriggersCalculation = new VisualCircuityParameter<bool>(
                 TypedRuntime<Circuitry.GateElement>().ControlTriggersCalculation,
                 ElementText.GateElementControlTriggersCalculationParameterName,
-                valueDescription: ElementText.GateElementControlTriggersCalculationParameterDescription);
+                description: ElementText.GateElementControlTriggersCalculationParameterDescription);
         }
 
         protected override string OutPointNameProvider(int index)
@@ -68,7 +68,7 @@ namespace Dravevio.LogicController.Gui.Elements
             return ElementText.GateElementOutPointShortName;
         }
 
-        public static IVisualElement Create(Layout layout, Datatype a)
+        public static IVisualElement Create(Gui.Layout layout, Datatype a)
         {
             return new GateElement(Names.New<GateElement>(layout.Elements));
         }

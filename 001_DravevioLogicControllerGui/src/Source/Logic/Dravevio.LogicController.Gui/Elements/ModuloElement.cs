@@ -108,7 +108,7 @@ namespace Dravevio.LogicController.Gui.Elements
 
         }
 
-        public static IVisualElement Create(Layout layout, Datatype a)
+        public static IVisualElement Create(Gui.Layout layout, Datatype a)
         {
             return new ModuloElement(Names.New<ModuloElement>(layout.Elements));
         }

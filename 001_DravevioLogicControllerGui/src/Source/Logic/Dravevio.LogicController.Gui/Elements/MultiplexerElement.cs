@@ -50,11 +50,11 @@ namespace Dravevio.LogicController.Gui.Elements
                 },
                 PropertyEditorText.InputCountText,
                 this,
-                doHideProerty: true,
+                isVisible: true,
                 description: PropertyEditorText.InputCountDescription,
-                minimum: 0,
-                hardMinimum: 2,
-                hardMaximum: 16);
+                defaultValue: 0,
+                minValue: 2,
+                maxValue: 16);
         }
 
         public VisualParameter<uint> InCount { get; set; }
@@ -137,7 +137,7 @@ namespace Dravevio.LogicController.Gui.Elements
             get { return Ins.First(); }
         }
 
-        public static IVisualElement Create(Layout layout, Datatype a)
+        public static IVisualElement Create(Gui.Layout layout, Datatype a)
         {
             return new MultiplexerElement(Names.New<MultiplexerElement>(layout.Elements));
         }
