@@ -75,7 +75,7 @@ namespace Dravevio.LogicController.Gui.RealTimeVisualization
                 case ErrorCode.Ok:
                     break;
 
-                case ErrorCode.NotTheSameDownloadedApplication:
+                case ErrorCode.DifferentHash:
                     throw new RealTimeVisualizerException(DownloadText.RealTimeErrorDifferenrHash);
 
                 default:

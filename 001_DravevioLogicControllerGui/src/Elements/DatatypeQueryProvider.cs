@@ -3,6 +3,7 @@ namespace Dravevio.LogicController.Gui.Elements
   using System;
 
   using Dravevio.LogicController.Circuitry;
+  using Dravevio.LogicController.Extensions;
 
   public class DatatypeQueryProvider : IDatatypeQueryProvider
   {
@@ -63,7 +64,7 @@ namespace Dravevio.LogicController.Gui.Elements
       }
 
       var info = Manager.GetCurrentFor(point.Runtime);
-      if (info.Type.AsDataType() != Datatype.Undefined)
+      if (info.Type.AsDataType() != Datatype.Any)
       {
         return info;
       }
@@ -94,7 +95,7 @@ namespace Dravevio.LogicController.Gui.Elements
         foreach (var link in point.LinkIds)
         {
           var info = GetFor(Repository.Lookup<IVisualLink>(link).InPoint, visited);
-          if (info.Type.AsDataType() != Datatype.Undefined)
+          if (info.Type.AsDataType() != Datatype.Any)
           {
             return info;
           }
@@ -109,7 +110,7 @@ namespace Dravevio.LogicController.Gui.Elements
       if (point.IsLinked)
       {
         var info = GetFor(Repository.Lookup<IVisualLink>(point.LinkId).OutPoint, visited);
-        if (info.Type.AsDataType() != Datatype.Undefined)
+        if (info.Type.AsDataType() != Datatype.Any)
         {
           return info;
         }

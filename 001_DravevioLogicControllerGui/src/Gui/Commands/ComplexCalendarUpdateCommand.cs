@@ -11,14 +11,14 @@ namespace Dravevio.LogicController.Gui.Commands
 {
     public class ComplexCalendarUpdateCommand : UndoableCommand
     {
-        private readonly ComplexCalendarElement                    _element;
+        private readonly Gui.Elements.ComplexCalendarElement                    _element;
         private readonly ICommandCreator                           _commandCreator;
         private readonly DatapointTypeManager                      _datapointTypeManager;
         private readonly System.Action                             _postExecution;
         private readonly ComplexCalendarParameter                  _oldParameters;
         private readonly ComplexCalendarParameter                  _parameter;
 
-        public ComplexCalendarUpdateCommand(ComplexCalendarElement element,
+        public ComplexCalendarUpdateCommand(Gui.Elements.ComplexCalendarElement element,
                                             ComplexCalendarParameter parameter,
                                             ICommandCreator commandCreator,
                                             DatapointTypeManager datapointTypeManager,
@@ -66,7 +66,7 @@ namespace Dravevio.LogicController.Gui.Commands
             switch (parameters.RecurrenceType)
             {
                 case CalendarRecurrenceType.Daily:
-                    visibilityEmw.For(_element.Day, parameters.DailyDaysAsSocket && parameters.DailyRecurence == CalendarRecurenceDailyType.DaysForArrangement)
+                    visibilityEmw.For(_element.Day, parameters.DailyDaysAsSocket && parameters.DailyRecurence == CalendarRecurenceDailyType.EveryXDays)
                                  .MakeInvisible( _element.Week
                                                , _element.Month
                                                , _element.Year);
@@ -125,7 +125,7 @@ namespace Dravevio.LogicController.Gui.Commands
             }
 
             _element.Begin.SetValueForInvisibleUntyped(parameters.Begin, _datapointTypeManager);
-            if (parameters.DurationType == CalendarDurationType.For)
+            if (parameters.DurationType == CalendarDurationType.WithEnd)
             {
                 _element.Until.SetValueForInvisibleUntyped(parameters.Until, _datapointTypeManager);
             }

@@ -15,7 +15,7 @@ namespace Dravevio.LogicController.Gui.Elements
         LicenseAgreement = "MetaInfo.GateElementLicenseAgreement",
         Keywords = "MetaInfo.GateElementKeywords",
         Version = "1.0")]
-    [ElementDescriptor(Datatype.Unknown, DefaultNameResourceLocation = "ElementText.GateElementName", ImageResourceLocation = "ElementText.GateElementImage")]
+    [ElementDescriptor(Datatype.Any, DefaultNameResourceLocation = "ElementText.GateElementName", ImageResourceLocation = "ElementText.GateElementImage")]
     public class GateElement : RuntimeElement
     {
         private MappedPoints _inOutMapping;
@@ -26,7 +26,7 @@ namespace Dravevio.LogicController.Gui.Elements
             ControlTriggersCalculation = new VisualCircuityParameter<bool>(
                 TypedRuntime<Circuitry.GateElement>().ControlTriggersCalculation,
                 ElementText.GateElementControlTriggersCalculationParameterName,
-                valueDescription: ElementText.GateElementControlTriggersCalculationParameterDescription);
+                description: ElementText.GateElementControlTriggersCalculationParameterDescription);
         }
 
         protected override string OutPointNameProvider(int index)
@@ -68,7 +68,7 @@ namespace Dravevio.LogicController.Gui.Elements
             return ElementText.GateElementOutPointShortName;
         }
 
-        public static IVisualElement Create(Layout layout, Datatype a)
+        public static IVisualElement Create(Gui.Layout layout, Datatype a)
         {
             return new GateElement(Names.New<GateElement>(layout.Elements));
         }
@@ -101,8 +101,8 @@ namespace Dravevio.LogicController.Gui.Elements
             var nextDataType = Runtime.Context.DatapointTypeManager.GetCurrentFor(((IVisualConnectionPoint)Out).Runtime);
 
             DatapointTypeFault = myDataType.IsAssignableTo(nextDataType)
-                ? DatapointTypeFault.Ok
-                : new DatapointTypeFault(DatapointTypeFaultReasons.Datapoint, myDataType.Quote(), nextDataType.Quote());
+                ? Gui.DatapointTypeFault.Ok
+                : new DatapointTypeFault(DatapointTypeFaultReasons.SubTypesOfDifferentMainTypes, myDataType.Quote(), nextDataType.Quote());
         }
 
         public override IVisualOutPoint AdaptDataTypeFor(IVisualInPoint point)
