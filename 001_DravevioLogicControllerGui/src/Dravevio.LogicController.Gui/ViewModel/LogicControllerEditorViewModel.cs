@@ -11,10 +11,8 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Dravevio.LogicController.Circuitry;
-using Dravevio.LogicController.CommonTypes;
 using Dravevio.LogicController.Download;
 using Dravevio.LogicController.Engine;
-using Dravevio.LogicController.Engine.Circuitry;
 using Dravevio.LogicController.Extensions;
 using Dravevio.LogicController.Gui.CFB;
 using Dravevio.LogicController.Gui.Commands;
@@ -633,7 +631,7 @@ namespace Dravevio.LogicController.Gui.ViewModel
 		private void OnDeleteCompositeBlockMessage(DeleteCompositeBlockMessage message)
 		{
 			var deleteCompositeFunctionBlockCommand = new DeleteCompositeFunctionBlockCommand(message.Descriptor, MessageBus, _compositeFunctionBlocks);
-			ValidationResult canExecute = deleteCompositeFunctionBlockCommand.CanExecute();
+			UndoRedo.ValidationResult canExecute = deleteCompositeFunctionBlockCommand.CanExecute();
 
 			if (canExecute.Success)
 			{
@@ -645,7 +643,7 @@ namespace Dravevio.LogicController.Gui.ViewModel
 		{
 			var metaInfo = new MetaInformation();
 			var command = _commandCreator.Create<CreateCompositeFunctionBlockCommand, MetaInformation, IEnumerable<IObject>, Layout, CompositeFunctionBlocks>(metaInfo, _currentWorksheet.SelectedItems,  _layout, _compositeFunctionBlocks);
-			ValidationResult result = command.CanExecute();
+			UndoRedo.ValidationResult result = command.CanExecute();
 
 			var vm = new CompositeFunctionBlockViewModel(metaInfo, _compositeFunctionBlocks, true, false);
 
@@ -664,7 +662,7 @@ namespace Dravevio.LogicController.Gui.ViewModel
 			}
 			else
 			{
-				MessageBus.Send(new UserFeedbackMessage(result.Message, MessageBoxButton.OK, MessageBoxImage.Error));
+				MessageBus.Send(new UserFeedbackMessage(result.ToString(), MessageBoxButton.OK, MessageBoxImage.Error));
 			}
 		}
 
