@@ -47,13 +47,13 @@ namespace Dravevio.LogicController.Gui
         {
             var view = new StatisticsView { DataContext = message.Collector, Owner = Window.GetWindow(this) };
             view.WarningMessage.Text = message.Collector.IsValid ? string.Empty : "The layout exceeds what the device holds.";
-            view.ShowDialog();
+            RestoreFocus.Keep(this, () => view.ShowDialog());
         }
 
         private void ShowAbout()
         {
             var name = Assembly.GetExecutingAssembly().GetName();
-            MessageBox.Show(Window.GetWindow(this), string.Format("{0} {1}", name.Name, name.Version), string.Empty, MessageBoxButton.OK, MessageBoxImage.Information);
+            RestoreFocus.Keep(this, () => MessageBox.Show(Window.GetWindow(this), string.Format("{0} {1}", name.Name, name.Version), string.Empty, MessageBoxButton.OK, MessageBoxImage.Information));
         }
 
         private void ShowDragImage(DragImageMessage message)

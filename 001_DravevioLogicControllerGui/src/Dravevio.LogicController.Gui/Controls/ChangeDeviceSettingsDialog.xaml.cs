@@ -1,4 +1,5 @@
 using System.Windows;
+using Dravevio.LogicController.Gui.Extensions;
 using Dravevio.LogicController.Gui.ViewModel;
 
 namespace Dravevio.LogicController.Gui.Controls
@@ -8,6 +9,7 @@ namespace Dravevio.LogicController.Gui.Controls
         public ChangeDeviceSettingsDialog()
         {
             InitializeComponent();
+            SourceInitialized += (sender, args) => this.HideMinimizeAndMaximizeButtons();
         }
 
         private void OkButton_OnClick(object sender, RoutedEventArgs e)

@@ -1,4 +1,5 @@
 using System.Windows;
+using Dravevio.LogicController.Gui.Extensions;
 
 namespace Dravevio.LogicController.Gui.Controls
 {
@@ -7,6 +8,7 @@ namespace Dravevio.LogicController.Gui.Controls
         public CompositeFunctionBlockDialog()
         {
             InitializeComponent();
+            SourceInitialized += (sender, args) => this.HideMinimizeAndMaximizeButtons();
         }
 
         private void OkButton_OnClick(object sender, RoutedEventArgs e)
