@@ -24,7 +24,7 @@ namespace Dravevio.LogicController.Gui.Behaviors
             if (_events == null)
             {
                 _events = new ControlEventGuard(AssociatedObject)
-                    .WithLoaded(AssociatedObject_Loaded)
+                    .WithLoaded(AssociatedObject_Loaded, false)
                     .Run();
             }
 
