@@ -50,6 +50,24 @@ namespace Dravevio.LogicController.Gui.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Value.
         /// </summary>
+        internal static string CounterElementValue {
+            get {
+                return ResourceManager.GetString("CounterElementValue", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Remaining time.
+        /// </summary>
+        internal static string DelayElementRemaining {
+            get {
+                return ResourceManager.GetString("DelayElementRemaining", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Value.
+        /// </summary>
         internal static string InElementValue {
             get {
                 return ResourceManager.GetString("InElementValue", resourceCulture);
@@ -62,6 +80,24 @@ namespace Dravevio.LogicController.Gui.Properties {
         internal static string PidControllerElementIntegralValue {
             get {
                 return ResourceManager.GetString("PidControllerElementIntegralValue", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to State.
+        /// </summary>
+        internal static string RsFlipFlopElementState {
+            get {
+                return ResourceManager.GetString("RsFlipFlopElementState", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Remaining time.
+        /// </summary>
+        internal static string StaircaseLightElementRemaining {
+            get {
+                return ResourceManager.GetString("StaircaseLightElementRemaining", resourceCulture);
             }
         }
         
