@@ -19,6 +19,7 @@ namespace Dravevio.LogicController.Circuitry
 
         public void Compute()
         {
+            _element.FollowClock();
             _element.Ins.Cast<CompositeInPoint>().Foreach(point => point.CorrespondingElement.Out.Value = point.Value);
 
             var calculated = new Dictionary<Id, bool>();

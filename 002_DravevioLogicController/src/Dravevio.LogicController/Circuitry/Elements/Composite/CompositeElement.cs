@@ -40,8 +40,8 @@ namespace Dravevio.LogicController.Circuitry
         public void SetTemplate(IElementTemplate template, IDatapointProvider datapointProvider, Dictionary<Id, Id> templateIdMappings)
         {
             _template = template;
-            _templateIdMappings = new Dictionary<Id, Id>(templateIdMappings ?? _templateIdMappings);
-            _content = new Context(new ComObjectSourceProvider(0), new WebComObjectSourceProvider(), datapointProvider, Context == null ? null : Context.DateTimeProvider);
+            _templateIdMappings = new Dictionary<Id, Id>(templateIdMappings ?? new Dictionary<Id, Id>());
+            _content = new Context(new ComObjectSourceProvider(0), new WebComObjectSourceProvider(), datapointProvider);
 
             new NikkiLoader(_content.ComObjectProvider, _content.WebComObjectProvider, datapointProvider, (stream, _) => new XmlRuntimeInfoProvider(stream))
                 .LoadInto(ContentWithMappedIds(), new Layout(_content));
@@ -85,13 +85,15 @@ namespace Dravevio.LogicController.Circuitry
 
         protected override IComputable CreateComputer()
         {
-            if (_content != null && _content.DateTimeProvider != Context.DateTimeProvider)
-            {
-                // the content computes with the clock of the layout the block is bound to
-                _content.DateTimeProvider = Context.DateTimeProvider;
-                Repository.GetAll<IElement>().Foreach(element => element.Bind(_content));
-            }
             return new CompositeComputer(this);
+        }
+
+        /// <summary>
+        /// The content computes with the clock of the layout the block is in (the editor's simulation brings its own)
+        /// </summary>
+        internal void FollowClock()
+        {
+            _content.DateTimeProvider = Context.DateTimeProvider;
         }
 
         public bool RequiresRecalculation(DateTime now)

@@ -9,10 +9,12 @@ namespace Dravevio.LogicController.Circuitry
     public abstract class TimerComputer : RuntimeDataComputer
     {
         public const string RemainingKey = "Remaining";
-        private readonly TickCountClock _clock;
+        private readonly IElement _element;
+        private TickCountClock _clock;
 
         protected TimerComputer(IElement element)
         {
+            _element = element;
             PointValue = new ConnectionPointValueProvider(element);
             _clock = new TickCountClock(element.Context.DateTimeProvider);
             PersistHandler.Register(RemainingKey, (value, _) => Restart((int)value), () => Remaining);
@@ -29,8 +31,12 @@ namespace Dravevio.LogicController.Circuitry
         /// </summary>
         public bool IsDue => _clock.IsStarted && _clock.IsTimedOut;
 
+        /// <summary>
+        /// Starts the time on the clock the context has now (the editor's simulation brings its own)
+        /// </summary>
         protected void Start(double seconds)
         {
+            _clock = new TickCountClock(_element.Context.DateTimeProvider);
             _clock.WaitFor(TimeSpan.FromSeconds(seconds));
             PersistHandler.TrackChanged();
         }
@@ -45,6 +51,7 @@ namespace Dravevio.LogicController.Circuitry
         {
             if (remaining > 0)
             {
+                _clock = new TickCountClock(_element.Context.DateTimeProvider);
                 _clock.WaitFor(TimeSpan.FromMilliseconds(remaining));
             }
             else
