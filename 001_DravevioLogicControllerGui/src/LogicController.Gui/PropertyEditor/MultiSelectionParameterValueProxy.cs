@@ -79,6 +79,10 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
             }
         }
 
+        public bool CanEditVisibility { get { return false; } }
+
+        public Datatype CurrentDataType { get { return default(Datatype); } }
+
         protected void RaiseChangedEvents()
         {
             OnPropertyChanged(() => IsVisible);

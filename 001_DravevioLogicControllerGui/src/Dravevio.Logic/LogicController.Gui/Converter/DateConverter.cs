@@ -3,9 +3,10 @@ namespace Dravevio.LogicController.Gui.Converter
     using System;
     using System.ComponentModel;
     using System.Globalization;
+    using System.Windows.Data;
     using Dravevio.LogicController.ValueConverter;
 
-    public class DateConverter : TypeConverter
+    public class DateConverter : TypeConverter, IValueConverter
     {
         public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
         {
@@ -31,6 +32,17 @@ namespace Dravevio.LogicController.Gui.Converter
         public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
         {
             return ((Date)value).ToString();
+        }
+
+        // the date of a date picker
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value is Date ? ((Date)value).ToDateTime() : (DateTime?)null;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value is DateTime ? Date.From((DateTime)value) : (object)null;
         }
     }
 }

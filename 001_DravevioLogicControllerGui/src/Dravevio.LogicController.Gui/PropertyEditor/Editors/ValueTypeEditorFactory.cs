@@ -71,8 +71,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor.Editors
         /// <returns>An editor for the given parameter.</returns>
         private static FrameworkElement CreateColorEditor(PropertyItem item)
         {
-            var editor = PropertyGridUtilities.CreateDefaultEditor(typeof(Color), null);
-            return editor.ResolveEditor(item);
+            return CreateTextbox(item);
         }
 
         /// <summary>
@@ -173,11 +172,11 @@ namespace Dravevio.LogicController.Gui.PropertyEditor.Editors
                 return CreateEnumComboBox(propertyItem, defaultValue.GetType());
             }
 
-            var editor = PropertyGridUtilities.CreateDefaultEditor(defaultValue.GetType(), null);
+            var editor = CreateDefaultEditor(defaultValue.GetType(), propertyItem);
             if (editor != null)
             {
                 // generate general property rendering using the default editor
-                var control = editor.ResolveEditor(propertyItem);
+                var control = editor;
 
                 SetDefaultValueOnNumericUpdownControls(control, () => defaultValue);
 
@@ -288,10 +287,10 @@ namespace Dravevio.LogicController.Gui.PropertyEditor.Editors
                 return timeSpanUpDown;
             }
 
-            var editor = PropertyGridUtilities.CreateDefaultEditor(dataType, null);
+            var editor = CreateDefaultEditor(dataType, propertyItem);
             if (editor != null)
             {
-                control = editor.ResolveEditor(propertyItem);
+                control = editor;
                 SetMinMaxValues(control, parameterProxy);
                 SetDefaultIfTimeSpanUpDown(control);
 
@@ -302,6 +301,19 @@ namespace Dravevio.LogicController.Gui.PropertyEditor.Editors
 
             // PropertyGridUtilities.CreateDefaultEditor didn't find any editor for the given type => return null;
             return null;
+        }
+
+        /// <summary>
+        /// Creates the plain editor of a value of the given type: a check box, an up-down for whole numbers, else a text box.
+        /// </summary>
+        private static FrameworkElement CreateDefaultEditor(Type type, PropertyItem propertyItem)
+        {
+            if (type == typeof(bool))
+            {
+                return CreateCheckBox(propertyItem);
+            }
+
+            return type == typeof(int) ? CreateIntegerUpDown(propertyItem) : CreateTextbox(propertyItem);
         }
 
         private static ComboBox CreateEnumComboBox(PropertyItem propertyItem, Type enumType)

@@ -3,7 +3,6 @@ using System.Windows;
 using Dravevio.LogicController.Circuitry;
 using Dravevio.LogicController.Gui.Commands;
 using Dravevio.LogicController.Gui.Elements;
-using Dravevio.LogicController.Gui.Logging;
 using Dravevio.LogicController.Gui.Properties;
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 

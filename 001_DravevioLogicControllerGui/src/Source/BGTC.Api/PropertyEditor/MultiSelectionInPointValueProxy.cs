@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Dravevio.LogicController.Elements.Visuals.InOuts;
 using Dravevio.LogicController.Extensions;
 using Dravevio.LogicController.Gui.Commands;
 using Dravevio.LogicController.Gui.Elements;

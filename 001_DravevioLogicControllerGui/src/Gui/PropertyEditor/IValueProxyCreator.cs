@@ -1,0 +1,7 @@
+namespace Dravevio.LogicController.Gui.PropertyEditor
+{
+    public interface IValueProxyCreator
+    {
+        IValueProxy Create(object forThis);
+    }
+}
