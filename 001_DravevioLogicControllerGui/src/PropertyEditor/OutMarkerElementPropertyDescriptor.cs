@@ -31,7 +31,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
         {
             get
             {
-                return _element.InMarkerElements;
+                return (System.Collections.ObjectModel.ObservableCollection<InMarkerElement>)_element.InMarkerElements;
             }
             set
             {

@@ -99,6 +99,11 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
 
         private class EmptyExternalElement : IVisualExternalElement
         {
+            public string Name
+            {
+                get { return string.Empty; }
+            }
+
             public IDatapointType DatapointType
             {
                 get { return null; }

@@ -1,9 +1,11 @@
 namespace Dravevio.LogicController.Gui.PropertyEditor
 {
+    using System.ComponentModel;
+
     /// <summary>
     /// What a field of the property grid edits: the value of a point, a parameter or a datapoint subtype.
     /// </summary>
-    public interface IValueProxy
+    public interface IValueProxy : INotifyPropertyChanged
     {
         object Value { get; set; }
 

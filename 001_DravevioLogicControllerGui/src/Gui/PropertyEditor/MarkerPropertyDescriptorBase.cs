@@ -100,13 +100,13 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
 		public string Name
 		{
 			get { return _element.Name; }
-			set { Set(Name, value, val => _context.CommandCreator.Create<ChangePropertyCommand<string>, string, string>(Name, val, (n) => { _element.Name = n; Set(n); } ).Execute()); }
+			set { Set(Name, value, val => ChangeProperty.Do(_context.CommandCreator, Name, val, Set, n => _element.Name = n)); }
 		}
 		[LocalizableDescription("PropertyEditorText.RemarkDescription")]
 		[PropertyOrder(2)]
 		[CommonPropertiesCategory]
 		[LocalizableDisplayName("PropertyEditorText.RemarkDisplayName")]
-		public string Remark { get { return _element.Remark; } set { Set(Remark, value, val => _context.CommandCreator.Create<ChangePropertyCommand<string>, string, string>(Remark, val, (r) => { _element.Remark = r; Set(r); }).Execute()); } }
+		public string Remark { get { return _element.Remark; } set { Set(Remark, value, val => ChangeProperty.Do(_context.CommandCreator, Remark, val, Set, r => _element.Remark = r)); } }
 		
 		public MarkerProxy GetMatchedMarkers()
 		{

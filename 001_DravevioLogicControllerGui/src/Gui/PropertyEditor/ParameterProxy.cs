@@ -82,7 +82,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
                         _context.CommandCreator,
                         _parameter.Value,
                         Typed(value),
-                        (old, @new, assign, property) => assign(@new),
+                        Set,
                         @new =>
                             {
                                 using (_context.CommandCreator.SuppressUndoManager())
@@ -91,14 +91,14 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
                                 }
                             },
                         _parameter.AfterChangedCommand,
-                        new CommandContext(_context.GetLayout, _context.DatatypeQueryProvider));
+                        new CommandContext(_context.GetLayout, _context.DatatypeQueryProvider),
+                        "Value");
                 }
                 catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException || e is ArgumentException || e is InvalidOperationException)
                 {
                     _context.CommandCreator.MessageBus.Send(new UserFeedbackMessage(RefusalText(e, value), MessageBoxButton.OK, MessageBoxImage.Warning));
+                    OnPropertyChanged(() => Value);
                 }
-
-                OnPropertyChanged(() => Value);
             }
 
             /// <summary>

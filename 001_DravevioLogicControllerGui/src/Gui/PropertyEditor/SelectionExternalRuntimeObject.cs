@@ -36,6 +36,19 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
 
                 return DifferentSubTypes;
             }
+
+            set
+            {
+                throw new System.NotImplementedException();
+            }
+        }
+
+        public IVisualConnectionPoint ConnectionPoint
+        {
+            get
+            {
+                return _elements.First().ConnectionPoint;
+            }
         }
 
         public bool OnlyInElementsSelected

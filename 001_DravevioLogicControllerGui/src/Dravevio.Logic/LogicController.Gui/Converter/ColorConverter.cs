@@ -12,6 +12,11 @@ namespace Dravevio.LogicController.Gui.Converter
             return string.Format("#{0:X2}{1:X2}{2:X2}", color.R, color.G, color.B);
         }
 
+        public static string ColorToString(uint value)
+        {
+            return ColorToString(UintToColor(value));
+        }
+
         public static uint ColorToUint(Color color)
         {
             return (uint)(color.R << 16 | color.G << 8 | color.B);

@@ -38,7 +38,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor.Editors
         var binding = new Binding("Value") {Source = propertyItem};
         BindingOperations.SetBinding(this, SelectedValueProperty, binding);
         _events = new ControlEventGuard(this)
-          .WithLoaded(() => { PropertyChangedEventManager.AddListener(_descriptor.GetMatchedMarkers(), this, "MatchedMarkers");}, triggerInitially:true)
+          .WithLoaded(() => { PropertyChangedEventManager.AddListener(_descriptor.GetMatchedMarkers(), this, "MatchedMarkers");}, initialActive:true)
           .WithUnloaded(() => { PropertyChangedEventManager.RemoveListener(_descriptor.GetMatchedMarkers(), this, "MatchedMarkers" ); })
           .WithContextChanged((old, @new) =>
           {
@@ -53,7 +53,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor.Editors
               _descriptor = GetDescriptor(@new as PropertyItem);
               PropertyChangedEventManager.AddListener(_descriptor.GetMatchedMarkers(), this, "MatchedMarkers");
             });
-          },triggerInitially:true)
+          },initialActive:true)
           .Run();
       }
 
