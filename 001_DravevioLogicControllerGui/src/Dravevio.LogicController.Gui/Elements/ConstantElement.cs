@@ -4,12 +4,11 @@ using System.Linq;
 using Dravevio.LogicController.Circuitry;
 using Dravevio.LogicController.Gui.Attributes;
 using Dravevio.LogicController.Gui.Properties;
-using Dravevio.LogicController.Gui.Utilities;
 using Ets.Sdk.Devices.ApplicationProgram.ComObjects;
 
 namespace Dravevio.LogicController.Gui.Elements
 {
-    [ElementDescriptor(Datatype.Unknown, DefaultNameResourceLocation = "ElementText.ConstantElementName",
+    [ElementDescriptor(Datatype.Any, DefaultNameResourceLocation = "ElementText.ConstantElementName",
         ImageResourceLocation = "ElementText.ConstantElement")]
     public partial class ConstantElement<T> : RuntimeElement, IVisualExternalElement, IPersistableVisualParameters where T : IComparable<T>
     {

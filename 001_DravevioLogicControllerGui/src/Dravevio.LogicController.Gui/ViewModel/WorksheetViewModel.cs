@@ -13,6 +13,7 @@ using Dravevio.LogicController.Gui.Elements;
 using Dravevio.LogicController.Gui.Extensions;
 using Dravevio.LogicController.Gui.Messaging;
 using Dravevio.LogicController.Gui.UndoRedo;
+using Dravevio.LogicController.Gui.ValidationRules;
 
 namespace Dravevio.LogicController.Gui.ViewModel
 {
@@ -179,7 +180,7 @@ namespace Dravevio.LogicController.Gui.ViewModel
 						{
                             var clipboardElements = this.ClipBoard.Get<ClipboardElements>();
 						    var command = clipboardElements.Elements.All(element => element.IsCut)
-						        ? _creator.Create<MoveElementCommand, ClipboardElements, Worksheet, Point, Layout,
+						        ? (IUndoableCommand)_creator.Create<MoveElementCommand, ClipboardElements, Worksheet, Point, Layout,
 						            IDatatypeQueryProvider, ICommandCreator>(clipboardElements, Worksheet,
 						            (Point) position, Layout, _datatypeProvider, _creator)
 						        : _creator.Create<CopyElementCommand, ClipboardElements, Layout, Worksheet, Point,

@@ -39,7 +39,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
         private bool _durationUntilAsSocket;
         private CalendarRecurrenceType _recurrenceType;
 
-        private ComplexCalendarElement Element { get; set; }
+        private Gui.Elements.ComplexCalendarElement Element { get; set; }
         private ICommandCreator CommandCreator { get; set; }
 
         public ComplexCalendarParameter(ComplexCalendarParameter toCopy)
@@ -54,7 +54,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
             }
         }
 
-        public ComplexCalendarParameter(ComplexCalendarElement element, ICommandCreator commandCreator, DatapointTypeManager datapointTypeManager)
+        public ComplexCalendarParameter(Gui.Elements.ComplexCalendarElement element, ICommandCreator commandCreator, DatapointTypeManager datapointTypeManager)
             : base(element, commandCreator, datapointTypeManager)
         {
             Element = element;
@@ -71,9 +71,9 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
         private void ReadValues()
         {
             RecurrenceType = Element.RecurrencyType.Value.OrDefault(CalendarRecurrenceType.Daily);
-            DurationType = Element.DurationType.Value.OrDefault(CalendarDurationType.Endless);
+            DurationType = Element.DurationType.Value.OrDefault(CalendarDurationType.NoEnd);
             DailySelectedDay = (uint) Element.Day.Value.OrDefault(1U);
-            DailyRecurence = Element.RecurrenceDailyType.Value.OrDefault(CalendarRecurenceDailyType.EveryNthDay);
+            DailyRecurence = Element.RecurrenceDailyType.Value.OrDefault(CalendarRecurenceDailyType.EveryXDays);
             WeeklyDay = (CalendarDayOfWeek) Element.Day.Value.OrDefault(0U);
             WeeklyEveryWeeks = (uint)Element.Week.Value.OrDefault(1U);
             MonthlyDay = (uint)Element.Day.Value.OrDefault(1U);
@@ -175,7 +175,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
         {
             if (Element != null)
             {
-                return CommandCreator.Create<ComplexCalendarUpdateCommand, ComplexCalendarElement, ComplexCalendarParameter, ICommandCreator, DatapointTypeManager, Action>(
+                return CommandCreator.Create<ComplexCalendarUpdateCommand, Gui.Elements.ComplexCalendarElement, ComplexCalendarParameter, ICommandCreator, DatapointTypeManager, Action>(
                     Element, this, CommandCreator, DatapointTypeManager, () =>
                         {
                             OnPropertyChanged(() => DisplayText);

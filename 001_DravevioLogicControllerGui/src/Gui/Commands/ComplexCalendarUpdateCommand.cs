@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Dravevio.LogicController.Circuitry;
 using Dravevio.LogicController.Gui.Elements;
-using Dravevio.LogicController.Gui.Elements.Parameters;
 using Dravevio.LogicController.Gui.Extensions;
 using Dravevio.LogicController.Gui.PropertyEditor;
 using Dravevio.LogicController.Gui.Properties;
@@ -12,14 +11,14 @@ namespace Dravevio.LogicController.Gui.Commands
 {
     public class ComplexCalendarUpdateCommand : UndoableCommand
     {
-        private readonly ComplexCalendarElement                    _element;
+        private readonly Gui.Elements.ComplexCalendarElement                    _element;
         private readonly ICommandCreator                           _commandCreator;
         private readonly DatapointTypeManager                      _datapointTypeManager;
         private readonly System.Action                             _postExecution;
         private readonly ComplexCalendarParameter                  _oldParameters;
         private readonly ComplexCalendarParameter                  _parameter;
 
-        public ComplexCalendarUpdateCommand(ComplexCalendarElement element,
+        public ComplexCalendarUpdateCommand(Gui.Elements.ComplexCalendarElement element,
                                             ComplexCalendarParameter parameter,
                                             ICommandCreator commandCreator,
                                             DatapointTypeManager datapointTypeManager,
@@ -67,7 +66,7 @@ namespace Dravevio.LogicController.Gui.Commands
             switch (parameters.RecurrenceType)
             {
                 case CalendarRecurrenceType.Daily:
-                    visibilityEmw.For(_element.Day, parameters.DailyDaysAsSocket && parameters.DailyRecurence == CalendarRecurenceDailyType.DaysForArrangement)
+                    visibilityEmw.For(_element.Day, parameters.DailyDaysAsSocket && parameters.DailyRecurence == CalendarRecurenceDailyType.EveryXDays)
                                  .MakeInvisible( _element.Week
                                                , _element.Month
                                                , _element.Year);
@@ -126,7 +125,7 @@ namespace Dravevio.LogicController.Gui.Commands
             }
 
             _element.Begin.SetValueForInvisibleUntyped(parameters.Begin, _datapointTypeManager);
-            if (parameters.DurationType == CalendarDurationType.For)
+            if (parameters.DurationType == CalendarDurationType.WithEnd)
             {
                 _element.Until.SetValueForInvisibleUntyped(parameters.Until, _datapointTypeManager);
             }

@@ -45,7 +45,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor.Editors
                                                                                                                 CreateCheckBox
                                                                                                             }, 
                                                                                                             {
-                                                                                                                typeof(Color), 
+                                                                                                                typeof(System.Windows.Media.Color), 
                                                                                                                 CreateColorEditor
                                                                                                             }, 
                                                                                                             {
@@ -153,7 +153,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor.Editors
 
         private static FrameworkElement GetControlForProxy(IValueProxy proxy, PropertyItem propertyItem)
         {
-            if (proxy.CurrentDataType == Datatype.HandleProxyBit)
+            if (proxy.CurrentDataType == Datatype.Any)
             {
                 // don't create any other controls
                 var textBox = new TextBox();

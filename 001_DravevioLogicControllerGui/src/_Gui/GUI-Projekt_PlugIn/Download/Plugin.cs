@@ -6,10 +6,8 @@ using System.Reflection;
 
 using Dravevio.LogicController.Circuitry;
 using Dravevio.LogicController.Download;
-using Dravevio.LogicController.Download.Extensions;
 using Dravevio.LogicController.Gui.Extensions;
 using Dravevio.LogicController.Gui.Properties;
-using Dravevio.LogicController.KnxProcessing;
 using Dravevio.LogicController.Persistence;
 using Dravevio.LogicController.Persistence.Xml;
 using Dravevio.LogicController.ValueConverter;
@@ -183,7 +181,7 @@ namespace Dravevio.LogicController.Gui.Plugin.Download
                 InsertProcedure(downloadProcedure, index, new WriteRelMem((byte) LsmIndexes.Nikki, 0, (uint) image.ImageSize, true));
 
                 // Add image
-                AddSegmentAt(downloadProcedure, new ResourceLocation
+                AddSegmentAt(downloadProcedure, new Knx.Ets.Sdk.Network.ResourceLocation
                 {
                     AddressSpace = ResourceAddressSpace.SegmentMemory,
                     InterfaceObjectRef = (byte) LsmIndexes.Nikki,
@@ -246,7 +244,7 @@ namespace Dravevio.LogicController.Gui.Plugin.Download
             if (image.ElementCount > Statics.SupportedElements)
             {
                 throw new DownloadException(typeof (DownloadText),
-                                            "ErrorDownloadToManyElements",
+                                            "ErrorDownloadTooManyElements",
                                             image.ElementCount,
                                             Statics.SupportedElements);
             }
@@ -298,7 +296,7 @@ namespace Dravevio.LogicController.Gui.Plugin.Download
             procedure.LoadControls.Insert(insertionIndex,
                                           new LoadImageProp(objectIndex, propertyId));
 
-            procedure.ImageSegments.Add(new ImageSegment(new ResourceLocation
+            procedure.ImageSegments.Add(new ImageSegment(new Knx.Ets.Sdk.Network.ResourceLocation
             {
                 AddressSpace = EngineDeviceObject.AddressSpace,
                 InterfaceObjectRef = objectIndex,
@@ -307,7 +305,7 @@ namespace Dravevio.LogicController.Gui.Plugin.Download
             }, (uint) propType.GetByteCount(false)));
         }
 
-        private void AddSegmentAt(DownloadProcedure procedure, ResourceLocation location, byte[] data)
+        private void AddSegmentAt(DownloadProcedure procedure, Knx.Ets.Sdk.Network.ResourceLocation location, byte[] data)
         {
             procedure.ImageSegments.Add(new ImageSegment(location, data));
         }
