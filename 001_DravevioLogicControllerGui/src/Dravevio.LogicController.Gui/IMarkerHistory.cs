@@ -17,5 +17,6 @@ namespace Dravevio.LogicController.Gui
         void RemoveMarker(params IVisualElement[] markers);
         void RemoveMarker(params IVisualMarker[] markers);
         IEnumerable<IVisualMarker> MatchedMarker(IVisualMarker marker);
+        event System.EventHandler MarkersUpdated;
     }
 }
