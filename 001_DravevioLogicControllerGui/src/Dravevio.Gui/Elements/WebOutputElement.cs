@@ -13,6 +13,7 @@ namespace Dravevio.LogicController.Gui.Elements
 
     [MetaInformation(Title = "MetaInfo.WebOutputElementTitle", Author = "MetaInfo.WebOutputElementAuthor", Description = "MetaInfo.WebOutputElementDescription", LicenseAgreement = "MetaInfo.WebOutputElementLicenseAgreement", Keywords = "MetaInfo.WebOutputElementKeywords", Version = "1.0")]
     [ElementDescriptor(new Datatype[] { }, DefaultNameResourceLocation = "ElementText.WebOutputElementName", ImageResourceLocation = "ElementText.WebOutputElementImage")]
+    [PropertyChanged.DoNotNotify]
     public class WebOutputElement : RuntimeElement, IVisualExternalElement, IDatatypeProvider, IPersistableVisualParameters
     {
         private uint _index;

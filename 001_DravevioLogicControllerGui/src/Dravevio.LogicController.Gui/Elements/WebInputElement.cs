@@ -20,6 +20,7 @@ namespace Dravevio.LogicController.Gui.Elements
          LicenseAgreement = @"MetaInfo.WebInputElementLicenseAgreement",
          Keywords = @"MetaInfo.WebInputElementKeywords",
          Version = @"1.0")]
+    [PropertyChanged.DoNotNotify]
     public class WebInputElement : RuntimeElement, IVisualExternalElement, IDatatypeProvider, IPersistableVisualParameters
     {
         private readonly List<Datatype> _datatypesWithoutMinMax = new List<Datatype>() { Datatype.OneBit, Datatype.TwoBit, Datatype.Color, Datatype.DateTime, Datatype.Color  };
