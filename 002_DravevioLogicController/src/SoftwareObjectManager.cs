@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Dravevio.LogicController.Extensions;
 using System.Collections;
+using Dravevio.LogicController.Pipes;
+using Dravevio.LogicController.ValueConverter;
 
 namespace Dravevio.LogicController
 {
@@ -10,7 +12,8 @@ namespace Dravevio.LogicController
     {
         private readonly List<IComObject> _comObjects = new List<IComObject>();
 
-        public ComObjectSourceProvider(int count = -1)
+        /// <param name="queue">On the device: where sent values and value read requests go to the KNX stack</param>
+        public ComObjectSourceProvider(int count = -1, PipeDataQueue queue = null)
         {
             count = count < 0 ? Statics.SupportedComObjects : count;
             MaxCount = count;
@@ -19,7 +22,7 @@ namespace Dravevio.LogicController
                 number => BitSize.All.Foreach(
                     size =>
                     {
-                        _comObjects.Add(new ComObject((uint) number, size, string.Format("Object {0}", number)));
+                        _comObjects.Add(new ComObject((uint) number, size, string.Format("Object {0}", number), queue));
                     }
                     )
                 );
@@ -49,9 +52,12 @@ namespace Dravevio.LogicController
             private string _name;
             private bool _isActive;
             private Value _value;
+            private readonly PipeDataQueue _queue;
+            private static readonly KnxValueConverterFactory s_converters = new KnxValueConverterFactory();
 
-            public ComObject(uint number, int bitSize, string defaultName)
+            public ComObject(uint number, int bitSize, string defaultName, PipeDataQueue queue)
             {
+                _queue = queue;
                 _number = number;
                 _bitSize = bitSize;
                 _defaultName = defaultName;
@@ -115,6 +121,8 @@ namespace Dravevio.LogicController
 
             public void SendNewValue(Value value)
             {
+                _value = value;
+                If.NotNull(_queue, () => _queue.Enqueue(new ComObjectData { ComObjectNumber = (ushort)_number, Data = s_converters.GetFor(DatapointType.AsDataType()).ToKnx(value) }));
             }
 
             public bool NewValuePopulated { get; set; }
@@ -134,6 +142,7 @@ namespace Dravevio.LogicController
 
             public void TriggerRequestValue()
             {
+                If.NotNull(_queue, () => _queue.Enqueue(new RequestValueData { ComObjectNumber = (ushort)_number }));
             }
 
             public void InitDatapointType(IDatapointType datapointType, uint? subtypeNumber, bool fromLoader = false)

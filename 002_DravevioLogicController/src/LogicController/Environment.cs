@@ -19,5 +19,7 @@ namespace Dravevio.LogicController
         public static string HttpServerEnabled { get { return "ENGINE_HTTPSERVER_ENABLED"; } }
 
         public static string HttpServerPort { get { return "ENGINE_HTTPSERVER_PORT"; } }
+
+        public static string PipesRoot { get { return "ENGINE_PIPES_ROOT"; } }
     }
 }

@@ -39,12 +39,6 @@ namespace Dravevio.LogicController.Pipes
         {
             try
             {
-                // wakeup if token is cancelled.....
-                var token = _token.Token;
-                token.Register(
-                    () => If.Has(!_pipeIsOpened, Thread.CurrentThread.Abort));
-
-
                 var buffer = new byte[2048];
                 OpenPipe();
 
@@ -72,9 +66,21 @@ namespace Dravevio.LogicController.Pipes
         {
             try
             {
-                if (!this._token.IsCancellationRequested && this._waiter.Wait())
+                lock (_readLock)
                 {
+                    _reading = !this._token.IsCancellationRequested;
+                }
+
+                if (_reading)
+                {
+                    // a FIFO tells no change to a file watcher on every system: read (blocking) and wait only while no writer is there
                     var bytesCount = this._stream.Read(buffer, 0, buffer.Length);
+                    lock (_readLock)
+                    {
+                        _reading = false;
+                    }
+
+                    If.False(bytesCount > 0, () => this._waiter.Wait());
                     if (bytesCount > 0)
                     {
                         var receiveData = buffer.GetBytes(bytesCount);
@@ -130,7 +136,13 @@ namespace Dravevio.LogicController.Pipes
 
             try
             {
-                _token.Cancel();
+                IsInOperation = false;
+                lock (_readLock)
+                {
+                    _token.Cancel();
+                    WakeUp();
+                }
+
                 var success = this._receiver.Wait(1000);
                 If.False(success, () =>
                     {
@@ -158,6 +170,29 @@ namespace Dravevio.LogicController.Pipes
             _logger.Info("..............Finish dispose pipe reader task '{0}'.", _pipe);
         }
 
+        /// <summary>
+        /// A reader blocked in opening or reading the FIFO goes on only when a writer comes or writes: be that writer
+        /// </summary>
+        private void WakeUp()
+        {
+            if (!_pipeIsOpened || _reading)
+            {
+                try
+                {
+                    using (var writer = new FileStream(_pipe, FileMode.Open, FileAccess.Write, FileShare.ReadWrite))
+                    {
+                        If.True(_reading, () => writer.WriteByte(0));
+                    }
+                }
+                catch (Exception e)
+                {
+                    _logger.Error(e);
+                }
+            }
+        }
+
+        private readonly object _readLock = new object();
+        private bool _reading;
         private bool _pipeIsOpened;
         private readonly string _pipe;
         private readonly Func<byte[], IEnumerable<T>> _creator;

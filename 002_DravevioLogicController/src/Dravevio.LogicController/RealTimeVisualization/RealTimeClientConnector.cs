@@ -90,7 +90,7 @@ namespace Dravevio.LogicController.RealTimeVisualization
             if( exception.InnerException is SocketException )
             {
                 var socketException = (SocketException)exception.InnerException;
-                if( socketException.ErrorCode != TimedOut )
+                if( (int)socketException.SocketErrorCode != TimedOut )
                 {
                     _logger.Error(socketException);
                     _errorPopulator(socketException);

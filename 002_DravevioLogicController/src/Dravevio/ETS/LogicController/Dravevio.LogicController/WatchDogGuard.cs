@@ -11,7 +11,7 @@ namespace Dravevio.LogicController.XmlRpc
 
          long intervalMilliseconds = Environment.Get("WATCHDOG_TRIGGER_INTERVAL", defaultValue: 30L) * 1000;
          _timer = new Timer(OnTrigger, null, intervalMilliseconds, intervalMilliseconds);
-         logger.Info(GetType().Name, "Initialized watchdog to trigger every {0} seconds", intervalMilliseconds / 1000);
+         logger.Info(GetType(), "Initialized watchdog to trigger every {0} seconds", intervalMilliseconds / 1000);
       }
 
       private void OnTrigger(object state)
