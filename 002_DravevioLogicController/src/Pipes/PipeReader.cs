@@ -68,12 +68,12 @@ namespace Dravevio.LogicController.Pipes
             {
                 lock (_readLock)
                 {
-                    _reading = !this._token.IsCancellationRequested;
+                    _reading = !this._token.IsCancellationRequested && this._stream != null;
                 }
 
                 if (_reading)
                 {
-                    // a FIFO tells no change to a file watcher on every system: read (blocking) and wait only while no writer is there
+                    // a FIFO tells no change to a file watcher on every system: read (blocking) and wait only while no writer or no pipe is there
                     var bytesCount = this._stream.Read(buffer, 0, buffer.Length);
                     lock (_readLock)
                     {
@@ -98,6 +98,10 @@ namespace Dravevio.LogicController.Pipes
                                 receiveData.AsString());
                         }
                     }
+                }
+                else
+                {
+                    this._waiter.Wait();
                 }
             }
             catch (IOException e)
