@@ -126,7 +126,7 @@ namespace Dravevio.LogicController.Tests
             private readonly string _folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             private readonly Program _program;
             private readonly ConcurrentDictionary<string, Lazy<FileStream>> _pipes = new ConcurrentDictionary<string, Lazy<FileStream>>();
-            private readonly HttpClient _http = new HttpClient();
+            private readonly HttpClient _http = new HttpClient(new HttpClientHandler { UseProxy = false });
             private readonly int _httpPort = FreePort();
 
             public Device(bool httpServer = false, bool watchdog = false)
