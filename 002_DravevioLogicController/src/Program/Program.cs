@@ -125,6 +125,8 @@ namespace Dravevio.LogicController
 
             try
             {
+                // the device's com objects take their flags from the image (LoadScope)
+                using (LoadScope.ForceLoadDataFromFile())
                 using (var stream = new HashedValidationReadStream(layoutFile))
                 {
                     // closing the stream checks the image's hash and gives it to the layout
