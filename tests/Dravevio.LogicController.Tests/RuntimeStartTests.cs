@@ -31,6 +31,7 @@ namespace Dravevio.LogicController.Tests
 
                 device.Send("ValueReceived", 5, 1, 0, 1, 1);
                 Assert.Equal(new byte[] { 5, 2, 0, 1, 1 }, device.Receive("ValueWrite", 5));
+                Assert.Equal(new byte[] { 3, 0 }, device.Receive("ValueReadRequest", 2));
 
                 device.Send("Command", 99);
                 Assert.True(device.Eventually(() => device.Log.ToString().Contains("Unsupported Command '99'"), true));
@@ -89,7 +90,7 @@ namespace Dravevio.LogicController.Tests
                     Assert.Contains(all.Elements, element => element.Id == device.WebOut.Id.ToString());
                     device.Send("ValueReceived", 5, 1, 0, 1, 1);
                     Assert.True(received.TryTake(out var cycle, 5000));
-                    Assert.Equal(true, cycle.Elements.SelectMany(element => element.OutPoints).First().Value);
+                    Assert.Contains(cycle.Elements.SelectMany(element => element.OutPoints), point => Equals(point.Value, true));
                 }
 
                 var wrongHash = Assert.Throws<RealTimeConnectorException>(() => new RealTimeClientConnector(IPAddress.Loopback, new byte[16], received.Add));
@@ -141,7 +142,9 @@ namespace Dravevio.LogicController.Tests
                 var knxOut = new OutElement("out");
                 WebIn = new WebInputElement("web in", null, Datatype.OneByteUnsigned);
                 WebOut = new WebOutputElement("web out", null, Datatype.OneByteUnsigned);
-                foreach (var element in new IExternalElement[] { knxIn, knxOut, WebIn, WebOut })
+                var read = new InElement("read");
+                var readOut = new OutElement("read out");
+                foreach (var element in new IExternalElement[] { knxIn, knxOut, WebIn, WebOut, read, readOut })
                 {
                     layout.AddElement(element, true);
                     element.LinkToNewComObject();
@@ -149,6 +152,8 @@ namespace Dravevio.LogicController.Tests
 
                 layout.AddLink(new Link(knxIn.Out, knxOut.In, Id.New()));
                 layout.AddLink(new Link(WebIn.Out, WebOut.In, Id.New()));
+                layout.AddLink(new Link(knxIn.Out, read.Ins[0], Id.New()));
+                layout.AddLink(new Link(read.Out, readOut.In, Id.New()));
                 var image = new DownloadImageCreator(context, stream => new LittleEndianBinaryWriter(stream, true)).CreateImage();
                 File.WriteAllBytes(Path.Combine(_folder, "layout"), image.DownloadImage);
                 Hash = image.Hash;

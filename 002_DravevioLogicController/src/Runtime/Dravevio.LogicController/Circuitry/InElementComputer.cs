@@ -43,6 +43,12 @@ namespace Dravevio.LogicController.Circuitry
 
         public void Compute()
         {
+            var triggerValueRead = _inElement.Ins[0].Value;
+            if (triggerValueRead != null && triggerValueRead.IsNew && triggerValueRead.As<bool>())
+            {
+                _inElement.ComObject.TriggerRequestValue();
+            }
+
             bool newValuePopulated = _inElement.ComObject.NewValuePopulated;
             _inElement.ComObject.NewValuePopulated = false;
 

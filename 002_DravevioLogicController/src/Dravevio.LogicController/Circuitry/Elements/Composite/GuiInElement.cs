@@ -3,30 +3,18 @@ namespace Dravevio.LogicController.Circuitry
     /// <summary>
     /// The inside end of an in point of a composite function block: passes the value that reaches the block into its content
     /// </summary>
-    public class GuiInElement : IElement, IWithDatatype
+    public class GuiInElement : ElementBase, IWithDatatype
     {
-        private readonly IComputable _computer = new VoidComputer();
-        private IContext _context;
-
         public GuiInElement(string name, Id id = null, Datatype datatype = Datatype.Any)
+            : base(name, id)
         {
-            Id = id ?? Id.New();
-            Name = name;
             DataType = datatype;
-            Ins = new IInPoint[0];
             Outs = new IOutPoint[] { new OutPoint(Id, datatype) { CanEditVisibility = false } };
             Index = new Parameter<byte>(0);
+            Parameters = new IParameter[] { Index };
         }
 
-        public Id Id { get; set; }
-
-        public string Name { get; set; }
-
         public Datatype DataType { get; private set; }
-
-        public IInPoint[] Ins { get; private set; }
-
-        public IOutPoint[] Outs { get; private set; }
 
         public IOutPoint Out
         {
@@ -38,24 +26,9 @@ namespace Dravevio.LogicController.Circuitry
         /// </summary>
         public IParameter<byte> Index { get; private set; }
 
-        public IParameter[] Parameters
+        protected override IComputable CreateComputer()
         {
-            get { return new IParameter[] { Index }; }
-        }
-
-        public IContext Context
-        {
-            get { return _context; }
-        }
-
-        public void Bind(IContext context)
-        {
-            _context = context;
-        }
-
-        public IComputable GetComputer()
-        {
-            return _computer;
+            return new VoidComputer();
         }
     }
 }
