@@ -55,13 +55,15 @@ namespace Dravevio.LogicController.Gui
             _injector.Register<IMarkerHistory>(new MarkerHistory(_injector.Resolve<IDatatypeQueryProvider>()));
             _injector.RegisterSingle<LogicControllerEditorViewModel>();
             _injector.Register<ZoomViewModel>();
-            _injector.Register<PropertyGridViewModel>();
+            _injector.RegisterSingle<PropertyGridViewModel>();
             _injector.Register<IHelpPath>(new HelpPath(null));
             _injector.Register<HelpViewModel>();
             _injector.Register(SettingsLoader.Load(new FileInfo(PathBuilder.MakeEditorSettingsPath()).ForRead(), false));
             _injector.Register<ICommandCreator, CommandCreator>();
             _injector.Register(new OverlayViewModel(() => _injector.Resolve<LogicControllerEditorViewModel>().HasElements, _injector.Resolve<IMessageBus>()));
             _injector.RegisterSingle<FeedbackViewModel>();
+            // the questions and errors of the start (loading the layout) and later ones need their handler on the bus
+            _injector.Resolve<FeedbackViewModel>();
             return this;
         }
         
