@@ -20,7 +20,7 @@ namespace Dravevio.LogicController.Gui.Elements
 
         public Id LinkId { get { return Point<IInPoint>().LinkId; } set { Set(Point<IInPoint>().LinkId, value, linkId => Point<IInPoint>().LinkId = linkId); } }
         public IInPoint RuntimeIn { get { return Point<IInPoint>(); } }
-        public new Object Value { get { return Point<IInPoint>().Value == null ? null : Point<IInPoint>().Value.TheValue; } set { Set(Point<IInPoint>().Value, value, theValue => Point<IInPoint>().Value = global::Dravevio.LogicController.Value.Create(theValue, DataType)); } }
+        public new Object Value { get { return Point<IInPoint>().Value == null ? null : Point<IInPoint>().Value.TheValue; } set { Set(Point<IInPoint>().Value, value, theValue => Point<IInPoint>().Value = global::Dravevio.LogicController.Value.Create(theValue, DataType == Datatype.Any ? CurrentDataType : DataType)); } }
         public virtual Object DisplayValue { get { return Value; } set { Value = value; } }
 
         public bool CanEditVisibility
