@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Linq;
 using System.Windows.Controls;
 using ValidationResult = System.Windows.Controls.ValidationResult;
 
@@ -12,6 +13,7 @@ namespace Dravevio.LogicController.Gui.ValidationRules
 		{
 			var workSheetName = value as string;
 			if (string.IsNullOrEmpty(workSheetName)) return new ValidationResult(false, Properties.ErrorText.NameIsEmpty);
+			if (Items.Items.Any(worksheet => worksheet.Name == workSheetName)) return new ValidationResult(false, Properties.ErrorText.NameMustBeUnique);
 			return new ValidationResult(true, null);
 		}
 	}
