@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using Dravevio.LogicController.Gui.Plugin.Download;
 using Dravevio.LogicController.ValueConverter;
@@ -94,7 +95,10 @@ namespace Dravevio.LogicController.Gui.Plugin.Download
             }
         }
 
-        private TimeSpan ToTimeSpan ( byte[] bytes ) => TimeSpan.FromMilliseconds ( _valueFactory.GetFor ( Datatype.FourByteUnsigned ).FromKnx ( bytes ).As<uint> ( ) );
+        // the properties are shorter than four bytes (Pt_Time1Ms, Pt_VariantUnsigned3Byte): big-endian, padded in front
+        private uint ToUInt ( byte[] bytes ) => _valueFactory.GetFor ( Datatype.FourByteUnsigned ).FromKnx ( new byte[4 - bytes.Length].Concat ( bytes ).ToArray ( ) ).As<uint> ( );
+
+        private TimeSpan ToTimeSpan ( byte[] bytes ) => TimeSpan.FromMilliseconds ( ToUInt ( bytes ) );
 
         public TimeSpan GetCycleTime ()
         {
@@ -103,7 +107,7 @@ namespace Dravevio.LogicController.Gui.Plugin.Download
 
         public uint GetEngineVersion ()
         {
-            return GetProperty ( EngineDeviceObject.RealObjectIndex, EngineDeviceObject.PropertyEngineVersion, bytes => _valueFactory.GetFor ( Datatype.FourByteUnsigned ).FromKnx ( bytes ).As<uint> ( ) );
+            return GetProperty ( EngineDeviceObject.RealObjectIndex, EngineDeviceObject.PropertyEngineVersion, ToUInt );
         }
 
         public IPAddress GetIpAddress ()
