@@ -1,4 +1,6 @@
+using System;
 using Dravevio.LogicController.Engine;
+using Dravevio.LogicController.Gui.Properties;
 
 namespace Dravevio.LogicController.Gui.ViewModel
 {
@@ -8,14 +10,17 @@ namespace Dravevio.LogicController.Gui.ViewModel
     /// </summary>
     public class ChangeDeviceSettingsViewModel
     {
+        private uint _waitTimeForSending;
+        private uint _minimumTimeBetweenTelegrams;
+
         public ChangeDeviceSettingsViewModel()
         {
             EngineDelay = EngineRuntime.EngineDelay;
             UsePersistedData = EngineRuntime.UsePersistedData;
             InOperationValue = EngineRuntime.InOperationValue;
             InOperationTime = EngineRuntime.InOperationTime;
-            WaitTimeForSending = EngineRuntime.WaitTimeForSending;
-            MinimumTimeBetweenTelegrams = EngineRuntime.MinimumTimeBetweenTelegrams;
+            _waitTimeForSending = EngineRuntime.WaitTimeForSending;
+            _minimumTimeBetweenTelegrams = EngineRuntime.MinimumTimeBetweenTelegrams;
         }
 
         public ushort EngineDelay { get; set; }
@@ -26,9 +31,20 @@ namespace Dravevio.LogicController.Gui.ViewModel
 
         public uint InOperationTime { get; set; }
 
-        public uint WaitTimeForSending { get; set; }
+        /// <summary>
+        /// A value out of the device's range is refused (the binding shows the message)
+        /// </summary>
+        public uint WaitTimeForSending
+        {
+            get { return _waitTimeForSending; }
+            set { _waitTimeForSending = InRange(value, Statics.WaitTimeForSendingMin, Statics.WaitTimeForSendingMax, ErrorText.WaitTimeBeforeSendingRangeFault); }
+        }
 
-        public uint MinimumTimeBetweenTelegrams { get; set; }
+        public uint MinimumTimeBetweenTelegrams
+        {
+            get { return _minimumTimeBetweenTelegrams; }
+            set { _minimumTimeBetweenTelegrams = InRange(value, Statics.MinimumTimeBetweenTelegramsMin, Statics.MinimumTimeBetweenTelegramsMax, ErrorText.MinimumTimeBetweenTelegramsRangeFault); }
+        }
 
         public void Apply()
         {
@@ -38,6 +54,16 @@ namespace Dravevio.LogicController.Gui.ViewModel
             EngineRuntime.InOperationTime = InOperationTime;
             EngineRuntime.WaitTimeForSending = WaitTimeForSending;
             EngineRuntime.MinimumTimeBetweenTelegrams = MinimumTimeBetweenTelegrams;
+        }
+
+        private static uint InRange(uint value, uint min, uint max, string rangeFault)
+        {
+            if (value < min || value > max)
+            {
+                throw new ArgumentException(string.Format(rangeFault, min, max));
+            }
+
+            return value;
         }
     }
 }
