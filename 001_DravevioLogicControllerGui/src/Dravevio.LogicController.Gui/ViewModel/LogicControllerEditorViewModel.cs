@@ -248,7 +248,15 @@ namespace Dravevio.LogicController.Gui.ViewModel
 				CancelSearch();
 				ResetSelection();
 
-				_realTimeVisualizer.Start();
+				try
+				{
+					_realTimeVisualizer.Start();
+				}
+				catch (Exception e)
+				{
+					// told and ended as an abort once the start has reached every handler
+					Application.Current.Dispatcher.BeginInvoke(new Action(() => RealTimeErrorCallback(e)));
+				}
 			}
 			else
 			{

@@ -22,7 +22,11 @@ namespace Dravevio.LogicController.Gui.ViewModel
         {
             _hasElements = hasElements;
             _messageBus = messageBus;
-            messageBus.Register<RealTimeVisulizationAbortedMessage>(_ => IsRealTimeActive = false);
+            messageBus.Register<RealTimeVisulizationAbortedMessage>(_ =>
+                                                                    {
+                                                                        IsRealTimeActive = false;
+                                                                        messageBus.Send(new RealTimeVisulizationMessage(false));
+                                                                    });
         }
 
         public bool IsSimulationActive
