@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using Dravevio.LogicController.Extensions;
 using Dravevio.LogicController.Gui.Commands;
 using Dravevio.LogicController.Gui.Elements;
 using Dravevio.LogicController.Gui.ViewModel;
@@ -7,7 +8,8 @@ using Dravevio.LogicController.Gui.ViewModel;
 namespace Dravevio.LogicController.Gui.Messaging
 {
     /// <summary>
-    /// Asks for a new element of the given type (and datatype) at the given position on the current worksheet
+    /// Asks for a new element of the given type (and datatype) at the given position on the current worksheet; a generic
+    /// element type of the toolbox (the constants) is made for the datatype
     /// </summary>
     public class CreateElementMessage : Message
     {
@@ -27,7 +29,7 @@ namespace Dravevio.LogicController.Gui.Messaging
         public void Create(Layout layout, Worksheet worksheet, ICommandCreator commandCreator, IMessageBus messageBus)
         {
             var command = commandCreator.Create<AddElementCommand, Layout, Worksheet, Point, Type, Datatype, IMarkerHistory>(
-                layout, worksheet, _position, _type, _datatype, _markerHistory);
+                layout, worksheet, _position, _type.MakeType(_datatype), _datatype, _markerHistory);
             RunOrTell(command.CanExecute(), command.Execute, messageBus);
         }
 
