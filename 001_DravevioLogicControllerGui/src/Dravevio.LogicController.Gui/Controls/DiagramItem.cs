@@ -25,12 +25,29 @@ namespace Dravevio.LogicController.Gui.Controls
         }
 
         /// <summary>
-        /// The name of the item; setting it renames the item (undoable)
+        /// The name of the item; setting it renames the item (undoable); an element's new name must be unique in the layout
         /// </summary>
         public string Text
         {
             get { return ((IObject)DataContext).Name; }
-            set { this.FindVisualParent<DiagramPanel>().MessageBus.Send(new NameChangedMessage((IObject)DataContext, value)); }
+            set
+            {
+                var messageBus = this.FindVisualParent<DiagramPanel>().MessageBus;
+                var validation = new ValidateElementNameMessage(value) { IsValid = true };
+                if (DataContext is IVisualElement && value != Text)
+                {
+                    messageBus.Send(validation);
+                }
+
+                if (validation.IsValid)
+                {
+                    messageBus.Send(new NameChangedMessage((IObject)DataContext, value));
+                }
+                else
+                {
+                    messageBus.Send(new FeedbackMessage(Properties.ErrorText.NameMustBeUnique));
+                }
+            }
         }
 
         protected override void OnSelected(RoutedEventArgs e)

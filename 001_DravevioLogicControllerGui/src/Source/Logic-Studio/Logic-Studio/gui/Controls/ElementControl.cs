@@ -76,10 +76,15 @@ namespace Dravevio.LogicController.Gui.Controls
 
                 if (textRect.Contains(mousePositionOnScreen))
                 {
-                    var adornerLayer = AdornerLayer.GetAdornerLayer(this);
-                    adornerLayer.Add(new InplaceAdorner(this, _bodyInfo.TextBounds.Top, name => { this.FindVisualParent<DiagramItem>().Text = name; }));
+                    EditName();
                 }
             }
+        }
+
+        private void EditName()
+        {
+            var adornerLayer = AdornerLayer.GetAdornerLayer(this);
+            adornerLayer.Add(new InplaceAdorner(this, _bodyInfo.TextBounds.Top, name => { this.FindVisualParent<DiagramItem>().Text = name; }));
         }
 
         private void ContextChanged(object old, object @new)
@@ -190,6 +195,11 @@ namespace Dravevio.LogicController.Gui.Controls
                     {
                         case "Name": {
                             this.InvalidateAll();
+                            break;
+                        }
+
+                        case "IsEditMode": {
+                            If.True(Element.IsEditMode, EditName);
                             break;
                         }
 
