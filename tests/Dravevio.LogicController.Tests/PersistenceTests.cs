@@ -46,6 +46,19 @@ namespace Dravevio.LogicController.Tests
             var web = Add(layout, new WebOutputElement("valve web", null, Datatype.FourByteFloat));
             Add(layout, new GuiInElement("gui in", null, Datatype.TwoByteFloat));
             Add(layout, new GuiOutElement("gui out", null, Datatype.OneBit));
+            foreach (var element in new IElement[]
+            {
+                new AndElement("and"), new OrElement("or"), new XOrElement("xor"), new OneHotElement("one hot"), new NotElement("not"),
+                new EqualElement("="), new NotEqualElement("!="), new LowerThanElement("<"), new LowerEqualElement("<="), new GreaterThanElement(">"), new GreaterEqualElement(">="),
+                new AddElement("+"), new SubtractionElement("-"), new MultiplicationElement("*"), new DivisionElement("/"), new ModuloElement("%"), new AbsElement("abs"),
+                new MinMaxFinderElement("min max"), new ConverterElement("converter"), new ConstantElement<double>("constant", null, Datatype.FourByteFloat),
+                new GateElement("gate"), new FilterElement("filter") { BlockedValue = { Value = FilterValue.One } }, new MultiplexerElement("mux"), new SimpleMultiplexerElement("simple mux"),
+                new DelayElement("delay"), new StaircaseLightElement("staircase"), new CounterElement("counter"), new RsFlipFlopElement("rs"),
+                new SimpleCalendarElement("calendar"), new ComplexCalendarElement("complex calendar") { RecurrencyType = { Value = CalendarRecurrenceType.Monthly } },
+            })
+            {
+                Add(layout, element);
+            }
 
             inMarker.OutMarkerId = outMarker.Id;
             outMarker.InMarkersIds.Add(inMarker.Id);
