@@ -1,8 +1,10 @@
 // Stands in for the device's KNX stack, the runtime's peer on the pipes (FIFO files in one folder): makes the FIFOs,
 // sends the runtime EngineCommand bytes (Command) and KNX values (ValueReceived) that are typed or passed as arguments,
-// and prints what the runtime writes on EngineState, ValueWrite and ValueReadRequest. Written from the pipe formats:
+// and prints what the runtime writes on EngineState, ValueWrite, ValueReadRequest, PropReadResponse and PropIndication; sends
+// property reads of the engine's object (PropReadRequest) and the power state (PowerStateChanged). Written from the pipe formats:
 // a command or a state is one byte; a value is [byte data length + 4][ushort com object, little endian][byte data length][data];
-// a value read request is [ushort com object].
+// a value read request is [ushort com object]; a power state is [bool]; a property read, response or indication is
+// [byte data length + 9][ushort object type][byte instance][byte property id][byte count][ushort start index][byte data length][data].
 namespace KnxStack
 {
     using System;
@@ -14,6 +16,7 @@ namespace KnxStack
     using Dravevio.LogicController;
     using Dravevio.LogicController.Circuitry;
     using Dravevio.LogicController.Download;
+    using Dravevio.LogicController.Pipes;
 
     public static class Program
     {
@@ -34,6 +37,8 @@ namespace KnxStack
                 Console.WriteLine("  value <com object> <hex bytes>   a KNX value received for the com object, e.g. value 1 01");
                 Console.WriteLine("  download <file>                  stores the download image of a small layout: KNX in (CO 1) -> KNX out (CO 2),");
                 Console.WriteLine("                                   web input (0..255) -> web output");
+                Console.WriteLine("  prop <property id, hex>          reads a property of the engine's object, e.g. prop 0x34 (the engine version)");
+                Console.WriteLine("  power on | off                   the device's power state");
                 Console.WriteLine("  wait <seconds> | quit");
                 return 1;
             }
@@ -52,6 +57,8 @@ namespace KnxStack
             Print(folder, "EngineState", 1, data => "EngineState: " + (data[0] < s_states.Length ? s_states[data[0]] : data[0].ToString()));
             Print(folder, "ValueWrite", -1, data => string.Format("ValueWrite: CO {0} = {1}", BitConverter.ToUInt16(data, 1), BitConverter.ToString(data, 4)));
             Print(folder, "ValueReadRequest", 2, data => string.Format("ValueReadRequest: CO {0}", BitConverter.ToUInt16(data, 0)));
+            Print(folder, "PropReadResponse", -1, data => string.Format("PropReadResponse: {0} = {1}", (EngineProperty)data[4], BitConverter.ToString(data, 9)));
+            Print(folder, "PropIndication", -1, data => string.Format("PropIndication: {0} = {1}", (EngineProperty)data[4], BitConverter.ToString(data, 9)));
 
             foreach (var line in args.Skip(1).Concat(Lines()))
             {
@@ -75,6 +82,14 @@ namespace KnxStack
                 {
                     var data = Enumerable.Range(0, words[2].Length / 2).Select(i => Convert.ToByte(words[2].Substring(i * 2, 2), 16)).ToArray();
                     Send(folder, "ValueReceived", new[] { (byte)(data.Length + 4) }.Concat(BitConverter.GetBytes(ushort.Parse(words[1]))).Concat(new[] { (byte)data.Length }).Concat(data).ToArray());
+                }
+                else if (word == "prop" && words.Length == 2)
+                {
+                    Send(folder, "PropReadRequest", new PropertyIndicationPipeData(Statics.EngineObjectType, Statics.EngineObjectInstance, Convert.ToByte(words[1], 16), new byte[0]).Serialize());
+                }
+                else if (word == "power" && words.Length == 2)
+                {
+                    Send(folder, "PowerStateChanged", new PowerStateData(words[1] == "on").Serialize());
                 }
                 else if (word == "download" && words.Length == 2)
                 {

@@ -76,6 +76,24 @@ namespace Dravevio.LogicController.Tests
         }
 
         [Fact]
+        public void The_runtime_answers_its_property_reads_and_saves_its_runtime_data_on_power_off()
+        {
+            using (var device = new Device(httpServer: true))
+            {
+                device.Command(EngineCommand.Load);
+                device.Send("PropReadRequest", 9, 0x00, 0xd0, 1, (byte)EngineProperty.WiringHash, 1, 1, 0, 0);
+                Assert.Equal(new byte[] { 25, 0x00, 0xd0, 1, 0x35, 1, 1, 0, 16 }.Concat(device.Hash), device.Receive("PropReadResponse", 25));
+                device.Command(EngineCommand.Run);
+                device.Http(HttpMethod.Put, "Elements/" + device.WebIn.Id + "/Value", "42");
+                device.Eventually(() => device.Http(HttpMethod.Get, "Elements/" + device.WebOut.Id + "/Value").Content.ReadAsStringAsync().Result, "42");
+
+                device.Send("PowerStateChanged", 0);
+                Assert.Equal(State.Stopped, (State)device.Receive("EngineState", 1)[0]);
+                Assert.True(File.Exists(System.Environment.GetEnvironmentVariable(EnvironmentVariables.PersistenceFile)));
+            }
+        }
+
+        [Fact]
         public void The_real_time_view_gets_values_for_the_loaded_layouts_hash_only()
         {
             using (var device = new Device())
@@ -166,7 +184,7 @@ namespace Dravevio.LogicController.Tests
                 _program = new Program(pipes, Log);
 
                 // as the KNX stack, read all the runtime writes (opened for reading and writing, a FIFO waits for no peer)
-                new[] { "EngineState", "ValueWrite", "ValueReadRequest" }.ToList().ForEach(pipe => Pipe(pipe, FileAccess.ReadWrite));
+                new[] { "EngineState", "ValueWrite", "ValueReadRequest", "PropReadResponse", "PropIndication" }.ToList().ForEach(pipe => Pipe(pipe, FileAccess.ReadWrite));
             }
 
             public RecordingLogger Log { get; } = new RecordingLogger();

@@ -51,6 +51,8 @@ namespace Dravevio.LogicController
     public static class Statics
     {
         public static readonly ushort RealTimeDataPort = 2403;
+        public static readonly ushort EngineObjectType = 0xd000;
+        public static readonly byte EngineObjectInstance = 1;
         public static readonly Int32 SupportedComObjects = 500;
         public static readonly Int32 SupportedElements = 5000;
         public static readonly Int32 SupportedWorksheetElements = 500;

@@ -28,6 +28,8 @@ namespace Dravevio.LogicController
         private readonly PipeWriter<EngineStateData> _stateWriter;
         private readonly PipeWriter<ComObjectData> _valueWriter;
         private readonly PipeWriter<RequestValueData> _requestWriter;
+        private readonly PipeWriter<PropertyIndicationPipeData> _responseWriter;
+        private readonly PipeWriter<PropertyIndicationPipeData> _indicationWriter;
         private readonly PipeDataQueue _queue;
         private readonly StateMachine _stateMachine;
         private readonly SimpleCommandActionExecutor _clockCommands;
@@ -35,6 +37,8 @@ namespace Dravevio.LogicController
         private readonly HttpServerListener _httpServer;
         private readonly WatchDogGuard _watchDog;
         private readonly CommandReceiver _commandReceiver;
+        private readonly PipeReader<PropertyIndicationPipeData> _propertyReader;
+        private readonly PipeReader<PowerStateData> _powerStateReader;
         private Layout _layout;
         private ComObjectValueChangedDispatcher _dispatcher;
         private RealTimeDataSender _realTimeDataSender;
@@ -64,11 +68,19 @@ namespace Dravevio.LogicController
             _valueWriter = new PipeWriter<ComObjectData>(pipes.ValueWrite, logger);
             _requestWriter = new PipeWriter<RequestValueData>(pipes.ValueReadRequest, logger);
             _queue = new PipeDataQueue(_valueWriter.Write, _requestWriter.Write, logger);
+            _responseWriter = new PipeWriter<PropertyIndicationPipeData>(pipes.PropReadResponse, logger);
+            _indicationWriter = new PipeWriter<PropertyIndicationPipeData>(pipes.PropIndication, logger);
 
             var persistenceFile = Environment.Get(EnvironmentVariables.PersistenceFile, Statics.EnginePersistenceFile);
             _persistence = new RuntimeDataPersistence(() => File.Create(persistenceFile), () => File.Exists(persistenceFile) ? File.OpenRead(persistenceFile) : null, null, logger);
 
-            _stateMachine = new StateMachine(_stateWriter.Write);
+            // the calculation state and the wiring hash follow the engine's state
+            _stateMachine = new StateMachine(state =>
+            {
+                _stateWriter.Write(state);
+                _indicationWriter.Write(Property(EngineProperty.CalculationState));
+                _indicationWriter.Write(Property(EngineProperty.WiringHash));
+            });
             foreach (var state in new[] { State.Unloaded, State.LoadError, State.VersionMismatch, State.NoData })
             {
                 _stateMachine.With(state).On(EngineCommand.Load).To(Load).Push();
@@ -106,12 +118,37 @@ namespace Dravevio.LogicController
             }
 
             _commandReceiver = new CommandReceiver(pipes.Command, OnCommand, logger);
+            _propertyReader = new PipeReader<PropertyIndicationPipeData>(pipes.PropReadRequest, bytes => PipeDataFactory.Create<PropertyIndicationPipeData>(bytes, logger), OnPropertyRead, logger);
+            _powerStateReader = new PipeReader<PowerStateData>(pipes.PowerStateChanged, bytes => PipeDataFactory.Create<PowerStateData>(bytes, logger),
+                power => If.True(power.IsPowerDown, () => OnCommand(EngineCommand.StopAndSave)), logger);
         }
 
         private void OnCommand(EngineCommand command)
         {
             _clockCommands.Execute(command);
             _stateMachine.NextCommand(command);
+        }
+
+        private void OnPropertyRead(PropertyIndicationPipeData request)
+        {
+            var response = Property((EngineProperty)request.PropertyId);
+            If.NotNull(response, () => _responseWriter.Write(response));
+            If.Has(response == null, () => _logger.Warning("Property 0x{0:x2} of object 0x{1:x4} is none of the runtime's", request.PropertyId, request.ObjectType));
+        }
+
+        /// <summary>
+        /// The current value of an engine property, KNX-coded (big-endian) as the editor reads it; null for a property the runtime does not hold
+        /// </summary>
+        private PropertyIndicationPipeData Property(EngineProperty property)
+        {
+            var version = Statics.CurrentEngineVersionUshort;
+            var value = property == EngineProperty.CycleTime ? new[] { (byte)(EngineRuntime.EngineDelay >> 8), (byte)EngineRuntime.EngineDelay }
+                : property == EngineProperty.EngineVersion ? new[] { (byte)(version >> 8), (byte)version }
+                : property == EngineProperty.WiringHash ? (_layout != null ? _layout.Hash : new byte[16])
+                : property == EngineProperty.CalculationState ? new[] { (byte)(_engine != null ? 0 : 1) }
+                : property == EngineProperty.UsePersistedData ? new[] { (byte)(EngineRuntime.UsePersistedData ? 1 : 0) }
+                : null;
+            return value == null ? null : new PropertyIndicationPipeData(Statics.EngineObjectType, Statics.EngineObjectInstance, (byte)property, value);
         }
 
         private State Load()
@@ -180,6 +217,8 @@ namespace Dravevio.LogicController
         public void Dispose()
         {
             _commandReceiver.Dispose();
+            _propertyReader.Dispose();
+            _powerStateReader.Dispose();
             Unload();
             If.Dispose(_watchDog);
             If.Dispose(_httpServer);
@@ -187,6 +226,8 @@ namespace Dravevio.LogicController
             _stateWriter.Dispose();
             _valueWriter.Dispose();
             _requestWriter.Dispose();
+            _responseWriter.Dispose();
+            _indicationWriter.Dispose();
         }
     }
 }

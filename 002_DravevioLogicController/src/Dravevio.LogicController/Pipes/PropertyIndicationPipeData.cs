@@ -20,6 +20,9 @@ namespace Dravevio.LogicController.Pipes
             _objectType = objectType;
             _propertyId = propertyId;
             _objectInstance = objectInstance;
+            // the whole value as one element from the first (index 0 would be the element count)
+            _count = 1;
+            _startIndex = 1;
             _data = data;
         }
 
