@@ -39,12 +39,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
 
                 set
                 {
-                    var command = _context.CommandCreator.CreateWithMessageBus<ChangeVisibilityCommand, IVisualConnectionPoint, bool, Layout, ICommandCreator, IDatatypeQueryProvider>(
-                        _point, value.Value, _context.GetLayout(), _context.CommandCreator, _context.DatatypeQueryProvider);
-                    if (command.CanExecute().Success)
-                    {
-                        command.Execute();
-                    }
+                    ChangeVisibility(_context, _point, value.Value);
                 }
             }
 

@@ -6,6 +6,8 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
     using System.Linq;
 
     using Dravevio.LogicController.Extensions;
+    using Dravevio.LogicController.Gui.Commands;
+    using Dravevio.LogicController.Gui.Elements;
     using Dravevio.LogicController.Gui.PropertyEditor.Attributes;
 
     using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
@@ -31,6 +33,19 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
                     new PropertyOrderAttribute(index),
                     new EditorAttribute(editorType, editorType)))
                 .ToArray();
+        }
+
+        /// <summary>
+        /// Shows or hides a point through the undoable visibility command
+        /// </summary>
+        protected static void ChangeVisibility(IPropertyGridContext context, IVisualConnectionPoint point, bool isVisible)
+        {
+            var command = context.CommandCreator.CreateWithMessageBus<ChangeVisibilityCommand, IVisualConnectionPoint, bool, Layout, ICommandCreator, IDatatypeQueryProvider>(
+                point, isVisible, context.GetLayout(), context.CommandCreator, context.DatatypeQueryProvider);
+            if (command.CanExecute().Success)
+            {
+                command.Execute();
+            }
         }
 
         public override PropertyDescriptorCollection GetProperties()
