@@ -15,6 +15,11 @@ namespace Dravevio.LogicController.Gui.Elements
         GuiOutElement[] _guiOuts;
         private IObjectRepository _layoutRepository;
 
+        public CompositeElement(string name, IElement runtime)
+            : this(runtime, runtime.Context.DatapointProvider)
+        {
+        }
+
         private CompositeElement(IElement runtime,IDatapointProvider datapointProvider)
             : base(runtime)
         {
