@@ -14,7 +14,7 @@ namespace Dravevio.LogicController.Gui
         public static string New<T>(IEnumerable<IVisualElement> elements)
         {
             var name = ElementInstanceNames.ResourceManager.GetString(typeof(T).GetNameWithoutGenericAppendix(), ElementInstanceNames.Culture);
-            return UniqueNameInventor.Invent(name, uint.MaxValue, elements);
+            return UniqueNameInventor.Invent(name, uint.MaxValue, elements.Select(element => element.Name));
         }
 
         public static string NewWorksheet(IEnumerable<Worksheet> worksheets)
