@@ -66,6 +66,7 @@ namespace Dravevio.LogicController.Tests
             Assert.True(id == Id.FromBytes(id.GetBytes()));
             Assert.True(id == Id.Parse(id.AsXmlString()));
             Assert.True(Id.IsUndefined(null) && Id.IsUndefined(Id.Undefined()) && Id.IsDefined(id));
+            Assert.True(Id.Undefined() == null && id != null);
             Assert.Equal(0, id.CompareTo(Id.Parse(id.ToString())));
         }
 

@@ -92,14 +92,17 @@ namespace Dravevio.LogicController.Circuitry
             return CompareTo(obj as Id);
         }
 
+        /// <summary>
+        /// An undefined id stands for no id: it equals null
+        /// </summary>
         public static bool operator ==(Id left, Id right)
         {
-            return Equals(left, right);
+            return Equals(left, right) || IsUndefined(left) && IsUndefined(right);
         }
 
         public static bool operator !=(Id left, Id right)
         {
-            return !Equals(left, right);
+            return !(left == right);
         }
     }
 }

@@ -57,7 +57,7 @@ namespace Dravevio.LogicController.Gui.Persistence
 				new XAttribute("Id", link.Id),
 				link.Name.AsAttribute("Name"),
 				link.Remark.AsAttribute("Remark"),
-				new XAttribute("SnapPoints", string.Join(" ", link.SnapPoints.Select(point => XmlConvert.ToString(point.X) + "," + XmlConvert.ToString(point.Y)))));
+				new XAttribute("SnapPoints", string.Join(" ", link.SnapPoints.Concat(new[] { link.Position }).Select(point => XmlConvert.ToString(point.X) + "," + XmlConvert.ToString(point.Y)))));
 		}
 	}
 }
