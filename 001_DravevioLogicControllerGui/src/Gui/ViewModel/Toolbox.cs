@@ -12,12 +12,14 @@ namespace Dravevio.LogicController.Gui.ViewModel
     public class Toolbox : ViewModelBase
     {
         private readonly IMessageBus _messageBus;
+        private readonly ToolboxCategoryCollection _categories;
         private string _filterText;
 
         public Toolbox(IMessageBus messageBus, CompositeFunctionBlocks compositeFunctionBlocks, IMarkerHistory markerHistory)
         {
             _messageBus = messageBus;
-            Categories = new ToolboxCategoryCollection(messageBus, compositeFunctionBlocks, markerHistory).OrderBy(category => category.Order).ToList();
+            _categories = new ToolboxCategoryCollection(messageBus, compositeFunctionBlocks, markerHistory);
+            Categories = _categories.OrderBy(category => category.Order).ToList();
         }
 
         public IList<ToolboxCategory> Categories { get; private set; }

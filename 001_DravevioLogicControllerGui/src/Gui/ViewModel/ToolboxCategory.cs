@@ -14,6 +14,7 @@ namespace Dravevio.LogicController.Gui.ViewModel
             Items = items;
             items.ToList().ForEach(item => item.ParentCategory = this);
             messageBus.Register<FilterMessage>(_ => OnPropertyChanged(() => IsVisible));
+            items.CollectionChanged += (sender, args) => OnPropertyChanged(() => IsVisible);
         }
 
         public Order Order { get; private set; }
