@@ -84,6 +84,11 @@ namespace Dravevio.LogicController.Gui.Plugin
             }
 
             public IDatapointType MainType { get; private set; }
+
+            public override string ToString()
+            {
+                return Name;
+            }
         }
     }
 }

@@ -41,10 +41,13 @@ namespace Dravevio.LogicController.Gui.ViewModel
             private set { Set(_isRealTimeActive, value, active => _isRealTimeActive = active); }
         }
 
+        /// <summary>
+        /// The speed of the next simulation: a running one keeps the speed it started with
+        /// </summary>
         public SimulationSpeed Speed
         {
             get { return _speed; }
-            set { Set(_speed, value, speed => _speed = speed); }
+            set { Set(_speed, IsSimulationActive ? _speed : value, speed => _speed = speed); }
         }
 
         /// <summary>

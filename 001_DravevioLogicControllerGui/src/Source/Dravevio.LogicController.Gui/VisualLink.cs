@@ -16,7 +16,7 @@ using Dravevio.LogicController.Gui.Properties;
 
 namespace Dravevio.LogicController.Gui
 {
-    public class VisualLink : NotificationObject, IVisualLink
+    public class VisualLink : NotificationObject, IVisualLink, ISearchable
     {
         private readonly ObservableCollection<Point> _snapPoints = new ObservableCollection<Point>();
 
