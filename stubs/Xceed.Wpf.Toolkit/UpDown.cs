@@ -108,6 +108,71 @@ namespace Xceed.Wpf.Toolkit
         }
     }
 
+    public class ByteUpDown : UpDownBase<byte>
+    {
+        protected override byte Step(byte value, int steps)
+        {
+            return (byte)Math.Max(byte.MinValue, Math.Min(byte.MaxValue, value + steps));
+        }
+
+        protected override bool TryParse(string text, out byte value)
+        {
+            return byte.TryParse(text, NumberStyles.Integer, CultureInfo.CurrentCulture, out value);
+        }
+    }
+
+    public class SByteUpDown : UpDownBase<sbyte>
+    {
+        protected override sbyte Step(sbyte value, int steps)
+        {
+            return (sbyte)Math.Max(sbyte.MinValue, Math.Min(sbyte.MaxValue, value + steps));
+        }
+
+        protected override bool TryParse(string text, out sbyte value)
+        {
+            return sbyte.TryParse(text, NumberStyles.Integer, CultureInfo.CurrentCulture, out value);
+        }
+    }
+
+    public class ShortUpDown : UpDownBase<short>
+    {
+        protected override short Step(short value, int steps)
+        {
+            return (short)Math.Max(short.MinValue, Math.Min(short.MaxValue, value + steps));
+        }
+
+        protected override bool TryParse(string text, out short value)
+        {
+            return short.TryParse(text, NumberStyles.Integer, CultureInfo.CurrentCulture, out value);
+        }
+    }
+
+    public class UShortUpDown : UpDownBase<ushort>
+    {
+        protected override ushort Step(ushort value, int steps)
+        {
+            return (ushort)Math.Max(ushort.MinValue, Math.Min(ushort.MaxValue, value + steps));
+        }
+
+        protected override bool TryParse(string text, out ushort value)
+        {
+            return ushort.TryParse(text, NumberStyles.Integer, CultureInfo.CurrentCulture, out value);
+        }
+    }
+
+    public class DoubleUpDown : UpDownBase<double>
+    {
+        protected override double Step(double value, int steps)
+        {
+            return value + steps;
+        }
+
+        protected override bool TryParse(string text, out double value)
+        {
+            return double.TryParse(text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out value);
+        }
+    }
+
     public class TimeSpanUpDown : UpDownBase<TimeSpan>
     {
         protected override TimeSpan Step(TimeSpan value, int steps)

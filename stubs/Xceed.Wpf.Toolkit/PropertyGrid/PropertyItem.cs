@@ -6,7 +6,6 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
     using System.Linq;
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Data;
 
     using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
     using Xceed.Wpf.Toolkit.PropertyGrid.Editors;
@@ -93,9 +92,8 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
                 return ((ITypeEditor)Activator.CreateInstance(editorType)).ResolveEditor(this);
             }
 
-            var textBox = new TextBox { IsReadOnly = IsReadOnly };
-            textBox.SetBinding(TextBox.TextProperty, new Binding("Value") { Source = this, Mode = IsReadOnly ? BindingMode.OneWay : BindingMode.TwoWay });
-            return textBox;
+            // a property without an editor of its own gets the default editor of its type, which hands it typed values
+            return PropertyGridUtilities.CreateDefaultEditor(PropertyType, _descriptor.Converter).ResolveEditor(this);
         }
 
         private static Type EditorType(EditorAttribute editor)
