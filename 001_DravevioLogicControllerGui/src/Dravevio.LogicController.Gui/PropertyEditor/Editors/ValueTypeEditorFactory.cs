@@ -71,7 +71,8 @@ namespace Dravevio.LogicController.Gui.PropertyEditor.Editors
         /// <returns>An editor for the given parameter.</returns>
         private static FrameworkElement CreateColorEditor(PropertyItem item)
         {
-            return CreateTextbox(item);
+            var editor = PropertyGridUtilities.CreateDefaultEditor(typeof(System.Windows.Media.Color), null);
+            return editor.ResolveEditor(item);
         }
 
         /// <summary>
@@ -172,11 +173,12 @@ namespace Dravevio.LogicController.Gui.PropertyEditor.Editors
                 return CreateEnumComboBox(propertyItem, defaultValue.GetType());
             }
 
-            var editor = CreateDefaultEditor(defaultValue.GetType(), propertyItem);
+            var editor = PropertyGridUtilities.CreateDefaultEditor(defaultValue.GetType(), null);
             if (editor != null)
             {
                 // generate general property rendering using the default editor
-                var control = editor;
+                var control = editor.ResolveEditor(propertyItem);
+                BindToProxyValue(control, propertyItem);
 
                 SetDefaultValueOnNumericUpdownControls(control, () => defaultValue);
 
@@ -287,10 +289,11 @@ namespace Dravevio.LogicController.Gui.PropertyEditor.Editors
                 return timeSpanUpDown;
             }
 
-            var editor = CreateDefaultEditor(dataType, propertyItem);
+            var editor = PropertyGridUtilities.CreateDefaultEditor(dataType, null);
             if (editor != null)
             {
-                control = editor;
+                control = editor.ResolveEditor(propertyItem);
+                BindToProxyValue(control, propertyItem);
                 SetMinMaxValues(control, parameterProxy);
                 SetDefaultIfTimeSpanUpDown(control);
 
@@ -304,16 +307,27 @@ namespace Dravevio.LogicController.Gui.PropertyEditor.Editors
         }
 
         /// <summary>
-        /// Creates the plain editor of a value of the given type: a check box, an up-down for whole numbers, else a text box.
+        /// The default editor binds the item's value, which here is the value proxy: its bindings are moved onto the proxy's value.
         /// </summary>
-        private static FrameworkElement CreateDefaultEditor(Type type, PropertyItem propertyItem)
+        /// <param name="control">The default editor.</param>
+        /// <param name="propertyItem">The item whose value is the proxy.</param>
+        private static void BindToProxyValue(FrameworkElement control, PropertyItem propertyItem)
         {
-            if (type == typeof(bool))
+            var bindings = new List<KeyValuePair<DependencyProperty, Binding>>();
+            var values = control.GetLocalValueEnumerator();
+            while (values.MoveNext())
             {
-                return CreateCheckBox(propertyItem);
+                var binding = BindingOperations.GetBinding(control, values.Current.Property);
+                if (binding != null && binding.Source == propertyItem && binding.Path.Path == "Value")
+                {
+                    bindings.Add(new KeyValuePair<DependencyProperty, Binding>(values.Current.Property, binding));
+                }
             }
 
-            return type == typeof(int) ? CreateIntegerUpDown(propertyItem) : CreateTextbox(propertyItem);
+            foreach (var binding in bindings)
+            {
+                BindingOperations.SetBinding(control, binding.Key, PropertyItemBinding.GetValueBindingWithConverter(propertyItem, binding.Value.Converter));
+            }
         }
 
         private static ComboBox CreateEnumComboBox(PropertyItem propertyItem, Type enumType)
