@@ -26,7 +26,9 @@ namespace Dravevio.LogicController.Gui.Elements
             ControlTriggersCalculation = new VisualCircuityParameter<bool>(
                 TypedRuntime<Circuitry.GateElement>().ControlTriggersCalculation,
                 ElementText.GateElementControlTriggersCalculationParameterName,
-                description: ElementText.GateElementControlTriggersCalculationParameterDescription);
+                description: ElementText.GateElementControlTriggersCalculationParameterDescription,
+                min: false,
+                max: true);
         }
 
         protected override string OutPointNameProvider(int index)
