@@ -18,6 +18,7 @@ namespace Dravevio.LogicController.Gui.Behaviors
         {
             var behavior = (FindCommandBehavior)dependencyObject;
             var messageBus = (IMessageBus)args.NewValue;
+            if (messageBus == null) return;
 
             messageBus.Register<FindInvokedMessage>(m =>
                                                         {
