@@ -523,7 +523,7 @@ namespace Xceed.Wpf.Toolkit
     private void UpdatePointer() 
     {
       if (this._pointer == null) return;
-      if (Maximum - Minimum == 0) throw new System.InvalidOperationException("Maximum and minmum shouln't be equal.");
+      if (Maximum - Minimum == 0) return;
       double sweep = SweepDirection == System.Windows.Media.SweepDirection.Clockwise ? 1.0 : -1.0;
       double realValue = (ActualValue - Minimum) / (Maximum - Minimum);
       double angle = StartAngle + realValue * GetTotalDegrees() * sweep;
@@ -579,15 +579,7 @@ namespace Xceed.Wpf.Toolkit
     #region Value
     private void CoerceValue()
     {
-      if (Value < Minimum)
-      {
-        Value = Minimum;
-        return;
-      }
-      if (Value > Maximum)
-      {
-        Value = Maximum;
-      }
+      base.CoerceValue(ValueProperty);
     }
     protected virtual void OnValueChanged(DependencyPropertyChangedEventArgs e) 
     {
