@@ -177,6 +177,8 @@ namespace Xceed.Wpf.Toolkit.Panels
         _items[ i ] = null;
       }
       _size = 0;
+
+      this.RaiseResetNotifications();
     }
 
     /// <summary>
