@@ -57,7 +57,15 @@ namespace Dravevio.LogicController.Gui.Controls
         public Link()
         {
             _events = new ControlEventGuard(this)
-                .WithLoaded(() => { _textControl = FindTextControl(); }, true)
+                .WithLoaded(() =>
+                {
+                    _textControl = FindTextControl();
+                    if (_link != null)
+                    {
+                        _link.PropertyChanged -= LinkChanged;
+                        _link.PropertyChanged += LinkChanged;
+                    }
+                }, true)
                 .WithUnloaded(() => If.NotNull(_link, () =>
                 {
                     _link.PropertyChanged -= LinkChanged;
@@ -91,7 +99,7 @@ namespace Dravevio.LogicController.Gui.Controls
                 }
                 else if (e.PropertyName == "Name")
                 {
-                    TextControl.UpdateLayout();
+                    TextControl?.UpdateLayout();
                     TextPosition = CalculateTextPosition();
                 }
             }            
