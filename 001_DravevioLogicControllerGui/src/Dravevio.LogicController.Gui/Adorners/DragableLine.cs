@@ -131,7 +131,7 @@ namespace Dravevio.LogicController.Gui.Adorners
             }
 
             var direction = routePoints[index] - routePoints[previous];
-            var dragableDirection = System.Math.Abs(Vector.AngleBetween(direction, new Vector(1,0))) < 0.1
+            var dragableDirection = System.Math.Abs(System.Math.Abs(Vector.AngleBetween(direction, new Vector(1,0))) - 90) > 89.9
                                         ? DragableLinePoint.Directions.Vertical
                                         : DragableLinePoint.Directions.Horizontal;
             var offsetIndex = MakeOffsetIndex(dragableDirection, routePoints, previous, index);
