@@ -43,7 +43,7 @@ namespace Dravevio.LogicController.Gui.Commands
         {
             get
             {
-                return _elements.Any() && (_elements.Count() > 1 || (_elements.First() == null));
+                return !_elements.Any() || _elements.Count() > 1 || (_elements.First() == null);
             }
         }
 
