@@ -21,6 +21,7 @@ namespace Dravevio.LogicController.Gui.Persistence
         private readonly IWebComObjectSourceProvider _webComObjectSourceProvider;
         private readonly IDatapointProvider _datapointProvider;
         private readonly ILogger _logger;
+        private readonly HashSet<string> _visitedElementIds = new HashSet<string>();
 
         public BinaryLoader(IComObjectSourceProvider comObjectSourceProvider, IWebComObjectSourceProvider webComObjectSourceProvider, ILogger logger = null)
         {
@@ -67,6 +68,7 @@ namespace Dravevio.LogicController.Gui.Persistence
         private void MoveElementsOnLayout(Layout layout)
         {
             var chains = new ChainBuilder(layout.RuntimeLayout).Build();
+            _visitedElementIds.Clear();
             Point location = new Point(Raster.Size, Raster.Size);
             chains.ForEach(chain => chain.Ins.Foreach(@in =>
             {
@@ -77,6 +79,10 @@ namespace Dravevio.LogicController.Gui.Persistence
 
         private void SetPositionOfVisualElement(Id elementId, Layout layout, Point location)
         {
+            if (!_visitedElementIds.Add(elementId.ToString()))
+            {
+                return;
+            }
             RuntimeElement element = layout.Repository.Get<RuntimeElement>(r => r.Runtime.Id.ToString() == elementId.ToString());
             if (element.Position.X == 0.0 && element.Position.Y == 0.0)
             {
