@@ -267,7 +267,7 @@ namespace Dravevio.LogicController.Gui.ViewModel
 				}
 				
 
-				return new Rect(drawingBoundLeft, drawingBoundTop, drawingRight, drawingBottom);
+				return new Rect(drawingBoundLeft, drawingBoundTop, drawingRight - drawingBoundLeft, drawingBottom - drawingBoundTop);
 			}
 		}
 
