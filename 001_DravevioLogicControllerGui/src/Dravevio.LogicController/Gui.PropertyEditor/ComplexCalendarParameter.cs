@@ -83,6 +83,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
 
             var month = ((int)(uint)Element.Month.Value.OrDefault(0U) - 1);
             _month.MoveCurrentToPosition(month >= 0 ? month : 0);
+            YearlyMonth = (uint)(_allMonth.IndexOf((string)_month.CurrentItem) + 1);
 
             switch (RecurrenceType)
             {
@@ -105,12 +106,12 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
                     throw new ArgumentOutOfRangeException();
             }
 
-            Begin = (Date)Element.Begin.Value.OrDefault(Date.MinValue);
             DurationBeginAsSocket = Element.Begin.IsVisible;
+            Begin = (Date)Element.Begin.Value.OrDefault(Date.MinValue);
 
             DurationType = Element.DurationType.Value;
-            Until = (Date)Element.Until.Value.OrDefault(Date.MinValue);
             DurationUntilAsSocket = Element.Until.IsVisible;
+            Until = (Date)Element.Until.Value.OrDefault(Date.MinValue);
         }
 
         public override void Reset()
