@@ -45,7 +45,7 @@ namespace Dravevio.LogicController.Gui.Controls
         private static void ValueChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs args)
         {
             var control = (SimulationDataControl) dependencyObject;
-            if (args.NewValue != control.SimulationElementData.Value)
+            if (args.NewValue != control.SimulationElementData.Value && !(control.SimulationElementData.Value == null && (string) args.NewValue == Dravevio.LogicController.Gui.Properties.Resources.NotApplicable))
             {
                 TypeConverter converter = TypeDescriptor.GetConverter(control.GetValueType());
                 var value = converter.ConvertFromString((string) args.NewValue);
