@@ -35,7 +35,7 @@ namespace Dravevio.LogicController.Gui.Elements
 
         public override IVisualInPoint CloneForParent(IVisualRuntimeElement otherParent)
         {
-            return new VisualInPointWithDifferentDisplayValue(RuntimeIn, Name, ShortName, otherParent, _convertToDisplay, _convertFromDisplay, null) { Description = Description };
+            return new VisualInPointWithDifferentDisplayValue(RuntimeIn, Name, ShortName, otherParent, _convertToDisplay, _convertFromDisplay, _defaultValue) { Description = Description };
         }
     }
 }
