@@ -55,7 +55,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
         {
             get
             {
-                return _elements.Any(e => e is InElement);
+                return _elements.All(e => e is InElement);
             }
         }
 
