@@ -30,7 +30,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
         {
             get
             {
-                var color = _point.Value is ValueConverter.Color ? Color.FromRgb(((ValueConverter.Color)_point.Value).Red, ((ValueConverter.Color)_point.Value).Green, ((ValueConverter.Color)_point.Value).Blue) : ColorConverter.UintToColor((uint)_point.Value);
+                var color = _point.Value is ValueConverter.Color ? Color.FromRgb(((ValueConverter.Color)_point.Value).Red, ((ValueConverter.Color)_point.Value).Green, ((ValueConverter.Color)_point.Value).Blue) : ColorConverter.UintToColor(unchecked((uint)Convert.ToInt64(_point.Value)));
                 if(!All.All(p => p.Value != null && p.Value.Equals(_point.Value)))
                     return null;
                 return color;
