@@ -61,7 +61,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
             {
                 var commands = _parentSelectionObject.GetOutsFor(_wrapperPoint)
                     .Where(p => p.Value != value)
-                    .Select(ip => ChangeProperty.CreateCommand(_context.CommandCreator, Value, value, (o, val) => ip.Value = val));
+                    .Select(ip => ChangeProperty.CreateCommand(_context.CommandCreator, ip.Value, value, (o, val) => ip.Value = val, true));
                 var command = _context.CommandCreator.Create<MultiSelectionCommand, IEnumerable<IUndoableCommand>, Expression<Func<string>>, object[]>(commands, () => CommandText.MultipleChangeProperty, new object[] { CommandText.ValueProperty, _parentSelectionObject.Count, _wrapperPoint.Name, value });
                 command.CanExecute();
                 command.Execute();
@@ -84,7 +84,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
                 if(_wrapperPoint is IVisualStatusConnectionPoint)
                 {
                     var commands = _parentSelectionObject.GetOutsFor(_wrapperPoint).OfType<IVisualStatusConnectionPoint>()
-                        .Select(ip => ChangeProperty.CreateCommand(_context.CommandCreator, Time, value, (o, val) => ip.Time = val ?? TimeSpan.Zero));
+                        .Select(ip => ChangeProperty.CreateCommand(_context.CommandCreator, ip.Time, value, (o, val) => ip.Time = val ?? TimeSpan.Zero, true));
                     var command = _context.CommandCreator.Create<MultiSelectionCommand, IEnumerable<IUndoableCommand>, Expression<Func<string>>, object[]>(commands, () => CommandText.MultipleChangeProperty, new object[] { CommandText.TimeProperty, _parentSelectionObject.Count, _wrapperPoint.Name, value ?? TimeSpan.Zero });
                     command.CanExecute();
                     command.Execute();
