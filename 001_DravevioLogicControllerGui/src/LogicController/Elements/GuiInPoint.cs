@@ -29,7 +29,7 @@ namespace Dravevio.LogicController.Gui.Elements
 
             set
             {
-                Set(Point<IOutPoint>().Value, value,
+                Set(Point<IOutPoint>().Value == null ? null : Point<IOutPoint>().Value.TheValue, value,
                     (theValue) => { Point<IConnectionPoint>().Value = LogicController.Value.Create(theValue, DataType); },
                     null, "Value");
             }
