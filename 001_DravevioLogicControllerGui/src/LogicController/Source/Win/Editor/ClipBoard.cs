@@ -41,7 +41,7 @@ namespace Dravevio.LogicController.Gui
             if (Has<T>())
             {
                 var result = (T) _clippy;
-                DiscardOld();
+                _clippy = null;
                 return result;
             }
             return default(T);
