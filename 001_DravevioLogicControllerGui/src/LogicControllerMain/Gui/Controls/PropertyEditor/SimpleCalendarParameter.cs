@@ -112,6 +112,8 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
             if (AnythingChanged())
             {
                 var cmd = CreateCommand();
+                if (cmd == null)
+                    return;
                 try
                 {
                     cmd.CanExecute();
