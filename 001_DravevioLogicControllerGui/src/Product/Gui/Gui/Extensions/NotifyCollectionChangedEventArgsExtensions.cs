@@ -27,6 +27,12 @@ namespace Dravevio.LogicController.Gui.Extensions
           case NotifyCollectionChangedAction.Remove:
             @this.OldItems.OfType<TSource>().Select( selector ).Foreach( item => target.Remove( item ) );
             break;
+          case NotifyCollectionChangedAction.Replace:
+            @this.OldItems.OfType<TSource>().Select( selector ).Foreach( item => target.Remove( item ) );
+            @this.NewItems.OfType<TSource>().Select( selector ).Foreach( target.Add );
+            break;
+          case NotifyCollectionChangedAction.Move:
+            break;
           case NotifyCollectionChangedAction.Reset:
             target.Clear();
             break;
