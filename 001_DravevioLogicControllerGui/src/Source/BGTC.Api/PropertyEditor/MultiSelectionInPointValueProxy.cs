@@ -98,10 +98,10 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
                             ip =>
                                 ChangeProperty.CreateCommand(
                                     _context.CommandCreator,
-                                    Value,
+                                    ip.DisplayValue,
                                     value,
                                     (o, val) => ip.DisplayValue = val,
-                                    false));
+                                    true));
 
                 var multiSelectionCommand = _context.CommandCreator.Create<MultiSelectionCommand, IEnumerable<IUndoableCommand>, System.Linq.Expressions.Expression<System.Func<string>>, object[]>
                     (
