@@ -98,7 +98,7 @@ namespace Dravevio.LogicController.Gui.Persistence
 
 		public Layout LoadInto(Stream source, Layout targetLayout)
 		{
-			_existingTemplates = _existingTemplates.Concat(targetLayout.Elements
+			_existingTemplates = (_existingTemplates ?? Enumerable.Empty<IElementTemplate>()).Concat(targetLayout.Elements
 				.OfType<IVisualRuntimeElement>()
 				.Where(element => element.Runtime is IComposite)
 				.Select(element => ((IComposite) element.Runtime).Template))
