@@ -142,6 +142,7 @@ namespace Dravevio.LogicController.Gui.Commands
 		{
 			ToggleWorksheets(_targetWorksheet, _elements.SourceWorksheet);
 			_elements.Elements.MoveTo(_sourceOrigin);
+			_elements.Links.Foreach(l => l.OffsetSnapPoints(_sourceOrigin - _targetOrigin));
 			_deletedLinks.NotNull(() => _deletedLinks.Foreach(cmd => cmd.Undo()));
 		}
 
@@ -149,7 +150,7 @@ namespace Dravevio.LogicController.Gui.Commands
 		{
 			_deletedLinks.NotNull(() => _deletedLinks.Foreach(cmd => cmd.Redo()));
 			ToggleWorksheets(_elements.SourceWorksheet, _targetWorksheet);
-			_elements.Elements.MoveTo(_targetOrigin);
+			MoveToPosition();
 		}
 
 		public void Dispose()
