@@ -377,7 +377,7 @@ namespace Dravevio.LogicController.Gui.Controls
                             null,
                             null),
                         new Point(
-                            body.Width - ConnectorToTextMargin,
+                            rect.Left - ConnectorToTextMargin - info.TextSize.Width,
                             rect.Top));
                     this.DrawConnectionPoint(info, drawingContext);
                 }
