@@ -269,7 +269,7 @@ namespace Dravevio.LogicController.Gui.Plugin.Download
             ImageSegment segment = segments.First(
                                                   s =>
                                                   s.ResourceLocation.AddressSpace == EngineDeviceObject.AddressSpace &&
-                                                  s.ResourceLocation.InterfaceObjectRef == EngineDeviceObject.ObjectIndex &&
+                                                  s.ResourceLocation.InterfaceObjectRef == (RunningInEts4 ? EngineDeviceObject.ObjectIndex : EngineDeviceObject.RealObjectIndex) &&
                                                   s.ResourceLocation.Occurrence == 0 &&
                                                   s.ResourceLocation.PropertyId == propertyInfo.Id);
             return (T) _knxTypeMapping[typeof (T)](segment.Data);
