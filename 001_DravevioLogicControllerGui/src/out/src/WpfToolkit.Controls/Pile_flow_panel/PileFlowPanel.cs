@@ -1088,7 +1088,7 @@ namespace Xceed.Wpf.Toolkit
         if( bVisualChildrenChanged && ( m_scrollViewer != null ) )
         {
           m_extentWidth = ItemsCount;
-          m_iDesiredIndex = InternalChildren.IndexOf( m_selectedItem.Element );
+          m_iDesiredIndex = ( m_selectedItem != null ) ? InternalChildren.IndexOf( m_selectedItem.Element ) : 0;
           InvalidateScroll();
         }
       }
@@ -1146,7 +1146,7 @@ namespace Xceed.Wpf.Toolkit
         {
           if( !RemoveChildFromSide( m_rightItems, m_rightHiddenItems, childRemoved, -1 ) )
           {
-            if( m_selectedItem.Element == childRemoved )
+            if( m_selectedItem != null && m_selectedItem.Element == childRemoved )
             {
               if( m_leftItems.Count > 0 )
               {
@@ -1159,6 +1159,10 @@ namespace Xceed.Wpf.Toolkit
                 m_selectedItem = m_rightItems[ 0 ];
                 MoveItemList( m_rightItems, 0, -1 );
                 m_rightItems.RemoveAt( 0 );
+              }
+              else
+              {
+                m_selectedItem = null;
               }
             }
           }
@@ -1274,6 +1278,12 @@ namespace Xceed.Wpf.Toolkit
       if( m_selectedItem != null )
       {
         RaisePileFlowItemActivated();
+      }
+
+      if( null != m_adornerLayer && null != m_adorner )
+      {
+        m_adorner.Child = null;
+        m_adornerLayer.Remove( m_adorner );
       }
 
       m_adornerLayer = System.Windows.Documents.AdornerLayer.GetAdornerLayer( this );
