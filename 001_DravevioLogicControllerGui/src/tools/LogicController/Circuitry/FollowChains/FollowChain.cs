@@ -43,6 +43,7 @@ namespace Dravevio.LogicController.Gui
         public void FollowThis(IVisualConnectionPoint point, Func<IVisualConnectionPoint, bool> notifier)
         {
             ResetVisited();
+            _stopFollowing = false;
             FollowFrom(point, notifier, _visited);
         }
 
