@@ -11,7 +11,7 @@ namespace Dravevio.LogicController
     {
       if (!file.Directory.Exists)
         file.Directory.Create();
-      _stream = new FileStream(file.FullName, overwrite ? FileMode.Create : FileMode.Append, FileAccess.ReadWrite, FileShare.ReadWrite);
+      _stream = new FileStream(file.FullName, overwrite ? FileMode.Create : FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
       _writer = new StreamWriter(_stream, Encoding.UTF8) { AutoFlush = autoflush };
     }
 
