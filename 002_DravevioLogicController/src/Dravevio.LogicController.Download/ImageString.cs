@@ -18,9 +18,12 @@ namespace Dravevio.LogicController.Download
 
         public ImageString(IBinaryReader reader, Encoding encoding = null)
         {
-            Read7BitEncodedInt(reader);
-            _content = "";
             _encoding = encoding ?? Encoding.UTF8;
+            var length = Read7BitEncodedInt(reader);
+            var bytes = new byte[length];
+            for (var i = 0; i < length; i++)
+                bytes[i] = reader.Read<byte>();
+            _content = _encoding.GetString(bytes);
         }
 
         public static explicit operator byte[](ImageString @this)
