@@ -54,6 +54,13 @@ namespace Dravevio.LogicController.Tests
                 Assert.Equal(HttpStatusCode.OK, device.Http(HttpMethod.Put, "Elements/" + device.WebIn.Id + "/Value", "42").StatusCode);
                 Assert.Equal("42", device.Eventually(() => device.Http(HttpMethod.Get, "Elements/" + device.WebOut.Id + "/Value").Content.ReadAsStringAsync().Result, "42"));
                 Assert.Equal(HttpStatusCode.NotFound, device.Http(HttpMethod.Get, "Elements/" + Id.New()).StatusCode);
+
+                using (var client = new TcpClient("127.0.0.1", device.HttpPort) { LingerState = new LingerOption(true, 0) })
+                {
+                    client.GetStream().Write(Encoding.ASCII.GetBytes("PUT /API/v1/Elements/" + device.WebIn.Id + "/Value HTTP/1.1\r\nHost: 127.0.0.1:" + device.HttpPort + "\r\nContent-Length: 2\r\n\r\n4"));
+                    Task.Delay(500).Wait();
+                }
+                Assert.Equal(HttpStatusCode.OK, device.Http(HttpMethod.Get, "Elements").StatusCode);
             }
         }
 
@@ -213,6 +220,8 @@ namespace Dravevio.LogicController.Tests
             {
                 return Within(() => new BinaryReader(Pipe(pipe, FileAccess.Read)).ReadBytes(count));
             }
+
+            public int HttpPort => _httpPort;
 
             public HttpResponseMessage Http(HttpMethod method, string path, string content = "")
             {

@@ -80,11 +80,11 @@ namespace Dravevio.LogicController.HttpServer
         {
           HandleRequest(_listener.GetContext());
         }
-        catch (HttpListenerException)
+        catch (HttpListenerException listenerException)
         {
           if (!_disposed)
           {
-            throw;
+            _logger.Error(listenerException);
           }
         }
         catch (Exception ex)
