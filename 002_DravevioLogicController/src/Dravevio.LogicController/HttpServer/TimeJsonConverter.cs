@@ -18,7 +18,7 @@ namespace Dravevio.LogicController.HttpServer
 
     public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
     {
-      return Time.Parse(reader.ReadAsString());
+      return Time.Parse((string)reader.Value);
     }
   }
 }
