@@ -36,7 +36,7 @@ namespace Dravevio.LogicController.RealTimeVisualization
             _reader = new BinaryReader(_web.GetStream());
             _writer = new BinaryWriter(_web.GetStream());
             ConnectSequence(hashBytes);
-            _web.ReceiveTimeout = 200;
+            _web.ReceiveTimeout = 0;
 
             _receiver = Task.Factory.StartNew(Receiver);
         }
@@ -64,6 +64,11 @@ namespace Dravevio.LogicController.RealTimeVisualization
             {
                 try
                 {
+                    if( !_web.Client.Poll(200000, SelectMode.SelectRead) )
+                    {
+                        continue;
+                    }
+
                     var stringData = _reader.ReadString();
                     _callback(JsonConvert.DeserializeObject<RealTimeData>(stringData, CustomJsonConverters.Get()));
                 }
