@@ -124,6 +124,23 @@ namespace Dravevio.LogicController.Tests
         }
 
         [Fact]
+        public void A_value_computed_during_the_real_time_handshake_comes_after_the_answer()
+        {
+            var layout = new Layout(new Context(new ComObjectSourceProvider(), new WebComObjectSourceProvider(), new FakeDatapointProvider())) { Hash = new byte[16] };
+            var element = new WebOutputElement("web out", null, Datatype.OneByteUnsigned);
+            layout.AddElement(element, true);
+            var port = Device.FreePort();
+            using (var sender = new RealTimeDataSender(layout, (ushort)port))
+            using (var client = new TcpClient("127.0.0.1", port))
+            {
+                System.Threading.Thread.Sleep(500);
+                sender.CalculatedElements(new[] { element.Id });
+                new BinaryWriter(client.GetStream()).Write(Newtonsoft.Json.JsonConvert.SerializeObject(new HashData { Hash = layout.Hash }));
+                Assert.Equal(ErrorCode.Ok, (ErrorCode)new BinaryReader(client.GetStream()).ReadUInt16());
+            }
+        }
+
+        [Fact]
         public void The_watchdog_registers_and_triggers_the_supervisor()
         {
             var port = Device.FreePort();

@@ -60,16 +60,23 @@ namespace Dravevio.LogicController.RealTimeVisualization
             {
                 if( _listener.Pending() )
                 {
+                    TcpClient client = null;
                     try
                     {
                         _logger.Info("Client pending");
-                        _activeClient = _listener.AcceptTcpClient();
-                        _writer = new BinaryWriter(_activeClient.GetStream());
-                        var reader = new BinaryReader(_activeClient.GetStream());
+                        client = _listener.AcceptTcpClient();
+                        _writer = new BinaryWriter(client.GetStream());
+                        var reader = new BinaryReader(client.GetStream());
 
                         _logger.Info("Client accepted");
 
-                        if( DoHandshake(reader) )
+                        var handshakeOk = DoHandshake(reader);
+                        lock( _lockObject )
+                        {
+                            _activeClient = client;
+                        }
+
+                        if( handshakeOk )
                         {
                             CalculatedElements(_layout.Elements.Select(element => element.Id));
 
@@ -82,6 +89,7 @@ namespace Dravevio.LogicController.RealTimeVisualization
                     catch( Exception e )
                     {
                         _logger.Error(e);
+                        If.Dispose(client);
                         DiscardClient();
                     }
                 }
