@@ -110,5 +110,15 @@ namespace Dravevio.LogicController.Tests
             Assert.False(to.In.IsLinked || from.Out.IsLinked);
             Assert.Empty(layout.Links);
         }
+
+        [Fact]
+        public void The_tick_count_of_a_real_time_clock_set_ahead_does_not_jump_back()
+        {
+            var clock = new FakeRealTimeClock();
+            clock.SetTo(DateTime.Now.AddHours(1));
+            var first = clock.TickCount;
+
+            Assert.InRange(clock.TickCount - first, 0, 1000);
+        }
     }
 }

@@ -22,8 +22,9 @@ namespace Dravevio.LogicController
                     return _snapShot.TickCount;
                 }
 
-                _tickCount.Add(System.Environment.TickCount - _lastTickCount);
-                _lastTickCount = (int)_tickCount;
+                int environmentTickCount = System.Environment.TickCount;
+                _tickCount.Add(environmentTickCount - _lastTickCount);
+                _lastTickCount = environmentTickCount;
                 return (int)_tickCount;
             }
         }
@@ -39,8 +40,9 @@ namespace Dravevio.LogicController
 
         public void SetTo(DateTime newNow)
         {
-            _tickCount.Add((newNow - _faked).TotalMilliseconds);
-            _real = DateTime.Now;
+            DateTime realNow = DateTime.Now;
+            _tickCount.Add((newNow - (_faked + (realNow - _real))).TotalMilliseconds);
+            _real = realNow;
             _faked = newNow;
         }
 
