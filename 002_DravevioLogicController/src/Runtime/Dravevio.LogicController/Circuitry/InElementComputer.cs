@@ -46,11 +46,14 @@ namespace Dravevio.LogicController.Circuitry
             var triggerValueRead = _inElement.Ins[0].Value;
             if (triggerValueRead != null && triggerValueRead.IsNew && triggerValueRead.As<bool>())
             {
-                _inElement.ComObject.TriggerRequestValue();
+                _inElement.ComObject?.TriggerRequestValue();
             }
 
-            bool newValuePopulated = _inElement.ComObject.NewValuePopulated;
-            _inElement.ComObject.NewValuePopulated = false;
+            bool newValuePopulated = _inElement.ComObject != null && _inElement.ComObject.NewValuePopulated;
+            if (_inElement.ComObject != null)
+            {
+                _inElement.ComObject.NewValuePopulated = false;
+            }
 
             ComputeComObjectValue(newValuePopulated);
             bool toggled = _telegramReceived.Trigger(newValuePopulated);
@@ -108,7 +111,7 @@ namespace Dravevio.LogicController.Circuitry
 
         public bool TelegramReceivedToggled
         {
-            get { return _telegramReceived.WouldToggle(_inElement.ComObject.NewValuePopulated); }
+            get { return _telegramReceived.WouldToggle(_inElement.ComObject != null && _inElement.ComObject.NewValuePopulated); }
         }
 
         public byte[] Persist()
