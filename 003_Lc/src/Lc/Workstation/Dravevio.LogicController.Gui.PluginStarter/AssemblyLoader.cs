@@ -81,7 +81,13 @@ namespace Dravevio.LogicController.Gui.PluginStarter
                 {
                     var localizationDefinition = AssemblyDefinition.ReadAssembly(localizationRessource);
 
-                    var localResource = localizationDefinition.MainModule.Resources.First(r => r.Name.Contains(lookupName));
+                    var localResource = localizationDefinition.MainModule.Resources.FirstOrDefault(r => r.Name.Contains(lookupName));
+                    if (localResource == null)
+                    {
+                        logMessage?.Invoke($"No resource '{lookupName}' found for '{language}'. Use default resource.");
+                        continue;
+                    }
+
                     var localReader = new ResourceReader(((EmbeddedResource)localResource).GetResourceStream());
 
                     using (var stream = new MemoryStream())
