@@ -54,6 +54,12 @@ namespace Dravevio.LogicController.Gui.Controls
 
         private void OnLoaded()
         {
+            if (Element != null)
+            {
+                UnadviseEvents(Element);
+                AdviseEvents(Element);
+            }
+
             this.ToolTip = new ElementTextToolTip { Style = StylesDictionary.Get<Style>(Container, "Tooltip.Style") };
             this.InputBindings.Add(new MouseBinding { MouseAction = MouseAction.LeftDoubleClick, Command = new RelayCommand(this.LeftDoubleClick) });
             RepositionConnectionPoints();
