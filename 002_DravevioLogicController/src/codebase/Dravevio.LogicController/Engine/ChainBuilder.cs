@@ -39,11 +39,11 @@ namespace Dravevio.LogicController.Engine
 
                 if (Ins.Any())
                 {
-                    element = Ins.OrderBy(element1 => element1.ComObject.Number).First();
+                    element = Ins.OrderBy(element1 => element1.ComObject?.Number).First();
                 }
                 else
                 {
-                    element = Outs.OrderBy(element1 => element1.ComObject.Number).First();
+                    element = Outs.OrderBy(element1 => element1.ComObject?.Number).First();
                 }
 
                 if (!string.IsNullOrEmpty(element.Name))
@@ -51,7 +51,7 @@ namespace Dravevio.LogicController.Engine
                     return element.Name;
                 }
 
-                return element.ComObject.Number.ToString(CultureInfo.InvariantCulture);
+                return element.ComObject?.Number.ToString(CultureInfo.InvariantCulture);
             }
 
             public List<IExternalInElement> Ins { get; private set; }
