@@ -98,6 +98,24 @@ namespace Dravevio.LogicController.Tests
             }
         }
 
+        [Fact]
+        public void External_ins_without_a_com_object_give_their_initial_value()
+        {
+            using (var circuit = new Circuit())
+            {
+                var and = circuit.Add(new AndElement("and"));
+                circuit.Link(circuit.Add(new InElement("unlinked")).Out, and.Ins[1]);
+                and.Ins[2].IsVisible = true;
+                circuit.Link(circuit.Add(new WebInputElement("web")).Out, and.Ins[2]);
+                var input = circuit.Feed(Datatype.OneBit, and.Ins[0]);
+                var watch = circuit.Watch(and.Out);
+
+                circuit.Step((input, true));
+
+                Assert.Equal(false, Result(watch));
+            }
+        }
+
         [Theory]
         [InlineData(-3, 2, false, true, true, true, false, false)]
         [InlineData(2, 2, true, false, false, true, false, true)]

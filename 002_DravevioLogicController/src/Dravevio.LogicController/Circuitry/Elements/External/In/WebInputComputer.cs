@@ -40,9 +40,9 @@ namespace Dravevio.LogicController.Circuitry
 
         public void Compute()
         {
-            _element.ComObject.NewValuePopulated = false;
-            _element.Out.Value = _element.ComObject.Value != null ? _element.ComObject.Value.Clone() : Value.GetDefault(_element.DataType);
-            If.NotNull(_element.ComObject.Value, () => _element.ComObject.Value.AsOld());
+            If.NotNull(_element.ComObject, () => _element.ComObject.NewValuePopulated = false);
+            _element.Out.Value = _element.ComObject != null && _element.ComObject.Value != null ? _element.ComObject.Value.Clone() : Value.GetDefault(_element.DataType);
+            If.NotNull(_element.ComObject?.Value, () => _element.ComObject.Value.AsOld());
         }
 
         public void Reset(bool withTriggerChanged)
