@@ -54,6 +54,13 @@ namespace Dravevio.LogicController.Tests
                 Assert.Equal(HttpStatusCode.OK, device.Http(HttpMethod.Put, "Elements/" + device.WebIn.Id + "/Value", "42").StatusCode);
                 Assert.Equal("42", device.Eventually(() => device.Http(HttpMethod.Get, "Elements/" + device.WebOut.Id + "/Value").Content.ReadAsStringAsync().Result, "42"));
                 Assert.Equal(HttpStatusCode.NotFound, device.Http(HttpMethod.Get, "Elements/" + Id.New()).StatusCode);
+
+                using (var client = new TcpClient("127.0.0.1", device.HttpPort) { LingerState = new LingerOption(true, 0) })
+                {
+                    client.GetStream().Write(Encoding.ASCII.GetBytes("PUT /API/v1/Elements/" + device.WebIn.Id + "/Value HTTP/1.1\r\nHost: 127.0.0.1:" + device.HttpPort + "\r\nContent-Length: 2\r\n\r\n4"));
+                    Task.Delay(500).Wait();
+                }
+                Assert.Equal(HttpStatusCode.OK, device.Http(HttpMethod.Get, "Elements").StatusCode);
             }
         }
 
@@ -113,6 +120,23 @@ namespace Dravevio.LogicController.Tests
 
                 var wrongHash = Assert.Throws<RealTimeConnectorException>(() => new RealTimeClientConnector(IPAddress.Loopback, new byte[16], received.Add));
                 Assert.Equal(ErrorCode.DifferentHash, wrongHash.Code);
+            }
+        }
+
+        [Fact]
+        public void A_value_computed_during_the_real_time_handshake_comes_after_the_answer()
+        {
+            var layout = new Layout(new Context(new ComObjectSourceProvider(), new WebComObjectSourceProvider(), new FakeDatapointProvider())) { Hash = new byte[16] };
+            var element = new WebOutputElement("web out", null, Datatype.OneByteUnsigned);
+            layout.AddElement(element, true);
+            var port = Device.FreePort();
+            using (var sender = new RealTimeDataSender(layout, (ushort)port))
+            using (var client = new TcpClient("127.0.0.1", port))
+            {
+                System.Threading.Thread.Sleep(500);
+                sender.CalculatedElements(new[] { element.Id });
+                new BinaryWriter(client.GetStream()).Write(Newtonsoft.Json.JsonConvert.SerializeObject(new HashData { Hash = layout.Hash }));
+                Assert.Equal(ErrorCode.Ok, (ErrorCode)new BinaryReader(client.GetStream()).ReadUInt16());
             }
         }
 
@@ -213,6 +237,8 @@ namespace Dravevio.LogicController.Tests
             {
                 return Within(() => new BinaryReader(Pipe(pipe, FileAccess.Read)).ReadBytes(count));
             }
+
+            public int HttpPort => _httpPort;
 
             public HttpResponseMessage Http(HttpMethod method, string path, string content = "")
             {

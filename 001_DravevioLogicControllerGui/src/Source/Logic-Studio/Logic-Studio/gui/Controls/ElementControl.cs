@@ -54,6 +54,12 @@ namespace Dravevio.LogicController.Gui.Controls
 
         private void OnLoaded()
         {
+            if (Element != null)
+            {
+                UnadviseEvents(Element);
+                AdviseEvents(Element);
+            }
+
             this.ToolTip = new ElementTextToolTip { Style = StylesDictionary.Get<Style>(Container, "Tooltip.Style") };
             this.InputBindings.Add(new MouseBinding { MouseAction = MouseAction.LeftDoubleClick, Command = new RelayCommand(this.LeftDoubleClick) });
             RepositionConnectionPoints();
@@ -377,7 +383,7 @@ namespace Dravevio.LogicController.Gui.Controls
                             null,
                             null),
                         new Point(
-                            body.Width - ConnectorToTextMargin,
+                            rect.Left - ConnectorToTextMargin - info.TextSize.Width,
                             rect.Top));
                     this.DrawConnectionPoint(info, drawingContext);
                 }
