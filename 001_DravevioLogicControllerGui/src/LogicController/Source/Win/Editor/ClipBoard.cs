@@ -4,27 +4,27 @@ namespace Dravevio.LogicController.Gui
 {
     public class ClipBoard : IClipBoard
     {
-        private object _clippy;
+        private object _content;
 
         public void Put(object thisOne)
         {
             DiscardOld();
-            _clippy = thisOne;
+            _content = thisOne;
         }
 
         private void DiscardOld()
         {
-            var disposable = _clippy as IDisposable;
+            var disposable = _content as IDisposable;
             if (disposable != null)
             {
                 disposable.Dispose();
             }
-            _clippy = null;
+            _content = null;
         }
 
         public bool Has<T>()
         {
-            return _clippy != null && typeof(T) == _clippy.GetType();
+            return _content != null && typeof(T) == _content.GetType();
         }
 
         public T Get<T>()
@@ -33,15 +33,15 @@ namespace Dravevio.LogicController.Gui
             {
                 return default(T);
             }
-            return (T) _clippy;
+            return (T) _content;
         }
 
         public T Pop<T>()
         {
             if (Has<T>())
             {
-                var result = (T) _clippy;
-                _clippy = null;
+                var result = (T) _content;
+                _content = null;
                 return result;
             }
             return default(T);
