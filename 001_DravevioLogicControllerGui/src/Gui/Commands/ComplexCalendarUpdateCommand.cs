@@ -57,7 +57,7 @@ namespace Dravevio.LogicController.Gui.Commands
 
         private void UpdateFrom(ComplexCalendarParameter parameters)
         {
-            SwitchVisibility visibilityEmw = new SwitchVisibility(_commandCreator)
+            SwitchVisibility newVisibility = new SwitchVisibility(_commandCreator)
                     .For(_element.Start, parameters.StartIsSocket)
                     .For(_element.End, parameters.EndIsSocket)
                     .For(_element.WholeTime, parameters.WholeTimeIsSocket)
@@ -66,34 +66,34 @@ namespace Dravevio.LogicController.Gui.Commands
             switch (parameters.RecurrenceType)
             {
                 case CalendarRecurrenceType.Daily:
-                    visibilityEmw.For(_element.Day, parameters.DailyDaysAsSocket && parameters.DailyRecurence == CalendarRecurenceDailyType.EveryXDays)
+                    newVisibility.For(_element.Day, parameters.DailyDaysAsSocket && parameters.DailyRecurence == CalendarRecurenceDailyType.EveryXDays)
                                  .MakeInvisible( _element.Week
                                                , _element.Month
                                                , _element.Year);
                     break;
                 case CalendarRecurrenceType.Weekly:
-                    visibilityEmw.For(_element.Day, parameters.WeeklyDayAsSocket)
+                    newVisibility.For(_element.Day, parameters.WeeklyDayAsSocket)
                                  .For(_element.Week, parameters.WeeklyEveryWeekAsSocket)
                                  .MakeInvisible( _element.Month
                                                , _element.Year);
                     break;
                 case CalendarRecurrenceType.Monthly:
-                    visibilityEmw.For(_element.Day, parameters.MonthlyDayAsSocked)
+                    newVisibility.For(_element.Day, parameters.MonthlyDayAsSocked)
                                  .For(_element.Month, parameters.MonthlyMonthAsSocked)
                                  .MakeInvisible( _element.Week
                                                , _element.Year);
                     break;
                 case CalendarRecurrenceType.Yearly:
-                    visibilityEmw.For(_element.Day, parameters.YearlyDayAndMonthAsSocked)
+                    newVisibility.For(_element.Day, parameters.YearlyDayAndMonthAsSocked)
                                  .For(_element.Month, parameters.YearlyDayAndMonthAsSocked)
                                  .For(_element.Year, parameters.YearlyYearAsSocked)
                                  .MakeInvisible(_element.Week);
                     break;
             }
 
-            visibilityEmw.For(_element.Begin, parameters.DurationBeginAsSocket)
+            newVisibility.For(_element.Begin, parameters.DurationBeginAsSocket)
                          .For(_element.Until, parameters.DurationUntilAsSocket);
-            visibilityEmw.Do();
+            newVisibility.Do();
 
 
             _element.Start.SetValueForInvisibleUntyped(parameters.Start, _datapointTypeManager);
