@@ -115,10 +115,10 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
 
 		protected void UnlinkMarker(IVisualMarker inMarker, IVisualMarker outMarker)
 		{
-			var xx = _context.CommandCreator.Create<UnlinkMarkerCommand, IVisualMarker, IVisualMarker, IDatatypeQueryProvider>(inMarker, outMarker, _datatypeProvider);
-			if (xx.CanExecute().Success)
+			var unlinkCommand = _context.CommandCreator.Create<UnlinkMarkerCommand, IVisualMarker, IVisualMarker, IDatatypeQueryProvider>(inMarker, outMarker, _datatypeProvider);
+			if (unlinkCommand.CanExecute().Success)
 			{
-				xx.Execute();
+				unlinkCommand.Execute();
 				_markerProxy.RaiseChanged();
 			}
 			else
@@ -129,10 +129,10 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
 
 		protected void LinkMarker(IVisualMarker inMarker, IVisualMarker outMarker)
 		{
-			var yy = _context.CommandCreator.Create<LinkMarkerCommand, IVisualMarker, IVisualMarker, IDatatypeQueryProvider, ICommandCreator>(inMarker, outMarker, _datatypeProvider, _context.CommandCreator);
-			if (yy.CanExecute().Success)
+			var linkCommand = _context.CommandCreator.Create<LinkMarkerCommand, IVisualMarker, IVisualMarker, IDatatypeQueryProvider, ICommandCreator>(inMarker, outMarker, _datatypeProvider, _context.CommandCreator);
+			if (linkCommand.CanExecute().Success)
 			{
-				yy.Execute();
+				linkCommand.Execute();
 			}
 			else
 			{
