@@ -50,37 +50,37 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
 
         private IValueProxy CreateOutPointValueProxy(object forThis)
         {
-            var isIt = forThis as IVisualOutPoint;
+            var outPoint = forThis as IVisualOutPoint;
 
-            if (isIt != null && !(isIt.Element is SelectionRuntimeObject))
+            if (outPoint != null && !(outPoint.Element is SelectionRuntimeObject))
             {
-                return new OutPointProxy.ValueProxy(isIt, _propertyGridContext);
+                return new OutPointProxy.ValueProxy(outPoint, _propertyGridContext);
             }
             
-            return new MultiSelectionOutPointValueProxy(isIt, _propertyGridContext, (SelectionRuntimeObject)isIt.Element);
+            return new MultiSelectionOutPointValueProxy(outPoint, _propertyGridContext, (SelectionRuntimeObject)outPoint.Element);
         }
 
         private IValueProxy CreateParameterValueProxy(object forThis)
         {
-            var isIt = (IVisualParameter)forThis;
-            if (isIt.Element != null)
+            var parameter = (IVisualParameter)forThis;
+            if (parameter.Element != null)
             {
-                var runtimeElement = isIt.Element.Runtime;
+                var runtimeElement = parameter.Element.Runtime;
             }
 
-            var parametersColor = isIt is VisualCircuityParameter<Color> || isIt is SelectionParameter;
-            var selection = isIt.Element as SelectionRuntimeObject;
+            var parametersColor = parameter is VisualCircuityParameter<Color> || parameter is SelectionParameter;
+            var selection = parameter.Element as SelectionRuntimeObject;
             if (selection != null)
             {
                 if (parametersColor == false)
                 {
-                    return new MultiSelectionParameterValueProxy(isIt, _propertyGridContext, selection);
+                    return new MultiSelectionParameterValueProxy(parameter, _propertyGridContext, selection);
                 }
                 
-                return new MultiSelectionParameterColorProxy(isIt, _propertyGridContext, selection);
+                return new MultiSelectionParameterColorProxy(parameter, _propertyGridContext, selection);
             }
 
-            return GetForParameterProxyForSingleSelect(parametersColor, isIt);
+            return GetForParameterProxyForSingleSelect(parametersColor, parameter);
         }
 
         private IValueProxy GetForParameterProxyForSingleSelect(bool isColor, IVisualParameter parameter)
@@ -104,38 +104,38 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
             return new ParameterProxy.ParameterValueProxy(parameter, _propertyGridContext);
         }
 
-        private bool IsVisualCircuitryParameter(IVisualParameter isIt)
+        private bool IsVisualCircuitryParameter(IVisualParameter parameter)
         {
             return (
-                        isIt.GetType().IsGenericType
-                        && isIt.GetType().GetGenericTypeDefinition() == typeof(VisualCircuityParameter<>))
+                        parameter.GetType().IsGenericType
+                        && parameter.GetType().GetGenericTypeDefinition() == typeof(VisualCircuityParameter<>))
                    || (
-                            isIt.GetType().IsGenericType
-                            && isIt.GetType().GetGenericTypeDefinition() == typeof(VisualCircuitryEnumParameter<>))
+                            parameter.GetType().IsGenericType
+                            && parameter.GetType().GetGenericTypeDefinition() == typeof(VisualCircuitryEnumParameter<>))
                    || (
-                            isIt.GetType().IsGenericType
-                            && isIt.GetType().GetGenericTypeDefinition() == typeof(VisualCircuityParameterWithDifferentBaseType<,>));
+                            parameter.GetType().IsGenericType
+                            && parameter.GetType().GetGenericTypeDefinition() == typeof(VisualCircuityParameterWithDifferentBaseType<,>));
         }
 
         private IValueProxy CreateInPointValueProxy(object forThis)
         {
-            var isIt = forThis as IVisualInPoint;
-            if (isIt != null && !(isIt.Element is SelectionRuntimeObject))
+            var inPoint = forThis as IVisualInPoint;
+            if (inPoint != null && !(inPoint.Element is SelectionRuntimeObject))
             {
-                if (isIt.CurrentDataType == Datatype.Color)
+                if (inPoint.CurrentDataType == Datatype.Color)
                 {
-                    return new InPointProxy.ColorValueProxy(isIt, _propertyGridContext);
+                    return new InPointProxy.ColorValueProxy(inPoint, _propertyGridContext);
                 }
 
-                return new InPointProxy.ValueProxy(isIt, _propertyGridContext);
+                return new InPointProxy.ValueProxy(inPoint, _propertyGridContext);
             }
 
-            if (isIt.CurrentDataType == Datatype.Color)
+            if (inPoint.CurrentDataType == Datatype.Color)
             {
-                return new MultiSelectionInPointColorProxy(isIt, _propertyGridContext, (SelectionRuntimeObject)isIt.Element);
+                return new MultiSelectionInPointColorProxy(inPoint, _propertyGridContext, (SelectionRuntimeObject)inPoint.Element);
             }
 
-            return new MultiSelectionInPointValueProxy(isIt, _propertyGridContext, (SelectionRuntimeObject)isIt.Element);
+            return new MultiSelectionInPointValueProxy(inPoint, _propertyGridContext, (SelectionRuntimeObject)inPoint.Element);
         }
     }
 }
