@@ -4,17 +4,17 @@ namespace Dravevio.LogicController.Extensions
 {
     public static class DataTypeExtensions
     {
-        public static bool IsFloat(this Datatype typi)
+        public static bool IsFloat(this Datatype dataType)
         {
-            return typi == Datatype.FourByteFloat || typi == Datatype.TwoByteFloat;
+            return dataType == Datatype.FourByteFloat || dataType == Datatype.TwoByteFloat;
         }
 
-        public static bool IsInteger(this Datatype? typi)
+        public static bool IsInteger(this Datatype? dataType)
         {
-            return typi != null && typi.Value.IsInteger();
+            return dataType != null && dataType.Value.IsInteger();
         }
 
-        public static bool IsInteger(this Datatype typi)
+        public static bool IsInteger(this Datatype dataType)
         {
             return new[]
                 {
@@ -26,7 +26,7 @@ namespace Dravevio.LogicController.Extensions
                     Datatype.OneByteUnsigned,
                     Datatype.TwoByteSigned,
                     Datatype.TwoByteUnsigned
-                }.Contains(typi);
+                }.Contains(dataType);
         }
     }
 }
