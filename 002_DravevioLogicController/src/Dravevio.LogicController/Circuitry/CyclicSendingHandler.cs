@@ -12,9 +12,9 @@ namespace Dravevio.LogicController.Circuitry
     {
         private readonly Dictionary<ICyclicSendingComputer, DateTime> _nextSending = new Dictionary<ICyclicSendingComputer, DateTime>();
 
-        public void StartTimeToSend(ICyclicSendingComputer compi, DateTime now)
+        public void StartTimeToSend(ICyclicSendingComputer computer, DateTime now)
         {
-            _nextSending[compi] = now + compi.Duration;
+            _nextSending[computer] = now + computer.Duration;
         }
 
         public void InitAll(IEnumerable<ICyclicSendingElement> outs)

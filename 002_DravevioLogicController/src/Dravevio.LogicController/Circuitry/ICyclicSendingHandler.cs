@@ -5,7 +5,7 @@ namespace Dravevio.LogicController.Circuitry
 {
     public interface ICyclicSendingHandler
     {
-        void StartTimeToSend(ICyclicSendingComputer compi,DateTime now);
+        void StartTimeToSend(ICyclicSendingComputer computer,DateTime now);
         void InitAll(IEnumerable<ICyclicSendingElement> outs);
         void ItsTimeToSend(DateTime time);
     }
