@@ -28,7 +28,7 @@ namespace Dravevio.LogicController.Gui.PluginStarter
 
             if (s_guiAssembly == null)
             {
-                s_guiAssembly = DoMagicThings(language, logMessage);
+                s_guiAssembly = LoadLocalized(language, logMessage);
             }
 
             return this;
@@ -51,7 +51,7 @@ namespace Dravevio.LogicController.Gui.PluginStarter
             return instance;
         }
 
-        private static Assembly DoMagicThings(string language, Action<string> logMessage)
+        private static Assembly LoadLocalized(string language, Action<string> logMessage)
         {
             var localizationRessource = Path.Combine(s_baseDir, language, "Dravevio.LogicController.Gui.resources");
             var assemblyResolver = new DefaultAssemblyResolver();
