@@ -13,17 +13,17 @@ namespace Dravevio.LogicController
     {
         public static int Get(IBinaryReader reader)
         {
-            uint num = 0;
-            int num2 = 0;
-            byte num3;
+            uint length = 0;
+            int shift = 0;
+            byte part;
             do
             {
-                num3 = reader.Read<byte>();
-                num = num | ((num3 & 0x7fu) << num2);
-                num2 += 7;
+                part = reader.Read<byte>();
+                length = length | ((part & 0x7fu) << shift);
+                shift += 7;
             }
-            while ((num3 & 0x80) == 0x80);
-            return (int)num;
+            while ((part & 0x80) == 0x80);
+            return (int)length;
         }
 
         public static byte[] Make(byte[] valueData)
