@@ -66,21 +66,21 @@ namespace Dravevio.LogicController.Gui.Elements
 
       var outElement = outPoint.Element;
       var inElement = inPoint.Element;
-      var otherRect = new Rect(outElement.Position, new Size(outElement.Width, outElement.Height));
-      otherRect.Inflate(2, 2);
-      var otherRect2 = new Rect(inElement.Position, new Size(inElement.Width, inElement.Height));
-      otherRect2.Inflate(2, 2);
+      var outElementRect = new Rect(outElement.Position, new Size(outElement.Width, outElement.Height));
+      outElementRect.Inflate(2, 2);
+      var inElementRect = new Rect(inElement.Position, new Size(inElement.Width, inElement.Height));
+      inElementRect.Inflate(2, 2);
 
-      if (otherRect2.Bottom < otherRect.Top || otherRect2.Top > otherRect.Bottom)
+      if (inElementRect.Bottom < outElementRect.Top || inElementRect.Top > outElementRect.Bottom)
       {
         int middleY;
-        if (otherRect2.Bottom < otherRect.Top)
+        if (inElementRect.Bottom < outElementRect.Top)
         {
-          middleY = (int)(((otherRect.Top - otherRect2.Bottom) / 2) + otherRect2.Bottom);
+          middleY = (int)(((outElementRect.Top - inElementRect.Bottom) / 2) + inElementRect.Bottom);
         }
         else
         {
-          middleY = (int)(((otherRect2.Top - otherRect.Bottom) / 2) + otherRect.Bottom);
+          middleY = (int)(((inElementRect.Top - outElementRect.Bottom) / 2) + outElementRect.Bottom);
         }
 
         yield return new Point(lpIn.X, middleY);
@@ -89,13 +89,13 @@ namespace Dravevio.LogicController.Gui.Elements
       else
       {
         int bottom;
-        if (otherRect2.Bottom > otherRect.Bottom)
+        if (inElementRect.Bottom > outElementRect.Bottom)
         {
-          bottom = (int)(otherRect2.Bottom + MinDistanceToLinkOrElement);
+          bottom = (int)(inElementRect.Bottom + MinDistanceToLinkOrElement);
         }
         else
         {
-          bottom = (int)(otherRect.Bottom + MinDistanceToLinkOrElement);
+          bottom = (int)(outElementRect.Bottom + MinDistanceToLinkOrElement);
         }
 
         yield return new Point(lpIn.X, bottom + (Raster.Size / 2));
