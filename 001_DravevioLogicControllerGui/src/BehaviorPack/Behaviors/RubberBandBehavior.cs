@@ -186,9 +186,9 @@ namespace Dravevio.LogicController.Gui.Behaviors
             {
                 var p = item.TransformToAncestor(_canvas).Transform(new Point(0, 0));
                 var rect = new Rect(_startpoint, _currentpoint);
-                var rect1 = new Rect(p.X, p.Y, elementWithSize.ActualWidth, elementWithSize.ActualHeight);
+                var itemRect = new Rect(p.X, p.Y, elementWithSize.ActualWidth, elementWithSize.ActualHeight);
 
-                if (rect.IntersectsWith(rect1))
+                if (rect.IntersectsWith(itemRect))
                 {
                     item.IsSelected = true;
                 }
