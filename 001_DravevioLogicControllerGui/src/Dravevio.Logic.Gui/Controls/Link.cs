@@ -124,10 +124,10 @@ namespace Dravevio.LogicController.Gui.Controls
                 return text;
             }
 
-            var text2 = this.FindVisualChild<TextBox>();
-            if (text2 != null)
+            var textBox = this.FindVisualChild<TextBox>();
+            if (textBox != null)
             {
-                return text2;
+                return textBox;
             }
 
             return null;
