@@ -28,13 +28,13 @@ namespace Dravevio.LogicController.Pipes
         {
             var reader = new BinaryReader(data);
 
-            var data1 = reader.ReadByte();
-            if( !s_validValues.Contains(data1) )
+            var commandByte = reader.ReadByte();
+            if( !s_validValues.Contains(commandByte) )
             {
-                throw new InvalidDataException(string.Format("Unsupported Command '{0}' received.", data1));
+                throw new InvalidDataException(string.Format("Unsupported Command '{0}' received.", commandByte));
             }
 
-            Command = (EngineCommand)data1;
+            Command = (EngineCommand)commandByte;
         }
 
         public override string ToString()

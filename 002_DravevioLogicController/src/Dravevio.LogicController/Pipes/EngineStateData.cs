@@ -17,9 +17,9 @@ namespace Dravevio.LogicController.Pipes
 
         public override void Deserialize(MemoryStream data)
         {
-            var data1 = (byte)data.ReadByte();
+            var stateByte = (byte)data.ReadByte();
 
-            State = (State)data1;
+            State = (State)stateByte;
         }
 
         public override string ToString()
