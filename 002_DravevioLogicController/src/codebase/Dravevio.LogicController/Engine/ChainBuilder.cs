@@ -39,11 +39,11 @@ namespace Dravevio.LogicController.Engine
 
                 if (Ins.Any())
                 {
-                    element = Ins.OrderBy(element1 => element1.ComObject?.Number).First();
+                    element = Ins.OrderBy(inElement => inElement.ComObject?.Number).First();
                 }
                 else
                 {
-                    element = Outs.OrderBy(element1 => element1.ComObject?.Number).First();
+                    element = Outs.OrderBy(outElement => outElement.ComObject?.Number).First();
                 }
 
                 if (!string.IsNullOrEmpty(element.Name))
