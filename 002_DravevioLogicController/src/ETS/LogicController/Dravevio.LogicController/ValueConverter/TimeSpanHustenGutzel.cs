@@ -2,24 +2,24 @@ namespace Dravevio.LogicController.ValueConverter
 {
    using System;
 
-   public struct TimeSpanHustenGutzel
+   public struct TimeSpanHoursMinutesSeconds
    {
       public TimeSpan TimeSpan { get; private set; }
 
-      public TimeSpanHustenGutzel(int hours, int minutes, int seconds) : this()
+      public TimeSpanHoursMinutesSeconds(int hours, int minutes, int seconds) : this()
       {
          TimeSpan = new TimeSpan(0, hours, minutes, seconds);
       }
 
-      public TimeSpanHustenGutzel(TimeSpan timeSpan) : this()
+      public TimeSpanHoursMinutesSeconds(TimeSpan timeSpan) : this()
       {
          TimeSpan = timeSpan;
       }
 
-      public static TimeSpanHustenGutzel Parse(string s)
+      public static TimeSpanHoursMinutesSeconds Parse(string s)
       {
          var parsedTimeSpan = TimeSpan.Parse(s);
-         return new TimeSpanHustenGutzel(parsedTimeSpan);
+         return new TimeSpanHoursMinutesSeconds(parsedTimeSpan);
       }
 
       public override string ToString()
