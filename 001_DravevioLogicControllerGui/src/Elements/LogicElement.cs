@@ -40,7 +40,7 @@ namespace Dravevio.LogicController.Gui.Elements
 				PropertyEditorText.InputCountDescription,
 				0,
 				2,
-				16);
+				Circuitry.LogicElement.MaxInCount);
 		}
 
 		#endregion Protected Constructors
