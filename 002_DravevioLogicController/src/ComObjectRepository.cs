@@ -12,8 +12,8 @@ namespace Dravevio.LogicController
         public ComObjectRepository(IEnumerable<IComObject> objects)
         {
             _repository = objects.ToDictionary(o => new Key(o.Number, o.SizeInBit));
-            HighestNumber = (uint)(_repository.Any() ? _repository.Keys.Max(key => key.Number) : 0);
-            LowestNumber = (uint)(_repository.Any() ? _repository.Keys.Min(key => key.Number) : 0);
+            HighestNumber = _repository.Any() ? _repository.Keys.Max(key => key.Number) : 0;
+            LowestNumber = _repository.Any() ? _repository.Keys.Min(key => key.Number) : 0;
         }
 
         public uint HighestNumber { get; private set; }

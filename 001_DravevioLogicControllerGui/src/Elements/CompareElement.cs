@@ -28,7 +28,7 @@ namespace Dravevio.LogicController.Gui.Elements
 		/// <summary>Returns the IVisualInPoint that represents the first inPoint of the compare element.</summary>
 		public IVisualInPoint In1
 		{
-			get { return (Ins as ObservableCollection<IVisualInPoint>)[0]; }
+			get { return Ins[0]; }
 		}
 
 		public override IVisualElement Clone(Func<string> nameProvider)
@@ -41,7 +41,7 @@ namespace Dravevio.LogicController.Gui.Elements
 		/// <summary>Returns the IVisualInPoint that represents the second inPoint of the compare element.</summary>
 		public IVisualInPoint In2
 		{
-			get { return (Ins as ObservableCollection<IVisualInPoint>)[1]; }
+			get { return Ins[1]; }
 		}
 
 		#endregion Public Properties

@@ -119,7 +119,7 @@ namespace Dravevio.LogicController.Gui.Elements
 
     private IVisualOutPoint Out
     {
-      get { return (Outs as ObservableCollection<IVisualOutPoint>)[0]; }
+      get { return Outs[0]; }
     }
 
     public void BindOutMarker(IObjectRepository repository)
@@ -131,10 +131,10 @@ namespace Dravevio.LogicController.Gui.Elements
     {
       OutMarkerElement = marker;
 
-      ((ObservableCollection<IVisualInPoint>)Ins).Clear();
+      Ins.Clear();
       if (marker != null)
       {
-        ((ObservableCollection<IVisualInPoint>)Ins).Add(marker.Ins.First());
+        Ins.Add(marker.Ins.First());
       }
 
       ValidateDatatype();

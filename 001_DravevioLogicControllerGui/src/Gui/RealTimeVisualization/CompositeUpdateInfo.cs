@@ -15,13 +15,13 @@ namespace Dravevio.LogicController.Gui.RealTimeVisualization
         {
             Id = composite.Id;
 
-            var ins = ((IComposite)composite).Ins.Cast<CompositeInPoint>().ToList();
+            var ins = composite.Ins.Cast<CompositeInPoint>().ToList();
             for (int index = 0; index < ins.Count; ++index)
             {
                 AddInfo(composite, ins[index], index);
             }
 
-            var outs = ((IComposite)composite).Outs.Cast<CompositeOutPoint>().ToList();
+            var outs = composite.Outs.Cast<CompositeOutPoint>().ToList();
             for (int index = 0; index < outs.Count; ++index)
             {
                 AddInfo(composite, outs[index], index);

@@ -101,27 +101,27 @@ namespace Dravevio.LogicController.Gui.Elements
 
         public IVisualOutPoint Out
         {
-            get { return ((ObservableCollection<IVisualOutPoint>)Outs)[0]; }
+            get { return Outs[0]; }
         }
 
         public IVisualInPoint Start
         {
-            get { return ((ObservableCollection<IVisualInPoint>)Ins)[0]; }
+            get { return Ins[0]; }
         }
 
         public IVisualInPoint End
         {
-            get { return ((ObservableCollection<IVisualInPoint>)Ins)[1]; }
+            get { return Ins[1]; }
         }
 
         public IVisualInPoint Active
         {
-            get { return ((ObservableCollection<IVisualInPoint>)Ins)[2]; }
+            get { return Ins[2]; }
         }
 
         public IVisualInPoint WholeTime
         {
-            get { return ((ObservableCollection<IVisualInPoint>)Ins)[3]; }
+            get { return Ins[3]; }
         }
 
 

@@ -20,10 +20,10 @@ namespace Dravevio.LogicController.Gui.Elements
             if(_point.CurrentDataType != Datatype.Any)
             {
                 if(_compareToMax)
-                    return val.CompareTo((T)(object)Value.Max(_point.CurrentDataType));
+                    return val.CompareTo((T)Value.Max(_point.CurrentDataType));
                 else
                 {
-                    return val.CompareTo((T)(object)Value.Min(_point.CurrentDataType));
+                    return val.CompareTo((T)Value.Min(_point.CurrentDataType));
                 }
             }
             return val.CompareTo(_limit);

@@ -20,8 +20,8 @@ namespace Dravevio.LogicController.ValueConverter
       {
          var result = new byte[3];
          result[0] = (byte)(((byte)time.Day << 5) | time.Hour);
-         result[1] = (byte)time.Minute;
-         result[2] = (byte)time.Second;
+         result[1] = time.Minute;
+         result[2] = time.Second;
          return result;
       }
    }
