@@ -33,9 +33,7 @@ namespace Dravevio.LogicController.Gui.Elements
 
 		public override IVisualElement Clone(Func<string> nameProvider)
 		{
-			var clone = base.Clone(nameProvider);
-
-			return clone;
+			return base.Clone(nameProvider);
 		}
 
 		/// <summary>Returns the IVisualInPoint that represents the second inPoint of the compare element.</summary>

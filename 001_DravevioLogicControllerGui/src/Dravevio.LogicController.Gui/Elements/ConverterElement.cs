@@ -73,8 +73,7 @@ namespace Dravevio.LogicController.Gui.Elements
 
         public override IVisualElement Clone(Func<string> nameProvider)
         {
-            var clone = (ConverterElement)base.Clone(nameProvider);
-            return clone;
+            return (ConverterElement)base.Clone(nameProvider);
         }
 
         public override IEnumerable<IVisualConnectionPoint> GetTypeRestrictingPointsFor(IVisualConnectionPoint forThis)

@@ -119,8 +119,7 @@ namespace Dravevio.LogicController.Gui.Persistence
         {
             IVisualInPoint visualInPoint = layout.Repository.Lookup<IVisualRuntimeElement>(runtimeLink.InPoint.ElementId).Ins.First(i => i.Id == runtimeLink.InPoint.Id);
             IVisualOutPoint visualOutPoint = layout.Repository.Lookup<IVisualRuntimeElement>(runtimeLink.OutPoint.ElementId).Outs.First(i => i.Id == runtimeLink.OutPoint.Id);
-            VisualLink visualLink = new VisualLink(visualInPoint, visualOutPoint, null, runtimeLink);
-            return visualLink;
+            return new VisualLink(visualInPoint, visualOutPoint, null, runtimeLink);
         }
 
         private IVisualElement CreateVisualElement(IElement runtimeElement)
@@ -135,8 +134,7 @@ namespace Dravevio.LogicController.Gui.Persistence
                 parameters.Add(datatype);
                 type = type.MakeType(datatype);
             }
-            VisualElement element = (VisualElement)type.GetConstructors().First().Invoke(parameters.ToArray());
-            return element;
+            return (VisualElement)type.GetConstructors().First().Invoke(parameters.ToArray());
         }
 
         private void SetName(IElement element)

@@ -39,8 +39,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
 					if (_element != null)
 					{
 						var mHistory = _markerHistory.MatchedMarker(_element);
-						var flt = mHistory.Where(_markerCheck).ToList();
-						return flt;
+						return mHistory.Where(_markerCheck).ToList();
 					}
 					return Enumerable.Empty<IVisualMarker>();
 				}

@@ -10,8 +10,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
     {
         public FrameworkElement ResolveEditor(PropertyItem propertyItem)
         {
-            var result = new SimpleCalendarControl();
-            return result;
+            return new SimpleCalendarControl();
         }
     }
 }

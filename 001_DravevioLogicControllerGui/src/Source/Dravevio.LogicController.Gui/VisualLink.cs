@@ -157,8 +157,7 @@ namespace Dravevio.LogicController.Gui
         {
             var lines = route.Skip(1).Select(point => new LineSegment(point, true));
             var myPathFigure = new PathFigure(route[0], lines, false);
-            var geometry = new PathGeometry(new[] { myPathFigure });
-            return geometry;
+            return new PathGeometry(new[] { myPathFigure });
         }
 
         public int ZIndex

@@ -31,8 +31,7 @@ namespace Dravevio.LogicController.Persistence {
         }
     
         public static InvalidLayoutDataException MakeGeneric(Exception wrapped) {
-            var e = new InvalidLayoutDataException(wrapped);
-            return e;
+            return new InvalidLayoutDataException(wrapped);
         }
 
         public static InvalidLayoutDataException MakeWouldResultInTooManyComObjects(int count, int maxCount) {

@@ -43,8 +43,7 @@ namespace Dravevio.LogicController.Persistence.Xml {
                     subReader.MoveToContent();
                     while (subReader.Read() && _reader.NodeType == XmlNodeType.Element) {
                         var xElement = XElement.Load(subReader.ReadSubtree());
-                        var provider = new XmlElementInfoProvider(xElement);
-                        yield return provider;
+                        yield return new XmlElementInfoProvider(xElement);
                     }
                 }
             }
@@ -78,8 +77,7 @@ namespace Dravevio.LogicController.Persistence.Xml {
                     var subReader = _reader.ReadSubtree();
                     subReader.MoveToContent();
                     while (_reader.Read() && _reader.NodeType == XmlNodeType.Element) {
-                        var provider = new XmlLinkInfoProvider(_reader);
-                        yield return provider;
+                        yield return new XmlLinkInfoProvider(_reader);
                     }
                 }
             }

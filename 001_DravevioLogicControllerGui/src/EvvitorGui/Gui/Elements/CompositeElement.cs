@@ -54,8 +54,7 @@ namespace Dravevio.LogicController.Gui.Elements
 
         public static CompositeElement FromTemplate(IElementTemplate template, IDatapointProvider datapointProvider)
         {
-            var element = new CompositeElement(template, datapointProvider);
-            return element;
+            return new CompositeElement(template, datapointProvider);
         }
 
         public override IEnumerable<IVisualInPoint> ConfigurableIns
@@ -92,8 +91,7 @@ namespace Dravevio.LogicController.Gui.Elements
             var newRuntime = new CompositeElementRuntime(nameProvider(),null);
             var datapointProvider = runtimeElement.Context.DatapointProvider;
             newRuntime.SetTemplate(runtimeElement.Template, datapointProvider,null);
-            var element = new CompositeElement(newRuntime,datapointProvider);
-            return element;
+            return new CompositeElement(newRuntime,datapointProvider);
         }
 
         public override void DataTypeUpdated(IVisualConnectionPoint point, DataTypeInfo info)

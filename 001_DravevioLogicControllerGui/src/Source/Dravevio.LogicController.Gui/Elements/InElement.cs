@@ -149,8 +149,7 @@ namespace Dravevio.LogicController.Gui.Elements
 
         protected override IVisualElement Create(Func<string> nameProvider)
         {
-            var inElement = new InElement(nameProvider(), null, DataType);
-            return inElement;
+            return new InElement(nameProvider(), null, DataType);
         }
 
         public static IVisualElement Create(Layout layout, Datatype datatype)

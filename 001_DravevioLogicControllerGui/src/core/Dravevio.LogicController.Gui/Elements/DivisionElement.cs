@@ -156,8 +156,7 @@ namespace Dravevio.LogicController.Gui.Elements
         {
             if (point == Outs.First())
             {
-                var ins = Ins.FirstOrDefault(inPoint => inPoint.CurrentDataType != Datatype.Any) ?? Ins.First();
-                return ins;
+                return Ins.FirstOrDefault(inPoint => inPoint.CurrentDataType != Datatype.Any) ?? Ins.First();
             }
             return null;
         }

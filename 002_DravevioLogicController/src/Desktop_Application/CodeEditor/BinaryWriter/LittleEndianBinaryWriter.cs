@@ -39,7 +39,7 @@ namespace Dravevio.LogicController.Download
 
         private Dictionary<Type, Func<object, byte[]>> CreateConverterMappings()
         {
-            var dict = new Dictionary<Type, Func<object, byte[]>>
+            return new Dictionary<Type, Func<object, byte[]>>
                            {
                                { typeof(bool), o => BitConverter.GetBytes((bool)o) },
                                { typeof(byte), o => new[] { (byte)o } },
@@ -80,7 +80,6 @@ namespace Dravevio.LogicController.Download
                                { typeof(Color), o => new ColorValueConverter().ToBytes((Color)o) },
                                { typeof(Guid), o => ((Guid)o).ToByteArray() }
                            };
-            return dict;
         }
 
         private byte[] GetDecimal(decimal value)

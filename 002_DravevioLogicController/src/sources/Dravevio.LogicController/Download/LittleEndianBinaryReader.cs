@@ -30,7 +30,7 @@ namespace Dravevio.LogicController.Download
 
         private Dictionary<Type, Func<BinaryReader, object>> CreateConverterMappings()
         {
-            var converters = new Dictionary<Type, Func<BinaryReader, object>>
+            return new Dictionary<Type, Func<BinaryReader, object>>
                                  {
                                      { typeof (bool), r => r.ReadBoolean() },
                                      { typeof (byte), r => r.ReadByte() },
@@ -65,8 +65,6 @@ namespace Dravevio.LogicController.Download
                                      { typeof (Color), r => new ColorValueConverter().FromKnx(r.ReadBytes(3)).TheValue },
                                      { typeof (Id), r => Id.FromBytes(r.ReadBytes(Id.Size)) }
                                  };
-
-            return converters;
         }
 
 

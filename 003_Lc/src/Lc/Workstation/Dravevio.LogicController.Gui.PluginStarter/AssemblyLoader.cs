@@ -47,8 +47,7 @@ namespace Dravevio.LogicController.Gui.PluginStarter
         public T GetInstance<T>(string type, params object[] constructorParams)
         {
             var localType = s_guiAssembly.GetType(type);
-            var instance = (T)Activator.CreateInstance(localType, constructorParams);
-            return instance;
+            return (T)Activator.CreateInstance(localType, constructorParams);
         }
 
         private static Assembly LoadLocalized(string language, Action<string> logMessage)

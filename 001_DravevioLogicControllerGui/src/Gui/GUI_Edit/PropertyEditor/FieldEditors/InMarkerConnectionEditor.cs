@@ -60,8 +60,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor.Editors
       private InMarkerElementPropertyDescriptor GetDescriptor(PropertyItem propertyItem)
       {
         var editor = (PropertyEditorProxy)propertyItem.Instance;
-        var descriptor = (InMarkerElementPropertyDescriptor)editor.Objects.First(t => t is InMarkerElementPropertyDescriptor);
-        return descriptor;
+        return (InMarkerElementPropertyDescriptor)editor.Objects.First(t => t is InMarkerElementPropertyDescriptor);
       }
 
       private CompositeCollection GetComboBoxItems()

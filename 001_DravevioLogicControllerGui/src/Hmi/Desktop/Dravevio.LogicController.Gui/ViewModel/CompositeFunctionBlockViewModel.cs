@@ -54,15 +54,12 @@ namespace Dravevio.LogicController.Gui.ViewModel
 
         private bool AnyChanges()
         {
-                        bool anyChanges =
-                        _metaInfo.Title != _targetMetaInfo.Title ||
+            return _metaInfo.Title != _targetMetaInfo.Title ||
                     _metaInfo.Author != _targetMetaInfo.Author ||
                     !Equals(_metaInfo.Version, _targetMetaInfo.Version) ||
                     _metaInfo.Description != _targetMetaInfo.Description ||
                     _metaInfo.LicenseAgreement != _targetMetaInfo.LicenseAgreement ||
                     !_metaInfo.Keywords.OrderBy(s => s).SequenceEqual(_targetMetaInfo.Keywords.OrderBy(s => s));
-                
-            return anyChanges;
         }
 
         private void Apply()

@@ -142,7 +142,7 @@ namespace Dravevio.LogicController.Gui.CFB
 
         private static XElement ToXElement(IElementTemplate template, bool isProtected, bool isImported, Func<byte[], object> dataConverter)
         {
-            var element = new XElement(Element.Root,
+            return new XElement(Element.Root,
                                        new XAttribute(Attribute.Id, template.Id.ToString()),
                                        new XAttribute(Attribute.Protected, isProtected),
                                        new XAttribute(Attribute.Imported, isImported),
@@ -151,7 +151,6 @@ namespace Dravevio.LogicController.Gui.CFB
                                                     template.MetaInfo.Keywords.AsAttribute(Attribute.Keywords), template.MetaInfo.LicenseAgreement.AsAttribute(Attribute.LicenseAgreement),
                                                     template.MetaInfo.Title.AsAttribute(Attribute.Title), template.MetaInfo.Version.AsAttribute(Attribute.Version)),
                                        new XElement(Element.Content, dataConverter(template.ZippedContent.ToArray())));
-            return element;
         }
 
         public static void Export(IElementTemplate template, string target, bool asProtected)

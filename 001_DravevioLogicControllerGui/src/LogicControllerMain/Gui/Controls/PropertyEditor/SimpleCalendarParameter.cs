@@ -218,9 +218,7 @@ namespace Dravevio.LogicController.Gui.PropertyEditor
             {
                 Func<object> startString = () => StartIsSocket || Start == null ? null : ((Time)Start).AsLocalized();
                 Func<object> endString = () => EndIsSocket || End == null ? null : ((Time)End).AsLocalized();
-                string s = string.Format(Resources.SimpleCalendarParameter, StartIsSocket ? Resources.UsesLink : startString() ?? Resources.NotApplicable, EndIsSocket ? Resources.UsesLink : endString() ?? Resources.NotApplicable);
-
-                return s;
+                return string.Format(Resources.SimpleCalendarParameter, StartIsSocket ? Resources.UsesLink : startString() ?? Resources.NotApplicable, EndIsSocket ? Resources.UsesLink : endString() ?? Resources.NotApplicable);
             }
         }
 
