@@ -167,7 +167,6 @@ namespace Dravevio.LogicController.Gui.Elements
             var clone = ((InElement)base.Clone(nameProvider));
             clone.InitialValue.Value = InitialValue.Value;
             clone.SetInitialValue.Value = SetInitialValue.Value;
-            var comObject = ComObject;
             return clone;
         }
 

@@ -66,9 +66,7 @@ namespace Dravevio.LogicController.Gui.PluginStarter
                                      return foundAssembly != null ? AssemblyDefinition.ReadAssembly(foundAssembly.Location) : null;
                                  };
 
-            var assembly = _pluginAssembly;
-
-            var assemblyDefinition = AssemblyDefinition.ReadAssembly(assembly, new ReaderParameters(ReadingMode.Immediate) { AssemblyResolver = assemblyResolver });
+            var assemblyDefinition = AssemblyDefinition.ReadAssembly(_pluginAssembly, new ReaderParameters(ReadingMode.Immediate) { AssemblyResolver = assemblyResolver });
 
             foreach (var resource in assemblyDefinition.MainModule.Resources.ToList())
             {
