@@ -277,7 +277,7 @@ namespace Dravevio.LogicController.Gui.Plugin.Download
 
         private void AddPropertyRead(DownloadProcedure procedure, PropInfo propertyInfo, int insertionIndex)
         {
-            //DO NOT change the code below (issue 883)
+            //DO NOT change the code below
             if (RunningInEts4)
             {
                 // resources for new EIBD IDs are in on the the "ETS4-PlugIn":
