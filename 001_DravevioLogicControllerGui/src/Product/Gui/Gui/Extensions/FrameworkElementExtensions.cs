@@ -89,21 +89,21 @@ namespace Dravevio.LogicController.Gui.Extensions
     {
       if ( start != null )
       {
-        foreach ( DependencyObject somethingElse in start.GetChildren() )
+        foreach ( DependencyObject child in start.GetChildren() )
         {
-          if ( ( exactlyTyped ? somethingElse.GetType() == typeof( T ) : somethingElse is T ) )
+          if ( ( exactlyTyped ? child.GetType() == typeof( T ) : child is T ) )
           {
             if ( name == null )
             {
-              return (T)somethingElse;
+              return (T)child;
             }
-            if ( ( somethingElse is FrameworkElement ) && ( (FrameworkElement)somethingElse ).Name == name )
+            if ( ( child is FrameworkElement ) && ( (FrameworkElement)child ).Name == name )
             {
-              return (T)somethingElse;
+              return (T)child;
             }
           }
 
-          var foundChild = FindVisualChild<T>( somethingElse, name, exactlyTyped );
+          var foundChild = FindVisualChild<T>( child, name, exactlyTyped );
           if ( foundChild != null )
           {
             return foundChild;
@@ -117,14 +117,14 @@ namespace Dravevio.LogicController.Gui.Extensions
     {
       if ( start != null )
       {
-        foreach ( DependencyObject somethingElse in start.GetChildren() )
+        foreach ( DependencyObject child in start.GetChildren() )
         {
-          if ( ( somethingElse.GetType() == typeof( T ) ) && thisOne( (T)somethingElse ) )
+          if ( ( child.GetType() == typeof( T ) ) && thisOne( (T)child ) )
           {
-            return (T)somethingElse;
+            return (T)child;
           }
 
-          var foundChild = FindVisualChild( somethingElse, thisOne );
+          var foundChild = FindVisualChild( child, thisOne );
           if ( foundChild != null )
           {
             return foundChild;
