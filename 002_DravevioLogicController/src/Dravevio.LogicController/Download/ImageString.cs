@@ -19,11 +19,7 @@ namespace Dravevio.LogicController.Download
         public ImageString(IBinaryReader reader, Encoding encoding = null)
         {
             _encoding = encoding ?? Encoding.UTF8;
-            var length = Read7BitEncodedInt(reader);
-            var bytes = new byte[length];
-            for (var i = 0; i < length; i++)
-                bytes[i] = reader.Read<byte>();
-            _content = _encoding.GetString(bytes);
+            _content = _encoding.GetString(reader.ReadBytes(Read7BitEncodedInt(reader)));
         }
 
         public static explicit operator byte[](ImageString @this)
