@@ -33,6 +33,12 @@ namespace Dravevio.LogicController.Tests
                 Assert.Equal(new byte[] { 5, 2, 0, 1, 1 }, device.Receive("ValueWrite", 5));
                 Assert.Equal(new byte[] { 3, 0 }, device.Receive("ValueReadRequest", 2));
 
+                // a message that comes in two writes is read as one
+                device.Send("ValueReceived", 5, 1, 0);
+                Task.Delay(300).Wait();
+                device.Send("ValueReceived", 1, 0);
+                Assert.Equal(new byte[] { 5, 2, 0, 1, 0 }, device.Receive("ValueWrite", 5));
+
                 device.Send("Command", 99);
                 Assert.True(device.Eventually(() => device.Log.ToString().Contains("Unsupported Command '99'"), true));
                 Assert.Equal(State.Stopped, device.Command(EngineCommand.Stop));

@@ -34,9 +34,9 @@ namespace Dravevio.LogicController.Pipes
         {
             var reader = new BinaryReader(data);
             var totalLength = reader.ReadByte();
-            if (data.Length < totalLength)
+            if (data.Length - data.Position + 1 < totalLength)
             {
-                throw new InvalidDataException("mismatch in total data length");
+                throw new EndOfStreamException("mismatch in total data length");
             }
 
             _comObjectNumber = reader.ReadUInt16();

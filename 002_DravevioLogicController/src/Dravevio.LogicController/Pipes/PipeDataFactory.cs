@@ -6,21 +6,18 @@ namespace Dravevio.LogicController.Pipes
 
     public static class PipeDataFactory
     {
-        public static IEnumerable<T> Create<T>(byte[] dataBytes, ILogger logger)
+        public static IEnumerable<T> Create<T>(MemoryStream stream, ILogger logger)
             where T : PipeData, new()
         {
-            using (var stream = new MemoryStream(dataBytes))
+            while (stream.Position < stream.Length)
             {
-                while (stream.Position < stream.Length)
+                T data;
+                if (!CreateNext(stream, logger, out data))
                 {
-                    T data;
-                    if (!CreateNext(stream, logger, out data))
-                    {
-                        break;
-                    }
-
-                    yield return data;
+                    break;
                 }
+
+                yield return data;
             }
         }
 
@@ -28,14 +25,22 @@ namespace Dravevio.LogicController.Pipes
             where T : PipeData, new()
         {
             data = new T();
+            var start = stream.Position;
             try
             {
                 data.Deserialize(stream); // invoke deserialize since we don't know the type here....
                 return true;
             }
+            catch (EndOfStreamException)
+            {
+                // the message goes on in the next read: it stays in the stream from its start
+                stream.Position = start;
+                return false;
+            }
             catch (Exception ex)
             {
                 logger.Error(ex);
+                stream.Position = stream.Length;
                 return false;
             }
         }

@@ -3,6 +3,7 @@ namespace Dravevio.LogicController.Pipes
     using System;
     using System.Collections.Generic;
     using System.IO;
+    using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
 
@@ -11,7 +12,7 @@ namespace Dravevio.LogicController.Pipes
     public class PipeReader<T> : IDisposable
         where T : PipeData, new()
     {
-        public PipeReader(string pipe, Func<byte[], IEnumerable<T>> creator, Action<T> dataReceived, ILogger logger)
+        public PipeReader(string pipe, Func<MemoryStream, IEnumerable<T>> creator, Action<T> dataReceived, ILogger logger)
         {
             _pipe = pipe;
             _creator = creator;
@@ -83,12 +84,15 @@ namespace Dravevio.LogicController.Pipes
                     If.False(bytesCount > 0, () => this._waiter.Wait());
                     if (bytesCount > 0)
                     {
-                        var receiveData = buffer.GetBytes(bytesCount);
+                        var receiveData = _rest.Concat(buffer.GetBytes(bytesCount)).ToArray();
 
                         if (IsInOperation)
                         {
                             this._logger.Info("{0} bytes received: '{1}'", bytesCount, receiveData.AsString());
-                            this._creator(receiveData).Foreach(this._dataReceived);
+                            var stream = new MemoryStream(receiveData);
+                            this._creator(stream).Foreach(this._dataReceived);
+                            // a message that goes on in the next read is read then with its start
+                            _rest = receiveData.Skip((int)stream.Position).ToArray();
                         }
                         else
                         {
@@ -197,9 +201,10 @@ namespace Dravevio.LogicController.Pipes
 
         private readonly object _readLock = new object();
         private bool _reading;
+        private byte[] _rest = new byte[0];
         private bool _pipeIsOpened;
         private readonly string _pipe;
-        private readonly Func<byte[], IEnumerable<T>> _creator;
+        private readonly Func<MemoryStream, IEnumerable<T>> _creator;
         private readonly Action<T> _dataReceived;
         private readonly CancellationTokenSource _token = new CancellationTokenSource();
         private readonly TypeInfoLogger _logger;
