@@ -856,18 +856,17 @@ namespace Xceed.Wpf.Toolkit
 
             sb.Begin( this );
           }
+        }
 
-          if( IsChecked )
-          {
-            Canvas.SetLeft( _innerContent, _labelsCheckedLeft );
-            Canvas.SetLeft( _thumbContent, _thumbCheckedLeft );
-          }
-          else
-          {
-            Canvas.SetLeft( _innerContent, _labelsUncheckedLeft );
-            Canvas.SetLeft( _thumbContent, _thumbUncheckedLeft );
-          }
-
+        if( IsChecked )
+        {
+          Canvas.SetLeft( _innerContent, _labelsCheckedLeft );
+          Canvas.SetLeft( _thumbContent, _thumbCheckedLeft );
+        }
+        else
+        {
+          Canvas.SetLeft( _innerContent, _labelsUncheckedLeft );
+          Canvas.SetLeft( _thumbContent, _thumbUncheckedLeft );
         }
       }
     }
